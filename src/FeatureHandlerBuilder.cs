@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using DeviceLayerInterface;
+using FeaturesHandler;
+using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.MasterFeatureHandler;
+using Utility;
+
+/// <summary>
+/// Builds the master feature handlers for one write, merging the features already read from the
+/// device with the ones requested for writing.
+/// </summary>
+internal static class FeatureHandlerBuilder
+{
+	public static LinkedList<IMasterFeatureHandler> BuildMasterFeatureHandlers(List<IFeatureSettings> featuresToWrite, IDevice readDevice)
+	{
+		IFeatureFactory workflowFeatureFactory =
+			FeatureFactoryFactory.GetWorkflowFeatureFactory();
+		List<IFeatureInfo> list = Enumerable.ToList<IFeatureInfo>(
+			workflowFeatureFactory.InitializeFeatures(readDevice.Features, readDevice));
+		List<IFeatureInfo> featureInfos =
+			workflowFeatureFactory.InitializeFeatures(featuresToWrite, readDevice);
+		// Runs after featureInfos was built from the unmerged list, so the Where below drops the
+		// replaced OccupancyDaylight and FieldTaskTuning infos and the added FttOsdh setting has
+		// no info here.
+		EnsureRequiredFeatureSettings(featuresToWrite);
+		List<IFeatureInfo> featureInfosToWriteAndResume = Enumerable.ToList<IFeatureInfo>(Enumerable.Where<IFeatureInfo>(
+			featureInfos, delegate(IFeatureInfo f)
+			{
+				return featuresToWrite.Contains(f.FeatureSettings);
+			}));
+		// Union keeps the first match, so when a feature is both read and requested, the info
+		// built from the read device wins over the requested one.
+		List<IFeatureInfo> list3 = Enumerable.ToList<IFeatureInfo>(Enumerable.Union<IFeatureInfo>(list, featureInfosToWriteAndResume,
+			new FeatureInfoComparer()));
+		List<IFeatureInfo> list2 = new List<IFeatureInfo>(list3);
+		LinkedList<IMasterFeatureHandler> linkedList = new LinkedList<IMasterFeatureHandler>();
+
+		foreach (IFeatureInfo info in list2)
+		{
+			// A feature is marked for writing only when a requested info has the same feature id
+			// and id extension; read-only features stay unselected.
+			info.Selected = Enumerable.Any<IFeatureInfo>(featureInfosToWriteAndResume,
+				delegate(IFeatureInfo f)
+				{
+					return f.Feature.FeatureId == info.Feature.FeatureId &&
+					       f.FeatureSettings.FeatureIdExtension == info.FeatureSettings.FeatureIdExtension;
+				});
+			// Every handler receives the whole union list, so it can consult features other than
+			// the one it handles.
+			IMasterFeatureHandler masterFeatureHandlerToWriteWith =
+				MasterFeatureHandlerFactory.CreateMasterFeatureHandler(
+					new List<IFeatureInfo>
+					{
+						info
+					}, list2);
+			// The factory may return null for a feature, and such features get no handler.
+			if (masterFeatureHandlerToWriteWith != null)
+			{
+				linkedList.AddLast(masterFeatureHandlerToWriteWith);
+			}
+		}
+		return linkedList;
+	}
+
+	/// <summary>
+	/// Replaces an OccupancyDaylight and a FieldTaskTuning setting, both version 1 or later, with
+	/// one FttOsdh version 1 setting; if either is missing the list is left unchanged.
+	/// </summary>
+	public static void EnsureRequiredFeatureSettings(List<IFeatureSettings> features)
+	{
+		IFeatureSettings featureSettings = features.FirstOrDefault(delegate(IFeatureSettings f)
+		{
+			return f.FeatureId == FeatureSet.OccupancyDaylight.FeatureId && f.FeatureVersion >= 1;
+		});
+		IFeatureSettings featureSettings2 = features.FirstOrDefault(delegate(IFeatureSettings f)
+		{
+			return f.FeatureId == FeatureSet.FieldTaskTuning.FeatureId && f.FeatureVersion >= 1;
+		});
+		if (featureSettings == null || featureSettings2 == null)
+		{
+			return;
+		}
+		features.Add(new FeatureSettings(FeatureSet.FttOsdh.FeatureId, 1, null));
+		features.Remove(featureSettings);
+		features.Remove(featureSettings2);
+	}
+
+	private class FeatureInfoComparer : IEqualityComparer<IFeatureInfo>
+	{
+		public bool Equals(IFeatureInfo x, IFeatureInfo y)
+		{
+			bool flag = x.FeatureSettings.FeatureId == y.FeatureSettings.FeatureId;
+			return flag && x.FeatureSettings.FeatureIdExtension == y.FeatureSettings.FeatureIdExtension;
+		}
+
+		public int GetHashCode(IFeatureInfo obj)
+		{
+			// Concatenating id and extension matches the two fields compared in Equals, so equal
+			// infos always hash the same.
+			string text = string.Concat(obj.FeatureSettings.FeatureId, obj.FeatureSettings.FeatureIdExtension);
+			return text.GetHashCode();
+		}
+	}
+}
