@@ -202,5 +202,65 @@ namespace FeaturesHandler {
                 return ResourceManagerInstance.GetString(StringLookup.Get(31923), resourceCulture);
             }
         }
+        
+        internal static string ErrorFeatureFileContainsDuplicates {
+            get {
+                return ResourceManagerInstance.GetString("ErrorFeatureFileContainsDuplicates", resourceCulture);
+            }
+        }
+        
+        internal static string FeatureNotSupportedText {
+            get {
+                return ResourceManagerInstance.GetString("FeatureNotSupportedText", resourceCulture);
+            }
+        }
+        
+        internal static string ID_AocFeatureStateFailed {
+            get {
+                return ResourceManagerInstance.GetString("ID_AocFeatureStateFailed", resourceCulture);
+            }
+        }
+        
+        internal static string ID_FeatureNotSupported {
+            get {
+                return ResourceManagerInstance.GetString("ID_FeatureNotSupported", resourceCulture);
+            }
+        }
+        
+        internal static string sys_FeatureId {
+            get {
+                return ResourceManagerInstance.GetString("sys_FeatureId", resourceCulture);
+            }
+        }
+        
+        internal static string sys_ReadDevice {
+            get {
+                return ResourceManagerInstance.GetString("sys_ReadDevice", resourceCulture);
+            }
+        }
+        
+        internal static string sys_SetToTheNewValueO {
+            get {
+                return ResourceManagerInstance.GetString("sys_SetToTheNewValueO", resourceCulture);
+            }
+        }
+        
+        internal static string sys_TooFollowingFeatureHandlersHaveBeenModified {
+            get {
+                return ResourceManagerInstance.GetString("sys_TooFollowingFeatureHandlersHaveBeenModified", resourceCulture);
+            }
+        }
+        
+        internal static string sys_WriteDevice {
+            get {
+                return ResourceManagerInstance.GetString("sys_WriteDevice", resourceCulture);
+            }
+        }
+        
+        internal static string ux_FeatureNotSupported {
+            get {
+                return ResourceManagerInstance.GetString("ux_FeatureNotSupported", resourceCulture);
+            }
+        }
     }
 }
