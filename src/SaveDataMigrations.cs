@@ -727,7 +727,7 @@ static class SaveDataMigrations
     #region BobbieNill
     private static void BobbieNillOneOff(FeatureGenerics.FileHandler.SaveData data, IPropertiesMtpIndoor properties)
     {
-        if (properties.MinimumDimLevel != null)
+        if (properties?.MinimumDimLevel != null)
         {
             foreach (FeatureData feature in data.Features)
             {

@@ -89,14 +89,14 @@ namespace FeaturesHandler.Activity
                 return;
             }
 
-            // When the read device exposes the interface-selection feature, the migration runs in
-            // link-only mode.
-            var ecoFactoryLinkOnly = _activityContent.ReadDevice.Features.Any(f => f.FeatureId == Utility.FeatureSet.InterfaceSelection.FeatureId);
+            // MTP data of the file stays outdoor only when the read device has the MTP outdoor
+            // feature.
+            var ledOutdoor = _activityContent.ReadDevice.Features.Any(f => f.FeatureId == Utility.FeatureSet.MtpOutdoor.FeatureId);
             var unsupportedOwpVersion = new List<string>();
             // The migration works on the copy, so the original file data stays unchanged if the
             // activity is retried. Versions it cannot handle are collected in the list instead of
             // stopping the migration.
-            SaveDataMigrations.MigrateSaveData(featureConfigFileDataCopy, ecoFactoryLinkOnly, _activityContent.ReadDevice, unsupportedOwpVersion);
+            SaveDataMigrations.MigrateSaveData(featureConfigFileDataCopy, ledOutdoor, _activityContent.ReadDevice, unsupportedOwpVersion);
             if (unsupportedOwpVersion.Count > 0)
             {
                 InvokeLoggableEvent(

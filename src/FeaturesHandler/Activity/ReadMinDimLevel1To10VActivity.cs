@@ -83,13 +83,13 @@ namespace FeaturesHandler.Activity
                 _activityContent.FeaturesHandlerInitializers.InitViewModelsAndDataHandlers(_activityContent.ReadDevice,
                     new List<IFeatureInfo> { _minDimLevel1To10VFeatureInfo }, null);
 
+                // Error events are wired before the read starts, and are unhooked again once
+                // ActionDone fires.
+                _masterFeatureHandler.SetDataHandlerFacadeEvents(_minDimLevel1To10VFeatureInfo, null, OnReadError);
+
                 // Starts the read; completion is reported through ActionDone, ViewModelReplaced or
                 // OnReadError.
                 _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, true, true, true, true);
-
-                // Error events are wired after the read has started, and are unhooked again once
-                // ActionDone fires.
-                _masterFeatureHandler.SetDataHandlerFacadeEvents(_minDimLevel1To10VFeatureInfo, null, OnReadError);
             }
             else
             {
