@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using DeviceLayerInterface;
@@ -67,14 +66,5 @@ namespace FeaturesHandler.Activity
         Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
 
         UserActions UserAction { get; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

@@ -34,16 +34,10 @@ namespace FeaturesHandler.Activity
 		/// </summary>
 		Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; }
 
-		/// <summary>
-		/// Name of the step and the message to show.
-		/// </summary>
-		Tuple<string, string> StepAndGuiMessage { get; set; }
 
 		/// <summary>
 		/// Name of the step, the message to show and its parameters.
 		/// </summary>
 		Tuple<string, string, object[]> StepAndGuiMessageParams { get; set; }
-
-		void SetCurrentStep(string step);
 	}
 }

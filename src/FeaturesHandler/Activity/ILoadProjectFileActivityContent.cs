@@ -1,4 +1,3 @@
-using System;
 using ActivitiesInterface;
 using FeaturesHandler.FileHandler;
 
@@ -41,14 +40,5 @@ namespace FeaturesHandler.Activity
         ProjectFile ProjectFile { get; set; }
 
         UserActions UserAction { get; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

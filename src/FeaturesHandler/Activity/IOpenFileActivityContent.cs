@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using FeatureGenerics.FileHandler;
@@ -53,14 +52,5 @@ namespace FeaturesHandler.Activity
         ///     The write protection of the feature file read.
         /// </summary>
         OemWriteProtection OemWriteProtection { get; set; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        ///     Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

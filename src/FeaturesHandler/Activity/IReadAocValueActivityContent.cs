@@ -1,4 +1,3 @@
-using System;
 using ActivitiesInterface;
 using DeviceLayerInterface;
 
@@ -35,12 +34,5 @@ namespace FeaturesHandler.Activity
         ///     The AOC value read.
         /// </summary>
         int ReadAocValue { get; set; }
-
-        /// <summary>
-        ///     Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }
