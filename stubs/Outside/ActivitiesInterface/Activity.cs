@@ -55,7 +55,7 @@ namespace ActivitiesInterface
         public int FinishCount { get; private set; }
 
         /// <summary>The content's LastExitCode when the activity first finished in this run.</summary>
-        public ExitCode ExitCode { get; private set; }
+        public ExitCode FinishedExitCode { get; private set; }
 
         /// <summary>
         /// Resets and runs the activity on the calling thread, then waits until it has finished
@@ -148,7 +148,7 @@ namespace ActivitiesInterface
                     IsFinished = true;
                     DonePurpose = purpose;
                     FinishedUnsuccessful = unsuccessful;
-                    ExitCode = _content.LastExitCode;
+                    FinishedExitCode = _content.LastExitCode;
                 }
             }
 
