@@ -128,13 +128,13 @@ internal class ScriptDataHandler : IScriptDataHandler
     /// Can we read this feature (according to privileges)?
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool CanRead() { return _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.READ) || _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.READ_GROUP); }
+    public bool CanRead() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.READ) || _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.READ_GROUP); }
 
     /// <summary>
     /// Can we write this feature (according to privileges)?
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool CanWrite() { return _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE) || _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE_GROUP); }
+    public bool CanWrite() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE) || _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE_GROUP); }
 
     /// <summary>
     /// Can we reset this feature (according to privileges)?
@@ -146,19 +146,19 @@ internal class ScriptDataHandler : IScriptDataHandler
     /// Indicate if one has the privileges to save a feature
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool PrivilegesAllowSaving() { return _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.SAVE_ONLY); }
+    public bool PrivilegesAllowSaving() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.SAVE_ONLY); }
 
     /// <summary>
     /// Indicate if one has the privileges to load the enabled state
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool PrivilegesAllowLoadingEnabled() { return _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.LOAD_STATUS); }
+    public bool PrivilegesAllowLoadingEnabled() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.LOAD_STATUS); }
 
     /// <summary>
     /// Indicate if one has the privileges to load the configuration
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool PrivilegesAllowLoadingConfiguration() { return _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.LOAD_ACTIVE); }
+    public bool PrivilegesAllowLoadingConfiguration() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.LOAD_ACTIVE); }
 
     /// <summary>
     /// Set the result status from a read or write operation
@@ -190,7 +190,7 @@ internal class ScriptDataHandler : IScriptDataHandler
 
         // READ and READ_GROUP are checked separately and both calls run when both are held.
         // Success needs only one of them.
-        if (_privileges.IsPrivileged(_privilegesFeature, FeatureOperation.READ))
+        if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.READ))
         {
             try
             {
@@ -200,7 +200,7 @@ internal class ScriptDataHandler : IScriptDataHandler
             catch (InvalidCastException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText03); return; }
             catch (ArgumentException)    { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText04); return; }
         }
-        if (_privileges.IsPrivileged(_privilegesFeature, FeatureOperation.READ_GROUP))
+        if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.READ_GROUP))
         {
             try
             {
@@ -216,7 +216,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Read not finished yet!"); }
+            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Read not finished yet!"); }
         }
     }
 
@@ -237,13 +237,13 @@ internal class ScriptDataHandler : IScriptDataHandler
 
         // As with Read, WRITE and WRITE_GROUP each trigger their own call, and either one counts
         // as success.
-        if (_privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE))
+        if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE))
         {
             try { _dataHandler.WriteEnabled(); success = true; }
             catch (InvalidCastException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText03); return; }
             catch (ArgumentException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText06); return; }
         }
-        if (_privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE_GROUP))
+        if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE_GROUP))
         {
             try { _dataHandler.WriteConfiguration(); success = true; }
             catch (InvalidCastException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText03); return; }
@@ -254,7 +254,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Write not finished yet!"); }
+            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Write not finished yet!"); }
         }
     }
 
@@ -269,7 +269,7 @@ internal class ScriptDataHandler : IScriptDataHandler
 
         // Reset needs both write privileges, while CanReset accepts either one plus the resettable
         // flag.
-        if (_privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE) && _privileges.IsPrivileged(_privilegesFeature, FeatureOperation.WRITE_GROUP))
+        if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE) && _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE_GROUP))
         {
             try { _dataHandler.ResetConfiguration(); }
             catch (InvalidCastException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText03); return; }
@@ -280,7 +280,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Reset not finished yet!"); }
+            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Reset not finished yet!"); }
         }
     }
     #endregion Public methods

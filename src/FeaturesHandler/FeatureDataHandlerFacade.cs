@@ -32,9 +32,9 @@ namespace FeaturesHandler
             IScriptDataHandler[] scriptHandlerArray = scriptHandlers as IScriptDataHandler[]
                                                       ?? scriptHandlers.ToArray();
 
-            _scriptHandlers.AddRange(scriptHandlerArray);
+            _scriptHandlers.AddRange(scriptHandlerArray.Where(h => h != null));
 
-            _fileHandlers.AddRange(fileHandlers);
+            _fileHandlers.AddRange(fileHandlers.Where(f => f != null));
 
             _privileges = privileges;
 
@@ -353,7 +353,7 @@ namespace FeaturesHandler
         {
             _state = HandlerState.ReadingBeforeVerifyAfterWriting;
 
-            if (resultEventArgs.Success == Success.OK
+            if (resultEventArgs.Success == Success.SUCCESSFUL
                 || resultEventArgs.Success == Success.Warning)
             {
                 DoRead();
@@ -366,7 +366,7 @@ namespace FeaturesHandler
         }
 
         /// <summary>
-        /// While verifying, a successful read (OK or Warning) goes to the comparison. Any other
+        /// While verifying, a successful read (SUCCESSFUL or Warning) goes to the comparison. Any other
         /// result is reported through WriteDone, not ReadDone, with its message replaced and
         /// Success forced to CommunicationError.
         /// </summary>
@@ -385,7 +385,7 @@ namespace FeaturesHandler
                                                       ? CommunicationAction.Verifying
                                                       : CommunicationAction.ReadingAfterWriting;
 
-            if (resultEventArgs.Success == Success.OK
+            if (resultEventArgs.Success == Success.SUCCESSFUL
                 || resultEventArgs.Success == Success.Warning)
             {
                 VerifyWrittenViewModels(resultEventArgs);
@@ -412,7 +412,7 @@ namespace FeaturesHandler
 
             resultEventArgs.CommunicationAction = CommunicationAction.WriteAndVerify;
 
-            if (resultEventArgs.Success == Success.OK
+            if (resultEventArgs.Success == Success.SUCCESSFUL
                 || resultEventArgs.Success == Success.Warning)
             {
                 HandleWriteSucceededBeforeVerify(resultEventArgs);
@@ -495,38 +495,38 @@ namespace FeaturesHandler
         private bool CanReadFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.Read));
+                   && _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.Read));
         }
 
         private bool CanWriteFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.Write));
+                   && _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.Write));
         }
 
         private bool CanSaveFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.Save));
+                   && _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.Save));
         }
 
         private bool CanLoadFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && (_privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.Load))
-                       || _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.OfflineLoad)));
+                   && (_privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.Load))
+                       || _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.OfflineLoad)));
         }
 
         private bool CanSendCommandsToFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.SendCommands));
+                   && _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.SendCommands));
         }
 
         private bool CanResetFeatures()
         {
             return _privilegesFeatures.Count > 0
-                   && _privilegesFeatures.All(p => _privileges.HasFeaturePrivilege(p, FeatureOperation.Reset));
+                   && _privilegesFeatures.All(p => _privileges.IsOperationAllowedOnFeature(p, FeatureOperation.Reset));
         }
 
         /// <summary>
