@@ -20,9 +20,8 @@ internal static class FeatureHandlerBuilder
 			workflowFeatureFactory.InitializeFeatures(readDevice.Features, readDevice));
 		List<IFeatureInfo> featureInfos =
 			workflowFeatureFactory.InitializeFeatures(featuresToWrite, readDevice);
-		// Runs after featureInfos was built from the unmerged list, so the Where below drops the
-		// replaced OccupancyDaylight and FieldTaskTuning infos and the added FttOsdh setting has
-		// no info here.
+		// Runs after featureInfos was built; the factory merged the same OccupancyDaylight and
+		// FieldTaskTuning settings, so the Where below keeps the FttOsdh info in their place.
 		EnsureRequiredFeatureSettings(featuresToWrite);
 		List<IFeatureInfo> featureInfosToWriteAndResume = Enumerable.ToList<IFeatureInfo>(Enumerable.Where<IFeatureInfo>(
 			featureInfos, delegate(IFeatureInfo f)
@@ -64,14 +63,15 @@ internal static class FeatureHandlerBuilder
 	}
 
 	/// <summary>
-	/// Replaces an OccupancyDaylight and a FieldTaskTuning setting, both version 1 or later, with
+	/// Replaces an OccupancyDaylight setting of version 2 or later and a FieldTaskTuning setting of
+	/// version 1 or later, as the factory merges them, with
 	/// one FttOsdh version 1 setting; if either is missing the list is left unchanged.
 	/// </summary>
 	public static void EnsureRequiredFeatureSettings(List<IFeatureSettings> features)
 	{
 		IFeatureSettings featureSettings = features.FirstOrDefault(delegate(IFeatureSettings f)
 		{
-			return f.FeatureId == FeatureSet.OccupancyDaylight.FeatureId && f.FeatureVersion >= 1;
+			return f.FeatureId == FeatureSet.OccupancyDaylight.FeatureId && f.FeatureVersion >= 2;
 		});
 		IFeatureSettings featureSettings2 = features.FirstOrDefault(delegate(IFeatureSettings f)
 		{

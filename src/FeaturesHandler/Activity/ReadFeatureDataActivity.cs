@@ -240,23 +240,23 @@ namespace FeaturesHandler.Activity
 
             }
 
-            // Success unless a collected result is Error, Disabled or Timeout; a null result list
+            // Success unless a collected result is NOT_SUCCESSFUL, CommunicationError or IN_PROGRESS; a null result list
             // also counts as success. The branches below may overwrite this value through
             // SendStepAndMessageToGui.
-            _activityContent.LastExitCode =  (_results == null || (!_results.Any(r => r.Success == ResultEventArgs.CommunicationResult.Error)
-                                             && !_results.Any(r => r.Success == ResultEventArgs.CommunicationResult.Disabled) && !_results.Any(r => r.Success == ResultEventArgs.CommunicationResult.Timeout))) ? ExitCode.Success : ExitCode.ReadFailure;
+            _activityContent.LastExitCode =  (_results == null || (!_results.Any(r => r.Success == Success.NOT_SUCCESSFUL)
+                                             && !_results.Any(r => r.Success == Success.CommunicationError) && !_results.Any(r => r.Success == Success.IN_PROGRESS))) ? ExitCode.Success : ExitCode.ReadFailure;
 
-            // Error outranks Disabled and Timeout: only the first Error result's message is shown,
+            // NOT_SUCCESSFUL outranks the others: only the first such result's message is shown,
             // falling back to the generic read-failure text when that message is null or empty.
-            if (_results != null && _results.Any(r => r.Success == ResultEventArgs.CommunicationResult.Error))
+            if (_results != null && _results.Any(r => r.Success == Success.NOT_SUCCESSFUL))
             {
-                var message = _results.First(r => r.Success == FeatureGenerics.ResultEventArgs.CommunicationResult.Error).Message;
+                var message = _results.First(r => r.Success == Success.NOT_SUCCESSFUL).Message;
                 SendStepAndMessageToGui(ReadFeatureDataActivityStep.AllFeaturesRead, ExitCode.ReadError, string.IsNullOrEmpty(message) ? Languages.Languages.PrefixWithErrorNumber(Languages.Resources.ComponentStrings.FeaturesHandler_Activity_ReadFeatureDataActivity_ReadFailure) : message);
             }
-            else if (_results != null && _results.Any(r => r.Success == FeatureGenerics.ResultEventArgs.CommunicationResult.Disabled) ||
-                (_results != null && _results.Any(r => r.Success == ResultEventArgs.CommunicationResult.Timeout)))
+            else if (_results != null && _results.Any(r => r.Success == Success.CommunicationError) ||
+                (_results != null && _results.Any(r => r.Success == Success.IN_PROGRESS)))
             {
-                // Disabled or Timeout results, with no Error among them, end on the
+                // CommunicationError or IN_PROGRESS results, with no NOT_SUCCESSFUL among them, end on the
                 // AllFeaturesReadWithError step with ReadFailure rather than ReadError.
                 SendStepAndMessageToGui(ReadFeatureDataActivityStep.AllFeaturesReadWithError, ExitCode.ReadFailure, Languages.Languages.PrefixWithErrorNumber(Languages.Resources.ComponentStrings.FeaturesHandler_Activity_ReadFeatureDataActivity_ReadFailure));
             }

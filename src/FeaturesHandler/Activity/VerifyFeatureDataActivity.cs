@@ -128,7 +128,7 @@ namespace FeaturesHandler.Activity
             // Exit code is Success when no results were collected, and also when no result carries
             // one of the three statuses below; any one of them yields Cancelled. The later
             // branches may still overwrite this through SetStepAndReportFinish.
-            if (_results == null || (!_results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_DEST_MULTICAST) && !_results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_SUBNODES_OUT_OF_RANGE) && !_results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_MISSING_NODE)))
+            if (_results == null || (!_results.Any(r => r.Success == Success.CommunicationError) && !_results.Any(r => r.Success == Success.IN_PROGRESS) && !_results.Any(r => r.Success == Success.NOT_SUCCESSFUL)))
             {
                 _activityContent.LastExitCode = ExitCode.Success;
             }
@@ -141,21 +141,21 @@ namespace FeaturesHandler.Activity
 
             #region Stop the activity if verification failed
 
-            // A missing node takes precedence over multicast or out-of-range results. It ends the
+            // A NOT_SUCCESSFUL result (no answer) takes precedence over the other two. It ends the
             // activity in the NoReachableDevices step, using the first such result's message, or
             // the resource text when that message is null or empty.
-            if (_results != null && _results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_MISSING_NODE))
+            if (_results != null && _results.Any(r => r.Success == Success.NOT_SUCCESSFUL))
             {
-                string message = _results.First(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_MISSING_NODE).Message;
+                string message = _results.First(r => r.Success == Success.NOT_SUCCESSFUL).Message;
                 SetStepAndReportFinish(VerifyFeatureDataActivityStep.NoReachableDevices, ExitCode.Error, string.IsNullOrEmpty(message) ? ResourceAccess.IntAt(135).ToString() : message);
                 return;
             }
 
-            if (_results != null && (_results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_DEST_MULTICAST) || _results.Any(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_SUBNODES_OUT_OF_RANGE)))
+            if (_results != null && (_results.Any(r => r.Success == Success.CommunicationError) || _results.Any(r => r.Success == Success.IN_PROGRESS)))
             {
-                // Lists every feature whose result was a multicast destination or subnodes out of
-                // range. A feature reported more than once appears more than once in the list.
-                string failing = string.Join(", ", _results.Where(r => r.Success == CommLayerInterface.ReadWriteStatus.STATUS_DEST_MULTICAST || r.Success == CommLayerInterface.ReadWriteStatus.STATUS_SUBNODES_OUT_OF_RANGE).Select(r => r.FeatureName).ToList());
+                // Lists every feature whose result was a CommunicationError or IN_PROGRESS. A
+                // feature reported more than once appears more than once in the list.
+                string failing = string.Join(", ", _results.Where(r => r.Success == Success.CommunicationError || r.Success == Success.IN_PROGRESS).Select(r => r.FeatureName).ToList());
                 InvokeLoggableEvent(ComponentStrings.FeaturesHandler_Activity_VerifyFeatureDataActivity_VerifyFailure + ": " + failing, LoggableEventArgs.Levels.Debug);
 
                 SetStepAndReportFinish(VerifyFeatureDataActivityStep.Fail, ExitCode.Error, ResourceAccess.IntAt(136).ToString());
@@ -244,7 +244,7 @@ namespace FeaturesHandler.Activity
             // The current node is kept so the ActionDone handling can move to the next node in the
             // linked list.
             _currentFeatureHandler = featureHandler;
-            _currentFeatureHandler.Value.HandleFeatureInfos(CommLayerInterface.ReadWriteStatus.STATUS_FAILURE, false, _activityContent.WriteAndVerify, false, true);
+            _currentFeatureHandler.Value.HandleFeatureInfos(CommLayerInterface.ReadWriteStatus.Verify, false, _activityContent.WriteAndVerify, false, true);
         }
 
         #region new event handlers

@@ -181,23 +181,23 @@ namespace FeaturesHandler.Activity
             UnRegisterMasterFeatureHandlerEvents();
 
             InvokeLoggableEvent(Strings.LocalizedText25, LoggableEventArgs.Levels.Error);
-            _activityContent.LastExitCode = _results != null && (_results.Any(r => r.Success == ResultType.Fail)
-                                                          || _results.Any(r => r.Success == ResultType.Good)
-                                                          || _results.Any(r => r.Success == ResultType.Warning))
+            _activityContent.LastExitCode = _results != null && (_results.Any(r => r.Success == Success.Fail)
+                                                          || _results.Any(r => r.Success == Success.NOT_SUCCESSFUL)
+                                                          || _results.Any(r => r.Success == Success.CommunicationError))
                 ? ExitCode.FailedToWriteFeatures
                 : ExitCode.Success;
-            // A warning takes priority and reports the SaveToFile step, using the first warning's
-            // message or the exit code name when it is empty.
-            if (_results != null && _results.Any(r => r.Success == ResultType.Warning))
+            // A CommunicationError (refused or not verified) takes priority and reports the SaveToFile
+            // step, using the first such result's message or the exit code name when it is empty.
+            if (_results != null && _results.Any(r => r.Success == Success.CommunicationError))
             {
-                var message = _results.First(r => r.Success == ResultType.Warning).Message;
+                var message = _results.First(r => r.Success == Success.CommunicationError).Message;
                 FinishHandle(WriteFeatureDataActivityStep.SaveToFile,
                     ExitCode.FailedToWriteFeatures,
                     string.IsNullOrEmpty(message) ? ExitCode.FailedToWriteFeatures.ToString() : message);
                 return;
             }
 
-            if (_results != null && (_results.Any(r => r.Success == ResultType.Fail) || _results.Any(r => r.Success == ResultType.Good)))
+            if (_results != null && (_results.Any(r => r.Success == Success.Fail) || _results.Any(r => r.Success == Success.NOT_SUCCESSFUL)))
             {
                 FinishHandle(
                     WriteFeatureDataActivityStep.Write,

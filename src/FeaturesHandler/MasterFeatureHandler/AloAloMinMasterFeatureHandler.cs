@@ -37,9 +37,9 @@ namespace FeaturesHandler.MasterFeatureHandler
 			CurrentFeatureInfoHandled = featureInfo;
 			switch (Status)
 			{
-			case ReadWriteStatus.Success:
-			case ReadWriteStatus.NoProperties:
-			case ReadWriteStatus.NotRelevant:
+			case ReadWriteStatus.Write:
+			case ReadWriteStatus.WriteAndVerify:
+			case ReadWriteStatus.WriteOnly:
 				// The extra path runs only when Alo is being handled, AloMin is not queued in this
 				// pass, and the device does have an AloMin feature. Otherwise Alo is written
 				// directly.
@@ -55,13 +55,13 @@ namespace FeaturesHandler.MasterFeatureHandler
 				_aloMinFeatureInfo.DataHandlerFacade.ReadDone += _aloMinAloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
 				_aloMinFeatureInfo.DataHandlerFacade.Read();
 				return;
-			case ReadWriteStatus.Reading:
+			case ReadWriteStatus.Read:
 				featureInfo.DataHandlerFacade.Read();
 				return;
-			case ReadWriteStatus.Verifying:
+			case ReadWriteStatus.Verify:
 				featureInfo.DataHandlerFacade.Verify();
 				return;
-			case ReadWriteStatus.Resetting:
+			case ReadWriteStatus.Reset:
 				featureInfo.DataHandlerFacade.Reset();
 				return;
 			default:
@@ -89,7 +89,7 @@ namespace FeaturesHandler.MasterFeatureHandler
 			// the queue normally.
 			_aloMinFeatureInfo.DataHandlerFacade.ReadDone -= _aloMinAloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
 			_aloMinFeatureInfo.DataHandlerFacade.ReadDone += base.CommunicationDone;
-			if (e.Success != Success.Success)
+			if (e.Success != Success.SUCCESSFUL)
 			{
 				base.CommunicationDone(this, e);
 				return;
@@ -112,8 +112,8 @@ namespace FeaturesHandler.MasterFeatureHandler
 
 		private void WriteAloMinFeatureInfo(IFeatureInfo featureInfo)
 		{
-			// In NotRelevant status a plain write is used, even when verifying is requested.
-			if (Status == ReadWriteStatus.NotRelevant)
+			// In WriteOnly status a plain write is used, even when verifying is requested.
+			if (Status == ReadWriteStatus.WriteOnly)
 			{
 				featureInfo.DataHandlerFacade.Write();
 			}
