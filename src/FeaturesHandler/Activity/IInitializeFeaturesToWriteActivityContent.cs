@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using DeviceLayerInterface;
@@ -46,12 +45,5 @@ namespace FeaturesHandler.Activity
         /// The handlers built, under the write device.
         /// </summary>
         Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

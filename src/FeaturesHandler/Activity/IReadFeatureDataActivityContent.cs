@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using DeviceLayerInterface;
@@ -38,14 +37,5 @@ namespace FeaturesHandler.Activity
         /// The feature file whose features get their errors logged.
         /// </summary>
         SaveData FeatureConfigFileData { get; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

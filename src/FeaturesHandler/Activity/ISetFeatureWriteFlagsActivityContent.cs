@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using CommLayer;
@@ -41,14 +40,5 @@ namespace FeaturesHandler.Activity
         /// The handlers of each device; only the first entry is used.
         /// </summary>
         Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

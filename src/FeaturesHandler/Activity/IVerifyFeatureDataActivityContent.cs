@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using DeviceLayerInterface;
@@ -35,14 +34,5 @@ namespace FeaturesHandler.Activity
         /// The handlers of each device, as used by the write.
         /// </summary>
         Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

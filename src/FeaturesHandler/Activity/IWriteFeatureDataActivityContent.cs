@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using ActivitiesInterface;
 using DeviceLayerInterface;
@@ -40,14 +39,5 @@ namespace FeaturesHandler.Activity
         /// The features sent to the device.
         /// </summary>
         List<IFeatureInfo> FeaturesWrittenToDevice { get; set; }
-
-        ExitCode LastExitCode { get; set; }
-
-        /// <summary>
-        /// Name of the step and the message to show.
-        /// </summary>
-        Tuple<string, string> StepAndGuiMessage { get; set; }
-
-        void SetCurrentStep(string step);
     }
 }

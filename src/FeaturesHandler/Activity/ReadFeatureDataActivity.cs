@@ -71,7 +71,7 @@ namespace FeaturesHandler.Activity
             if (!_activityContent.DeviceFeatures.Any())
             {
                 _activityContent.LastExitCode = ExitCode.BadArgument;
-                InvokeLoggableEvent(ComponentStrings.ResourceManager.GetString(ComponentStrings.General_BADARGUMENT, System.Globalization.CultureInfo.CreateSpecificCulture(ComponentStrings.Culture)), LoggableEventArgs.Levels.Error);
+                InvokeLoggableEvent(ComponentStrings.ResourceManager.GetString(nameof(ComponentStrings.General_BADARGUMENT), ComponentStrings.Culture), LoggableEventArgs.Levels.Error);
                 SendStepAndMessageToGui(ReadFeatureDataActivityStep.ReadingFeatures, ExitCode.BadArgument, Languages.Languages.PrefixWithErrorNumber(Languages.Resources.ComponentStrings.FeaturesHandler_Activity_ReadFeatureDataActivity_NoFeaturesToRead));
                 return;
             }
@@ -86,7 +86,7 @@ namespace FeaturesHandler.Activity
             if (!features.SelectMany(df => df.FeatureInfos).Any(IsFeatureAvailable))
             {
                 _activityContent.LastExitCode = ExitCode.ReadFailure;
-                InvokeLoggableEvent(ComponentStrings.ResourceManager.GetString(ComponentStrings.General_BADARGUMENT, System.Globalization.CultureInfo.CreateSpecificCulture(ComponentStrings.Culture)), LoggableEventArgs.Levels.Error);
+                InvokeLoggableEvent(ComponentStrings.ResourceManager.GetString(nameof(ComponentStrings.General_BADARGUMENT), ComponentStrings.Culture), LoggableEventArgs.Levels.Error);
                 SendStepAndMessageToGui(ReadFeatureDataActivityStep.ReadingFeatures, ExitCode.ReadFailure, Languages.Languages.PrefixWithErrorNumber(Languages.Resources.ComponentStrings.FeaturesHandler_Activity_ReadFeatureDataActivity_NoFeaturesToRead));
                 return;
             }
