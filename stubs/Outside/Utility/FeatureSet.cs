@@ -1,699 +1,888 @@
 // Stand-in for the outside Utility.FeatureSet: the feature ids and the item names of each feature.
-// Each id and name is the stand-in's own text, made from its member's name.
+// Each id and name is the stand-in's own text, made from its member's name. Each feature is a
+// value (an IFeatures) whose members give its id, names and item names.
 using System.Reflection;
 
 namespace Utility
 {
     public static partial class FeatureSet
     {
-        public static class ActiLumeGeneral
+        public static readonly ActiLumeGeneralFeature ActiLumeGeneral = new ActiLumeGeneralFeature();
+
+        public sealed class ActiLumeGeneralFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeGeneral";
-            public const string LongName = "ActiLumeGeneral";
-            public const string ShortName = "ActiLumeGeneral";
+            public string FeatureId => "ActiLumeGeneral";
+            public string LongName => "ActiLumeGeneral";
+            public string ShortName => "ActiLumeGeneral";
         }
+
+        public static readonly ActiLumeModeFeature ActiLumeMode = new ActiLumeModeFeature();
 
-        public static class ActiLumeMode
+        public sealed class ActiLumeModeFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeMode";
-            public const string LongName = "ActiLumeMode";
-            public const string ShortName = "ActiLumeMode";
+            public string FeatureId => "ActiLumeMode";
+            public string LongName => "ActiLumeMode";
+            public string ShortName => "ActiLumeMode";
         }
 
-        public static class ActiLumeScene
+        public static readonly ActiLumeSceneFeature ActiLumeScene = new ActiLumeSceneFeature();
+
+        public sealed class ActiLumeSceneFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeScene";
-            public const string LongName = "ActiLumeScene";
-            public const string ShortName = "ActiLumeScene";
+            public string FeatureId => "ActiLumeScene";
+            public string LongName => "ActiLumeScene";
+            public string ShortName => "ActiLumeScene";
         }
 
-        public static class ActiLumeWiredGeneral
+        public static readonly ActiLumeWiredGeneralFeature ActiLumeWiredGeneral = new ActiLumeWiredGeneralFeature();
+
+        public sealed class ActiLumeWiredGeneralFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeWiredGeneral";
-            public const string LongName = "ActiLumeWiredGeneral";
-            public const string ShortName = "ActiLumeWiredGeneral";
+            public string FeatureId => "ActiLumeWiredGeneral";
+            public string LongName => "ActiLumeWiredGeneral";
+            public string ShortName => "ActiLumeWiredGeneral";
         }
+
+        public static readonly ActiLumeWiredModeFeature ActiLumeWiredMode = new ActiLumeWiredModeFeature();
 
-        public static class ActiLumeWiredMode
+        public sealed class ActiLumeWiredModeFeature : IFeatures
         {
-            public const string DaylightRegulationCutoff = "DaylightRegulationCutoff";
-            public const string FeatureId = "ActiLumeWiredMode";
-            public const string GeneralValues = "GeneralValues";
-            public const string LongName = "ActiLumeWiredMode";
-            public const string ShortName = "ActiLumeWiredMode";
+            public string DaylightRegulationCutoff => "DaylightRegulationCutoff";
+            public string FeatureId => "ActiLumeWiredMode";
+            public string GeneralValues => "GeneralValues";
+            public string LongName => "ActiLumeWiredMode";
+            public string ShortName => "ActiLumeWiredMode";
         }
 
-        public static class ActiLumeWiredScene
+        public static readonly ActiLumeWiredSceneFeature ActiLumeWiredScene = new ActiLumeWiredSceneFeature();
+
+        public sealed class ActiLumeWiredSceneFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeWiredScene";
-            public const string LongName = "ActiLumeWiredScene";
-            public const string ShortName = "ActiLumeWiredScene";
+            public string FeatureId => "ActiLumeWiredScene";
+            public string LongName => "ActiLumeWiredScene";
+            public string ShortName => "ActiLumeWiredScene";
         }
 
-        public static class ActiLumeWirelessGeneral
+        public static readonly ActiLumeWirelessGeneralFeature ActiLumeWirelessGeneral = new ActiLumeWirelessGeneralFeature();
+
+        public sealed class ActiLumeWirelessGeneralFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeWirelessGeneral";
-            public const string LongName = "ActiLumeWirelessGeneral";
-            public const string ShortName = "ActiLumeWirelessGeneral";
+            public string FeatureId => "ActiLumeWirelessGeneral";
+            public string LongName => "ActiLumeWirelessGeneral";
+            public string ShortName => "ActiLumeWirelessGeneral";
         }
+
+        public static readonly ActiLumeWirelessModeFeature ActiLumeWirelessMode = new ActiLumeWirelessModeFeature();
 
-        public static class ActiLumeWirelessMode
+        public sealed class ActiLumeWirelessModeFeature : IFeatures
         {
-            public const string FeatureId = "ActiLumeWirelessMode";
-            public const string LongName = "ActiLumeWirelessMode";
-            public const string ShortName = "ActiLumeWirelessMode";
+            public string FeatureId => "ActiLumeWirelessMode";
+            public string LongName => "ActiLumeWirelessMode";
+            public string ShortName => "ActiLumeWirelessMode";
         }
 
-        public static class ActiveCooling
+        public static readonly ActiveCoolingFeature ActiveCooling = new ActiveCoolingFeature();
+
+        public sealed class ActiveCoolingFeature : IFeatures
         {
-            public const string FeatureId = "ActiveCooling";
-            public const string LongName = "ActiveCooling";
-            public const string ShortName = "ActiveCooling";
+            public string FeatureId => "ActiveCooling";
+            public string LongName => "ActiveCooling";
+            public string ShortName => "ActiveCooling";
         }
 
-        public static class Alo
+        public static readonly AloFeature Alo = new AloFeature();
+
+        public sealed class AloFeature : IFeatures
         {
-            public const string FeatureId = "Alo";
-            public const string LongName = "Alo";
-            public const string ShortName = "Alo";
+            public string FeatureId => "Alo";
+            public string LongName => "Alo";
+            public string ShortName => "Alo";
         }
+
+        public static readonly AloMinFeature AloMin = new AloMinFeature();
 
-        public static class AloMin
+        public sealed class AloMinFeature : IFeatures
         {
-            public const string FeatureId = "AloMin";
-            public const string LongName = "AloMin";
-            public const string ShortName = "AloMin";
+            public string FeatureId => "AloMin";
+            public string LongName => "AloMin";
+            public string ShortName => "AloMin";
         }
 
-        public static class AmpDim
+        public static readonly AmpDimFeature AmpDim = new AmpDimFeature();
+
+        public sealed class AmpDimFeature : IFeatures
         {
-            public const string FeatureId = "AmpDim";
-            public const string LongName = "AmpDim";
-            public const string ShortName = "AmpDim";
+            public string FeatureId => "AmpDim";
+            public string LongName => "AmpDim";
+            public string ShortName => "AmpDim";
         }
 
-        public static class AmpDimLed
+        public static readonly AmpDimLedFeature AmpDimLed = new AmpDimLedFeature();
+
+        public sealed class AmpDimLedFeature : IFeatures
         {
-            public const string FeatureId = "AmpDimLed";
-            public const string LongName = "AmpDimLed";
-            public const string ShortName = "AmpDimLed";
+            public string FeatureId => "AmpDimLed";
+            public string LongName => "AmpDimLed";
+            public string ShortName => "AmpDimLed";
         }
+
+        public static readonly AocFeature Aoc = new AocFeature();
 
-        public static class Aoc
+        public sealed class AocFeature : IFeatures
         {
-            public const string Enabled = "Enabled";
-            public const string FeatureId = "Aoc";
-            public const string LongName = "Aoc";
-            public const string ShortName = "Aoc";
-            public const string Value = "Value";
+            public string Enabled => "Enabled";
+            public string FeatureId => "Aoc";
+            public string LongName => "Aoc";
+            public string ShortName => "Aoc";
+            public string Value => "Value";
         }
 
-        public static class AocMultiChannel
+        public static readonly AocMultiChannelFeature AocMultiChannel = new AocMultiChannelFeature();
+
+        public sealed class AocMultiChannelFeature : IFeatures
         {
-            public const string FeatureId = "AocMultiChannel";
-            public const string LongName = "AocMultiChannel";
-            public const string ShortName = "AocMultiChannel";
+            public string FeatureId => "AocMultiChannel";
+            public string LongName => "AocMultiChannel";
+            public string ShortName => "AocMultiChannel";
         }
 
-        public static class AuxPowerSupply
+        public static readonly AuxPowerSupplyFeature AuxPowerSupply = new AuxPowerSupplyFeature();
+
+        public sealed class AuxPowerSupplyFeature : IFeatures
         {
-            public const string FeatureId = "AuxPowerSupply";
-            public const string LongName = "AuxPowerSupply";
-            public const string ShortName = "AuxPowerSupply";
+            public string FeatureId => "AuxPowerSupply";
+            public string LongName => "AuxPowerSupply";
+            public string ShortName => "AuxPowerSupply";
         }
+
+        public static readonly BurnInFeature BurnIn = new BurnInFeature();
 
-        public static class BurnIn
+        public sealed class BurnInFeature : IFeatures
         {
-            public const string FeatureId = "BurnIn";
-            public const string LongName = "BurnIn";
-            public const string ShortName = "BurnIn";
+            public string FeatureId => "BurnIn";
+            public string LongName => "BurnIn";
+            public string ShortName => "BurnIn";
         }
 
-        public static class Cct
+        public static readonly CctFeature Cct = new CctFeature();
+
+        public sealed class CctFeature : IFeatures
         {
-            public const string FeatureId = "Cct";
-            public const string LongName = "Cct";
-            public const string ShortName = "Cct";
+            public string FeatureId => "Cct";
+            public string LongName => "Cct";
+            public string ShortName => "Cct";
         }
 
-        public static class CctMultiChannel
+        public static readonly CctMultiChannelFeature CctMultiChannel = new CctMultiChannelFeature();
+
+        public sealed class CctMultiChannelFeature : IFeatures
         {
-            public const string FeatureId = "CctMultiChannel";
-            public const string LongName = "CctMultiChannel";
-            public const string ShortName = "CctMultiChannel";
+            public string FeatureId => "CctMultiChannel";
+            public string LongName => "CctMultiChannel";
+            public string ShortName => "CctMultiChannel";
         }
+
+        public static readonly CloFeature Clo = new CloFeature();
 
-        public static class Clo
+        public sealed class CloFeature : IFeatures
         {
-            public const string FeatureId = "Clo";
-            public const string LongName = "Clo";
-            public const string ShortName = "Clo";
+            public string FeatureId => "Clo";
+            public string LongName => "Clo";
+            public string ShortName => "Clo";
         }
 
-        public static class CloHid
+        public static readonly CloHidFeature CloHid = new CloHidFeature();
+
+        public sealed class CloHidFeature : IFeatures
         {
-            public const string FeatureId = "CloHid";
-            public const string LongName = "CloHid";
-            public const string ShortName = "CloHid";
+            public string FeatureId => "CloHid";
+            public string LongName => "CloHid";
+            public string ShortName => "CloHid";
         }
 
-        public static class CloLite
+        public static readonly CloLiteFeature CloLite = new CloLiteFeature();
+
+        public sealed class CloLiteFeature : IFeatures
         {
-            public const string FeatureId = "CloLite";
-            public const string LongName = "CloLite";
-            public const string ShortName = "CloLite";
+            public string FeatureId => "CloLite";
+            public string LongName => "CloLite";
+            public string ShortName => "CloLite";
         }
+
+        public static readonly CloMultiChannelFeature CloMultiChannel = new CloMultiChannelFeature();
 
-        public static class CloMultiChannel
+        public sealed class CloMultiChannelFeature : IFeatures
         {
-            public const string FeatureId = "CloMultiChannel";
-            public const string LongName = "CloMultiChannel";
-            public const string ShortName = "CloMultiChannel";
+            public string FeatureId => "CloMultiChannel";
+            public string LongName => "CloMultiChannel";
+            public string ShortName => "CloMultiChannel";
         }
 
-        public static class CodedLight
+        public static readonly CodedLightFeature CodedLight = new CodedLightFeature();
+
+        public sealed class CodedLightFeature : IFeatures
         {
-            public const string FeatureId = "CodedLight";
-            public const string LongName = "CodedLight";
-            public const string ShortName = "CodedLight";
+            public string FeatureId => "CodedLight";
+            public string LongName => "CodedLight";
+            public string ShortName => "CodedLight";
         }
 
-        public static class CodedLightInjector
+        public static readonly CodedLightInjectorFeature CodedLightInjector = new CodedLightInjectorFeature();
+
+        public sealed class CodedLightInjectorFeature : IFeatures
         {
-            public const string FeatureId = "CodedLightInjector";
-            public const string LongName = "CodedLightInjector";
-            public const string ShortName = "CodedLightInjector";
+            public string FeatureId => "CodedLightInjector";
+            public string LongName => "CodedLightInjector";
+            public string ShortName => "CodedLightInjector";
         }
+
+        public static readonly CodedLightPwmFeature CodedLightPwm = new CodedLightPwmFeature();
 
-        public static class CodedLightPwm
+        public sealed class CodedLightPwmFeature : IFeatures
         {
-            public const string FeatureId = "CodedLightPwm";
-            public const string LongName = "CodedLightPwm";
-            public const string ShortName = "CodedLightPwm";
+            public string FeatureId => "CodedLightPwm";
+            public string LongName => "CodedLightPwm";
+            public string ShortName => "CodedLightPwm";
         }
 
-        public static class CodedLightRandomize
+        public static readonly CodedLightRandomizeFeature CodedLightRandomize = new CodedLightRandomizeFeature();
+
+        public sealed class CodedLightRandomizeFeature : IFeatures
         {
-            public const string FeatureId = "CodedLightRandomize";
-            public const string LongName = "CodedLightRandomize";
-            public const string ShortName = "CodedLightRandomize";
+            public string FeatureId => "CodedLightRandomize";
+            public string LongName => "CodedLightRandomize";
+            public string ShortName => "CodedLightRandomize";
         }
 
-        public static class CodedMains
+        public static readonly CodedMainsFeature CodedMains = new CodedMainsFeature();
+
+        public sealed class CodedMainsFeature : IFeatures
         {
-            public const string FeatureId = "CodedMains";
-            public const string LongName = "CodedMains";
-            public const string ShortName = "CodedMains";
+            public string FeatureId => "CodedMains";
+            public string LongName => "CodedMains";
+            public string ShortName => "CodedMains";
         }
+
+        public static readonly CodedMainsReceiverFeature CodedMainsReceiver = new CodedMainsReceiverFeature();
 
-        public static class CodedMainsReceiver
+        public sealed class CodedMainsReceiverFeature : IFeatures
         {
-            public const string FeatureId = "CodedMainsReceiver";
-            public const string LongName = "CodedMainsReceiver";
-            public const string ShortName = "CodedMainsReceiver";
+            public string FeatureId => "CodedMainsReceiver";
+            public string LongName => "CodedMainsReceiver";
+            public string ShortName => "CodedMainsReceiver";
         }
 
-        public static class ComBox
+        public static readonly ComBoxFeature ComBox = new ComBoxFeature();
+
+        public sealed class ComBoxFeature : IFeatures
         {
-            public const string FeatureId = "ComBox";
-            public const string LongName = "ComBox";
-            public const string ShortName = "ComBox";
+            public string FeatureId => "ComBox";
+            public string LongName => "ComBox";
+            public string ShortName => "ComBox";
         }
 
-        public static class ComBoxReadOnly
+        public static readonly ComBoxReadOnlyFeature ComBoxReadOnly = new ComBoxReadOnlyFeature();
+
+        public sealed class ComBoxReadOnlyFeature : IFeatures
         {
-            public const string FeatureId = "ComBoxReadOnly";
-            public const string LongName = "ComBoxReadOnly";
-            public const string ShortName = "ComBoxReadOnly";
+            public string FeatureId => "ComBoxReadOnly";
+            public string LongName => "ComBoxReadOnly";
+            public string ShortName => "ComBoxReadOnly";
         }
+
+        public static readonly ControlsInterfaceSelectionFeature ControlsInterfaceSelection = new ControlsInterfaceSelectionFeature();
 
-        public static class ControlsInterfaceSelection
+        public sealed class ControlsInterfaceSelectionFeature : IFeatures
         {
-            public const string FeatureId = "ControlsInterfaceSelection";
-            public const string LongName = "ControlsInterfaceSelection";
-            public const string SelectedInterface = "SelectedInterface";
-            public const string ShortName = "ControlsInterfaceSelection";
+            public string FeatureId => "ControlsInterfaceSelection";
+            public string LongName => "ControlsInterfaceSelection";
+            public string SelectedInterface => "SelectedInterface";
+            public string ShortName => "ControlsInterfaceSelection";
         }
 
-        public static class CorridorMode
+        public static readonly CorridorModeFeature CorridorMode = new CorridorModeFeature();
+
+        public sealed class CorridorModeFeature : IFeatures
         {
-            public const string FeatureId = "CorridorMode";
-            public const string LongName = "CorridorMode";
-            public const string ShortName = "CorridorMode";
+            public string FeatureId => "CorridorMode";
+            public string LongName => "CorridorMode";
+            public string ShortName => "CorridorMode";
         }
 
-        public static class Dali102
+        public static readonly Dali102Feature Dali102 = new Dali102Feature();
+
+        public sealed class Dali102Feature : IFeatures
         {
-            public const string FeatureId = "Dali102";
-            public const string LongName = "Dali102";
-            public const string ShortName = "Dali102";
+            public string FeatureId => "Dali102";
+            public string LongName => "Dali102";
+            public string ShortName => "Dali102";
         }
+
+        public static readonly Dali202Feature Dali202 = new Dali202Feature();
 
-        public static class Dali202
+        public sealed class Dali202Feature : IFeatures
         {
-            public const string FeatureId = "Dali202";
-            public const string LongName = "Dali202";
-            public const string ShortName = "Dali202";
+            public string FeatureId => "Dali202";
+            public string LongName => "Dali202";
+            public string ShortName => "Dali202";
         }
 
-        public static class DaliMasterDevice
+        public static readonly DaliMasterDeviceFeature DaliMasterDevice = new DaliMasterDeviceFeature();
+
+        public sealed class DaliMasterDeviceFeature : IFeatures
         {
-            public const string FeatureId = "DaliMasterDevice";
-            public const string LongName = "DaliMasterDevice";
-            public const string ShortName = "DaliMasterDevice";
+            public string FeatureId => "DaliMasterDevice";
+            public string LongName => "DaliMasterDevice";
+            public string ShortName => "DaliMasterDevice";
         }
 
-        public static class DaliPowerSupply
+        public static readonly DaliPowerSupplyFeature DaliPowerSupply = new DaliPowerSupplyFeature();
+
+        public sealed class DaliPowerSupplyFeature : IFeatures
         {
-            public const string FeatureId = "DaliPowerSupply";
-            public const string LongName = "DaliPowerSupply";
-            public const string ShortName = "DaliPowerSupply";
+            public string FeatureId => "DaliPowerSupply";
+            public string LongName => "DaliPowerSupply";
+            public string ShortName => "DaliPowerSupply";
         }
+
+        public static readonly DeviceInfoFeature DeviceInfo = new DeviceInfoFeature();
 
-        public static class DeviceInfo
+        public sealed class DeviceInfoFeature : IFeatures
         {
-            public const string FeatureId = "DeviceInfo";
-            public const string LongName = "DeviceInfo";
-            public const string ShortName = "DeviceInfo";
+            public string FeatureId => "DeviceInfo";
+            public string LongName => "DeviceInfo";
+            public string ShortName => "DeviceInfo";
         }
 
-        public static class Diagnostics
+        public static readonly DiagnosticsFeature Diagnostics = new DiagnosticsFeature();
+
+        public sealed class DiagnosticsFeature : IFeatures
         {
-            public const string FeatureId = "Diagnostics";
-            public const string LongName = "Diagnostics";
-            public const string ShortName = "Diagnostics";
+            public string FeatureId => "Diagnostics";
+            public string LongName => "Diagnostics";
+            public string ShortName => "Diagnostics";
         }
 
-        public static class DiagnosticsEmergency
+        public static readonly DiagnosticsEmergencyFeature DiagnosticsEmergency = new DiagnosticsEmergencyFeature();
+
+        public sealed class DiagnosticsEmergencyFeature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsEmergency";
-            public const string LongName = "DiagnosticsEmergency";
-            public const string ShortName = "DiagnosticsEmergency";
+            public string FeatureId => "DiagnosticsEmergency";
+            public string LongName => "DiagnosticsEmergency";
+            public string ShortName => "DiagnosticsEmergency";
         }
+
+        public static readonly DiagnosticsLedFeature DiagnosticsLed = new DiagnosticsLedFeature();
 
-        public static class DiagnosticsLed
+        public sealed class DiagnosticsLedFeature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsLed";
-            public const string LongName = "DiagnosticsLed";
-            public const string ShortName = "DiagnosticsLed";
+            public string FeatureId => "DiagnosticsLed";
+            public string LongName => "DiagnosticsLed";
+            public string ShortName => "DiagnosticsLed";
         }
 
-        public static class DiagnosticsLedSubset1
+        public static readonly DiagnosticsLedSubset1Feature DiagnosticsLedSubset1 = new DiagnosticsLedSubset1Feature();
+
+        public sealed class DiagnosticsLedSubset1Feature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsLedSubset1";
-            public const string LongName = "DiagnosticsLedSubset1";
-            public const string ShortName = "DiagnosticsLedSubset1";
+            public string FeatureId => "DiagnosticsLedSubset1";
+            public string LongName => "DiagnosticsLedSubset1";
+            public string ShortName => "DiagnosticsLedSubset1";
         }
 
-        public static class DiagnosticsLedSubset2
+        public static readonly DiagnosticsLedSubset2Feature DiagnosticsLedSubset2 = new DiagnosticsLedSubset2Feature();
+
+        public sealed class DiagnosticsLedSubset2Feature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsLedSubset2";
-            public const string LongName = "DiagnosticsLedSubset2";
-            public const string ShortName = "DiagnosticsLedSubset2";
+            public string FeatureId => "DiagnosticsLedSubset2";
+            public string LongName => "DiagnosticsLedSubset2";
+            public string ShortName => "DiagnosticsLedSubset2";
         }
+
+        public static readonly DiagnosticsLedSubset3Feature DiagnosticsLedSubset3 = new DiagnosticsLedSubset3Feature();
 
-        public static class DiagnosticsLedSubset3
+        public sealed class DiagnosticsLedSubset3Feature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsLedSubset3";
-            public const string LongName = "DiagnosticsLedSubset3";
-            public const string ShortName = "DiagnosticsLedSubset3";
+            public string FeatureId => "DiagnosticsLedSubset3";
+            public string LongName => "DiagnosticsLedSubset3";
+            public string ShortName => "DiagnosticsLedSubset3";
         }
 
-        public static class DiagnosticsLedSubset4
+        public static readonly DiagnosticsLedSubset4Feature DiagnosticsLedSubset4 = new DiagnosticsLedSubset4Feature();
+
+        public sealed class DiagnosticsLedSubset4Feature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsLedSubset4";
-            public const string LongName = "DiagnosticsLedSubset4";
-            public const string ShortName = "DiagnosticsLedSubset4";
+            public string FeatureId => "DiagnosticsLedSubset4";
+            public string LongName => "DiagnosticsLedSubset4";
+            public string ShortName => "DiagnosticsLedSubset4";
         }
 
-        public static class DiagnosticsMotorController
+        public static readonly DiagnosticsMotorControllerFeature DiagnosticsMotorController = new DiagnosticsMotorControllerFeature();
+
+        public sealed class DiagnosticsMotorControllerFeature : IFeatures
         {
-            public const string FeatureId = "DiagnosticsMotorController";
-            public const string LongName = "DiagnosticsMotorController";
-            public const string ShortName = "DiagnosticsMotorController";
+            public string FeatureId => "DiagnosticsMotorController";
+            public string LongName => "DiagnosticsMotorController";
+            public string ShortName => "DiagnosticsMotorController";
         }
+
+        public static readonly DloDlsFeature DloDls = new DloDlsFeature();
 
-        public static class DloDls
+        public sealed class DloDlsFeature : IFeatures
         {
-            public const string FeatureId = "DloDls";
-            public const string LongName = "DloDls";
-            public const string ShortName = "DloDls";
+            public string FeatureId => "DloDls";
+            public string LongName => "DloDls";
+            public string ShortName => "DloDls";
         }
 
-        public static class DriverAddressing
+        public static readonly DriverAddressingFeature DriverAddressing = new DriverAddressingFeature();
+
+        public sealed class DriverAddressingFeature : IFeatures
         {
-            public const string FeatureId = "DriverAddressing";
-            public const string LongName = "DriverAddressing";
-            public const string ShortName = "DriverAddressing";
+            public string FeatureId => "DriverAddressing";
+            public string LongName => "DriverAddressing";
+            public string ShortName => "DriverAddressing";
         }
+
+        public static readonly DriverTemperatureProtectionFeature DriverTemperatureProtection = new DriverTemperatureProtectionFeature();
 
-        public static class DriverTemperatureProtection
+        public sealed class DriverTemperatureProtectionFeature : IFeatures
         {
-            public const string FeatureId = "DriverTemperatureProtection";
-            public const string LongName = "DriverTemperatureProtection";
-            public const string ShortName = "DriverTemperatureProtection";
+            public string FeatureId => "DriverTemperatureProtection";
+            public string LongName => "DriverTemperatureProtection";
+            public string ShortName => "DriverTemperatureProtection";
         }
 
-        public static class DwellTime
+        public static readonly DwellTimeFeature DwellTime = new DwellTimeFeature();
+
+        public sealed class DwellTimeFeature : IFeatures
         {
-            public const string FeatureId = "DwellTime";
-            public const string LongName = "DwellTime";
-            public const string ShortName = "DwellTime";
+            public string FeatureId => "DwellTime";
+            public string LongName => "DwellTime";
+            public string ShortName => "DwellTime";
         }
 
-        public static class Dynadim
+        public static readonly DynadimFeature Dynadim = new DynadimFeature();
+
+        public sealed class DynadimFeature : IFeatures
         {
-            public const string FeatureId = "Dynadim";
-            public const string LongName = "Dynadim";
-            public const string Override = "Override";
-            public const string ShortName = "Dynadim";
+            public string FeatureId => "Dynadim";
+            public string LongName => "Dynadim";
+            public string Override => "Override";
+            public string ShortName => "Dynadim";
         }
+
+        public static readonly DynadimLedFeature DynadimLed = new DynadimLedFeature();
 
-        public static class DynadimLed
+        public sealed class DynadimLedFeature : IFeatures
         {
-            public const string FeatureId = "DynadimLed";
-            public const string LongName = "DynadimLed";
-            public const string ShortName = "DynadimLed";
+            public string FeatureId => "DynadimLed";
+            public string LongName => "DynadimLed";
+            public string ShortName => "DynadimLed";
         }
 
-        public static class DynadimmerOverride
+        public static readonly DynadimmerOverrideFeature DynadimmerOverride = new DynadimmerOverrideFeature();
+
+        public sealed class DynadimmerOverrideFeature : IFeatures
         {
-            public const string FeatureId = "DynadimmerOverride";
-            public const string LongName = "DynadimmerOverride";
-            public const string ShortName = "DynadimmerOverride";
+            public string FeatureId => "DynadimmerOverride";
+            public string LongName => "DynadimmerOverride";
+            public string ShortName => "DynadimmerOverride";
         }
 
-        public static class EcoFactoryLink
+        public static readonly EcoFactoryLinkFeature EcoFactoryLink = new EcoFactoryLinkFeature();
+
+        public sealed class EcoFactoryLinkFeature : IFeatures
         {
-            public const string FeatureId = "EcoFactoryLink";
-            public const string LongName = "EcoFactoryLink";
-            public const string Luminaire = "Luminaire";
-            public const string LuminaireVersion = "LuminaireVersion";
-            public const string ShortName = "EcoFactoryLink";
+            public string FeatureId => "EcoFactoryLink";
+            public string LongName => "EcoFactoryLink";
+            public string Luminaire => "Luminaire";
+            public string LuminaireVersion => "LuminaireVersion";
+            public string ShortName => "EcoFactoryLink";
         }
+
+        public static readonly EmergencyFeature Emergency = new EmergencyFeature();
 
-        public static class Emergency
+        public sealed class EmergencyFeature : IFeatures
         {
-            public const string FeatureId = "Emergency";
-            public const string LongName = "Emergency";
-            public const string ShortName = "Emergency";
+            public string FeatureId => "Emergency";
+            public string LongName => "Emergency";
+            public string ShortName => "Emergency";
         }
 
-        public static class EnergyMeter
+        public static readonly EnergyMeterFeature EnergyMeter = new EnergyMeterFeature();
+
+        public sealed class EnergyMeterFeature : IFeatures
         {
-            public const string ActiveEnergy = "ActiveEnergy";
-            public const string ActiveEnergyLoadside = "ActiveEnergyLoadside";
-            public const string ActiveEnergyLoadsideResettable = "ActiveEnergyLoadsideResettable";
-            public const string ActiveEnergyResettable = "ActiveEnergyResettable";
-            public const string ActivePower = "ActivePower";
-            public const string ActivePowerLoadside = "ActivePowerLoadside";
-            public const string ActualPowerConsumption = "ActualPowerConsumption";
-            public const string ApparentEnergy = "ApparentEnergy";
-            public const string ApparentEnergyResettable = "ApparentEnergyResettable";
-            public const string ApparentPower = "ApparentPower";
-            public const string EnergyConsumed = "EnergyConsumed";
-            public const string EnergyConsumedTotal = "EnergyConsumedTotal";
-            public const string FeatureId = "EnergyMeter";
-            public const string LongName = "EnergyMeter";
-            public const string ResetEnabled = "ResetEnabled";
-            public const string ShortName = "EnergyMeter";
-            public const string UnitForEnergy = "UnitForEnergy";
-            public const string UnitForEnergyResettable = "UnitForEnergyResettable";
-            public const string UnitForPower = "UnitForPower";
-            public const string UnitOfEnergyConsumed = "UnitOfEnergyConsumed";
-            public const string UnitOfEnergyConsumedTotal = "UnitOfEnergyConsumedTotal";
-            public const string Values = "Values";
+            public string ActiveEnergy => "ActiveEnergy";
+            public string ActiveEnergyLoadside => "ActiveEnergyLoadside";
+            public string ActiveEnergyLoadsideResettable => "ActiveEnergyLoadsideResettable";
+            public string ActiveEnergyResettable => "ActiveEnergyResettable";
+            public string ActivePower => "ActivePower";
+            public string ActivePowerLoadside => "ActivePowerLoadside";
+            public string ActualPowerConsumption => "ActualPowerConsumption";
+            public string ApparentEnergy => "ApparentEnergy";
+            public string ApparentEnergyResettable => "ApparentEnergyResettable";
+            public string ApparentPower => "ApparentPower";
+            public string EnergyConsumed => "EnergyConsumed";
+            public string EnergyConsumedTotal => "EnergyConsumedTotal";
+            public string FeatureId => "EnergyMeter";
+            public string LongName => "EnergyMeter";
+            public string ResetEnabled => "ResetEnabled";
+            public string ShortName => "EnergyMeter";
+            public string UnitForEnergy => "UnitForEnergy";
+            public string UnitForEnergyResettable => "UnitForEnergyResettable";
+            public string UnitForPower => "UnitForPower";
+            public string UnitOfEnergyConsumed => "UnitOfEnergyConsumed";
+            public string UnitOfEnergyConsumedTotal => "UnitOfEnergyConsumedTotal";
+            public string Values => "Values";
         }
 
-        public static class Eol
+        public static readonly EolFeature Eol = new EolFeature();
+
+        public sealed class EolFeature : IFeatures
         {
-            public const string FeatureId = "Eol";
-            public const string LongName = "Eol";
-            public const string ShortName = "Eol";
+            public string FeatureId => "Eol";
+            public string LongName => "Eol";
+            public string ShortName => "Eol";
         }
+
+        public static readonly FccFeature Fcc = new FccFeature();
 
-        public static class Fcc
+        public sealed class FccFeature : IFeatures
         {
-            public const string FeatureId = "Fcc";
-            public const string LongName = "Fcc";
-            public const string ShortName = "Fcc";
+            public string FeatureId => "Fcc";
+            public string LongName => "Fcc";
+            public string ShortName => "Fcc";
         }
 
-        public static class FieldTaskTuning
+        public static readonly FieldTaskTuningFeature FieldTaskTuning = new FieldTaskTuningFeature();
+
+        public sealed class FieldTaskTuningFeature : IFeatures
         {
-            public const string FeatureId = "FieldTaskTuning";
-            public const string LongName = "FieldTaskTuning";
-            public const string ShortName = "FieldTaskTuning";
+            public string FeatureId => "FieldTaskTuning";
+            public string LongName => "FieldTaskTuning";
+            public string ShortName => "FieldTaskTuning";
         }
 
-        public static class FttOsdh
+        public static readonly FttOsdhFeature FttOsdh = new FttOsdhFeature();
+
+        public sealed class FttOsdhFeature : IFeatures
         {
-            public const string FeatureId = "FttOsdh";
-            public const string LongName = "FttOsdh";
-            public const string ShortName = "FttOsdh";
+            public string FeatureId => "FttOsdh";
+            public string LongName => "FttOsdh";
+            public string ShortName => "FttOsdh";
         }
+
+        public static readonly GenericLampSelectionFeature GenericLampSelection = new GenericLampSelectionFeature();
 
-        public static class GenericLampSelection
+        public sealed class GenericLampSelectionFeature : IFeatures
         {
-            public const string FeatureId = "GenericLampSelection";
-            public const string LongName = "GenericLampSelection";
-            public const string ShortName = "GenericLampSelection";
+            public string FeatureId => "GenericLampSelection";
+            public string LongName => "GenericLampSelection";
+            public string ShortName => "GenericLampSelection";
         }
 
-        public static class InterfaceSelection
+        public static readonly InterfaceSelectionFeature InterfaceSelection = new InterfaceSelectionFeature();
+
+        public sealed class InterfaceSelectionFeature : IFeatures
         {
-            public const string FeatureId = "InterfaceSelection";
-            public const string LongName = "InterfaceSelection";
-            public const string ShortName = "InterfaceSelection";
+            public string FeatureId => "InterfaceSelection";
+            public string LongName => "InterfaceSelection";
+            public string ShortName => "InterfaceSelection";
         }
 
-        public static class LampSelection
+        public static readonly LampSelectionFeature LampSelection = new LampSelectionFeature();
+
+        public sealed class LampSelectionFeature : IFeatures
         {
-            public const string FeatureId = "LampSelection";
-            public const string LongName = "LampSelection";
-            public const string ShortName = "LampSelection";
+            public string FeatureId => "LampSelection";
+            public string LongName => "LampSelection";
+            public string ShortName => "LampSelection";
         }
+
+        public static readonly Lcu2070Feature Lcu2070 = new Lcu2070Feature();
 
-        public static class Lcu2070
+        public sealed class Lcu2070Feature : IFeatures
         {
-            public const string FeatureId = "Lcu2070";
-            public const string LongName = "Lcu2070";
-            public const string ShortName = "Lcu2070";
+            public string FeatureId => "Lcu2070";
+            public string LongName => "Lcu2070";
+            public string ShortName => "Lcu2070";
         }
 
-        public static class Lcu2071
+        public static readonly Lcu2071Feature Lcu2071 = new Lcu2071Feature();
+
+        public sealed class Lcu2071Feature : IFeatures
         {
-            public const string FeatureId = "Lcu2071";
-            public const string LongName = "Lcu2071";
-            public const string ShortName = "Lcu2071";
+            public string FeatureId => "Lcu2071";
+            public string LongName => "Lcu2071";
+            public string ShortName => "Lcu2071";
         }
 
-        public static class LineSwitch
+        public static readonly LineSwitchFeature LineSwitch = new LineSwitchFeature();
+
+        public sealed class LineSwitchFeature : IFeatures
         {
-            public const string FeatureId = "LineSwitch";
-            public const string LongName = "LineSwitch";
-            public const string ShortName = "LineSwitch";
+            public string FeatureId => "LineSwitch";
+            public string LongName => "LineSwitch";
+            public string ShortName => "LineSwitch";
         }
+
+        public static readonly LptFeature Lpt = new LptFeature();
 
-        public static class Lpt
+        public sealed class LptFeature : IFeatures
         {
-            public const string FeatureId = "Lpt";
-            public const string LongName = "Lpt";
-            public const string ShortName = "Lpt";
+            public string FeatureId => "Lpt";
+            public string LongName => "Lpt";
+            public string ShortName => "Lpt";
         }
 
-        public static class Lsi
+        public static readonly LsiFeature Lsi = new LsiFeature();
+
+        public sealed class LsiFeature : IFeatures
         {
-            public const string FeatureId = "Lsi";
-            public const string LongName = "Lsi";
-            public const string ShortName = "Lsi";
+            public string FeatureId => "Lsi";
+            public string LongName => "Lsi";
+            public string ShortName => "Lsi";
         }
 
-        public static class LumenSelection
+        public static readonly LumenSelectionFeature LumenSelection = new LumenSelectionFeature();
+
+        public sealed class LumenSelectionFeature : IFeatures
         {
-            public const string FeatureId = "LumenSelection";
-            public const string LongName = "LumenSelection";
-            public const string ShortName = "LumenSelection";
+            public string FeatureId => "LumenSelection";
+            public string LongName => "LumenSelection";
+            public string ShortName => "LumenSelection";
         }
+
+        public static readonly LumiStepFeature LumiStep = new LumiStepFeature();
 
-        public static class LumiStep
+        public sealed class LumiStepFeature : IFeatures
         {
-            public const string FeatureId = "LumiStep";
-            public const string LongName = "LumiStep";
-            public const string ShortName = "LumiStep";
+            public string FeatureId => "LumiStep";
+            public string LongName => "LumiStep";
+            public string ShortName => "LumiStep";
         }
 
-        public static class MinDimLevel
+        public static readonly MinDimLevelFeature MinDimLevel = new MinDimLevelFeature();
+
+        public sealed class MinDimLevelFeature : IFeatures
         {
-            public const string FeatureId = "MinDimLevel";
-            public const string LongName = "MinDimLevel";
-            public const string ShortName = "MinDimLevel";
+            public string FeatureId => "MinDimLevel";
+            public string LongName => "MinDimLevel";
+            public string ShortName => "MinDimLevel";
         }
 
-        public static class MinDimLevelOneToTenVolt
+        public static readonly MinDimLevelOneToTenVoltFeature MinDimLevelOneToTenVolt = new MinDimLevelOneToTenVoltFeature();
+
+        public sealed class MinDimLevelOneToTenVoltFeature : IFeatures
         {
-            public const string Enabled = "Enabled";
-            public const string EnabledDimToOff = "EnabledDimToOff";
-            public const string FeatureId = "MinDimLevelOneToTenVolt";
-            public const string LongName = "MinDimLevelOneToTenVolt";
-            public const string MinDimLevel = "MinDimLevel";
-            public const string ShortName = "MinDimLevelOneToTenVolt";
+            public string Enabled => "Enabled";
+            public string EnabledDimToOff => "EnabledDimToOff";
+            public string FeatureId => "MinDimLevelOneToTenVolt";
+            public string LongName => "MinDimLevelOneToTenVolt";
+            public string MinDimLevel => "MinDimLevel";
+            public string ShortName => "MinDimLevelOneToTenVolt";
         }
+
+        public static readonly MotorControlFeature MotorControl = new MotorControlFeature();
 
-        public static class MotorControl
+        public sealed class MotorControlFeature : IFeatures
         {
-            public const string FeatureId = "MotorControl";
-            public const string LongName = "MotorControl";
-            public const string ShortName = "MotorControl";
+            public string FeatureId => "MotorControl";
+            public string LongName => "MotorControl";
+            public string ShortName => "MotorControl";
         }
 
-        public static class MtpIndoor
+        public static readonly MtpIndoorFeature MtpIndoor = new MtpIndoorFeature();
+
+        public sealed class MtpIndoorFeature : IFeatures
         {
-            public const string FeatureId = "MtpIndoor";
-            public const string LongName = "MtpIndoor";
-            public const string ShortName = "MtpIndoor";
-            public const string Values = "Values";
+            public string FeatureId => "MtpIndoor";
+            public string LongName => "MtpIndoor";
+            public string ShortName => "MtpIndoor";
+            public string Values => "Values";
         }
 
-        public static class MtpLite
+        public static readonly MtpLiteFeature MtpLite = new MtpLiteFeature();
+
+        public sealed class MtpLiteFeature : IFeatures
         {
-            public const string FeatureId = "MtpLite";
-            public const string LongName = "MtpLite";
-            public const string ShortName = "MtpLite";
+            public string FeatureId => "MtpLite";
+            public string LongName => "MtpLite";
+            public string ShortName => "MtpLite";
         }
+
+        public static readonly MtpOutdoorFeature MtpOutdoor = new MtpOutdoorFeature();
 
-        public static class MtpOutdoor
+        public sealed class MtpOutdoorFeature : IFeatures
         {
-            public const string FeatureId = "MtpOutdoor";
-            public const string LongName = "MtpOutdoor";
-            public const string ShortName = "MtpOutdoor";
+            public string FeatureId => "MtpOutdoor";
+            public string LongName => "MtpOutdoor";
+            public string ShortName => "MtpOutdoor";
         }
 
-        public static class NtcOnLedSet
+        public static readonly NtcOnLedSetFeature NtcOnLedSet = new NtcOnLedSetFeature();
+
+        public sealed class NtcOnLedSetFeature : IFeatures
         {
-            public const string FeatureId = "NtcOnLedSet";
-            public const string LongName = "NtcOnLedSet";
-            public const string ShortName = "NtcOnLedSet";
+            public string FeatureId => "NtcOnLedSet";
+            public string LongName => "NtcOnLedSet";
+            public string ShortName => "NtcOnLedSet";
         }
 
-        public static class OccupancyDaylight
+        public static readonly OccupancyDaylightFeature OccupancyDaylight = new OccupancyDaylightFeature();
+
+        public sealed class OccupancyDaylightFeature : IFeatures
         {
-            public const string FeatureId = "OccupancyDaylight";
-            public const string LongName = "OccupancyDaylight";
-            public const string ShortName = "OccupancyDaylight";
+            public string FeatureId => "OccupancyDaylight";
+            public string LongName => "OccupancyDaylight";
+            public string ShortName => "OccupancyDaylight";
         }
+
+        public static readonly OemTraceabilityFeature OemTraceability = new OemTraceabilityFeature();
 
-        public static class OemTraceability
+        public sealed class OemTraceabilityFeature : IFeatures
         {
-            public const string FeatureId = "OemTraceability";
-            public const string LongName = "OemTraceability";
-            public const string ShortName = "OemTraceability";
+            public string FeatureId => "OemTraceability";
+            public string LongName => "OemTraceability";
+            public string ShortName => "OemTraceability";
         }
 
-        public static class OsGlb
+        public static readonly OsGlbFeature OsGlb = new OsGlbFeature();
+
+        public sealed class OsGlbFeature : IFeatures
         {
-            public const string FeatureId = "OsGlb";
-            public const string LongName = "OsGlb";
-            public const string ShortName = "OsGlb";
+            public string FeatureId => "OsGlb";
+            public string LongName => "OsGlb";
+            public string ShortName => "OsGlb";
         }
 
-        public static class Owp
+        public static readonly OwpFeature Owp = new OwpFeature();
+
+        public sealed class OwpFeature : IFeatures
         {
-            public const string EnabledFeatures = "EnabledFeatures";
-            public const string FeatureId = "Owp";
-            public const string LongName = "Owp";
-            public const string ShortName = "Owp";
+            public string EnabledFeatures => "EnabledFeatures";
+            public string FeatureId => "Owp";
+            public string LongName => "Owp";
+            public string ShortName => "Owp";
         }
+
+        public static readonly PowerBoxFeature PowerBox = new PowerBoxFeature();
 
-        public static class PowerBox
+        public sealed class PowerBoxFeature : IFeatures
         {
-            public const string FeatureId = "PowerBox";
-            public const string LongName = "PowerBox";
-            public const string ShortName = "PowerBox";
+            public string FeatureId => "PowerBox";
+            public string LongName => "PowerBox";
+            public string ShortName => "PowerBox";
         }
 
-        public static class QuickLampStart
+        public static readonly QuickLampStartFeature QuickLampStart = new QuickLampStartFeature();
+
+        public sealed class QuickLampStartFeature : IFeatures
         {
-            public const string FeatureId = "QuickLampStart";
-            public const string LongName = "QuickLampStart";
-            public const string ShortName = "QuickLampStart";
+            public string FeatureId => "QuickLampStart";
+            public string LongName => "QuickLampStart";
+            public string ShortName => "QuickLampStart";
         }
 
-        public static class ResetModulesValuesCommand
+        public static readonly ResetModulesValuesCommandFeature ResetModulesValuesCommand = new ResetModulesValuesCommandFeature();
+
+        public sealed class ResetModulesValuesCommandFeature : IFeatures
         {
-            public const string FeatureId = "ResetModulesValuesCommand";
-            public const string LongName = "ResetModulesValuesCommand";
-            public const string ShortName = "ResetModulesValuesCommand";
+            public string FeatureId => "ResetModulesValuesCommand";
+            public string LongName => "ResetModulesValuesCommand";
+            public string ShortName => "ResetModulesValuesCommand";
         }
+
+        public static readonly SelfContainedEmergencyFeature SelfContainedEmergency = new SelfContainedEmergencyFeature();
 
-        public static class SelfContainedEmergency
+        public sealed class SelfContainedEmergencyFeature : IFeatures
         {
-            public const string FeatureId = "SelfContainedEmergency";
-            public const string LongName = "SelfContainedEmergency";
-            public const string ShortName = "SelfContainedEmergency";
+            public string FeatureId => "SelfContainedEmergency";
+            public string LongName => "SelfContainedEmergency";
+            public string ShortName => "SelfContainedEmergency";
         }
 
-        public static class SrBridgeLoadSpecification
+        public static readonly SrBridgeLoadSpecificationFeature SrBridgeLoadSpecification = new SrBridgeLoadSpecificationFeature();
+
+        public sealed class SrBridgeLoadSpecificationFeature : IFeatures
         {
-            public const string FeatureId = "SrBridgeLoadSpecification";
-            public const string LongName = "SrBridgeLoadSpecification";
-            public const string ShortName = "SrBridgeLoadSpecification";
+            public string FeatureId => "SrBridgeLoadSpecification";
+            public string LongName => "SrBridgeLoadSpecification";
+            public string ShortName => "SrBridgeLoadSpecification";
         }
 
-        public static class SrBridgeRelaySwitchedOutput
+        public static readonly SrBridgeRelaySwitchedOutputFeature SrBridgeRelaySwitchedOutput = new SrBridgeRelaySwitchedOutputFeature();
+
+        public sealed class SrBridgeRelaySwitchedOutputFeature : IFeatures
         {
-            public const string FeatureId = "SrBridgeRelaySwitchedOutput";
-            public const string LongName = "SrBridgeRelaySwitchedOutput";
-            public const string ShortName = "SrBridgeRelaySwitchedOutput";
+            public string FeatureId => "SrBridgeRelaySwitchedOutput";
+            public string LongName => "SrBridgeRelaySwitchedOutput";
+            public string ShortName => "SrBridgeRelaySwitchedOutput";
         }
+
+        public static readonly SrBridgeZtvOutputFeature SrBridgeZtvOutput = new SrBridgeZtvOutputFeature();
 
-        public static class SrBridgeZtvOutput
+        public sealed class SrBridgeZtvOutputFeature : IFeatures
         {
-            public const string FeatureId = "SrBridgeZtvOutput";
-            public const string LongName = "SrBridgeZtvOutput";
-            public const string ShortName = "SrBridgeZtvOutput";
+            public string FeatureId => "SrBridgeZtvOutput";
+            public string LongName => "SrBridgeZtvOutput";
+            public string ShortName => "SrBridgeZtvOutput";
         }
 
-        public static class SrPowerSupply
+        public static readonly SrPowerSupplyFeature SrPowerSupply = new SrPowerSupplyFeature();
+
+        public sealed class SrPowerSupplyFeature : IFeatures
         {
-            public const string FeatureId = "SrPowerSupply";
-            public const string LongName = "SrPowerSupply";
-            public const string ShortName = "SrPowerSupply";
+            public string FeatureId => "SrPowerSupply";
+            public string LongName => "SrPowerSupply";
+            public string ShortName => "SrPowerSupply";
         }
 
-        public static class StartUpFadeTime
+        public static readonly StartUpFadeTimeFeature StartUpFadeTime = new StartUpFadeTimeFeature();
+
+        public sealed class StartUpFadeTimeFeature : IFeatures
         {
-            public const string FeatureId = "StartUpFadeTime";
-            public const string LongName = "StartUpFadeTime";
-            public const string ShortName = "StartUpFadeTime";
+            public string FeatureId => "StartUpFadeTime";
+            public string LongName => "StartUpFadeTime";
+            public string ShortName => "StartUpFadeTime";
         }
+
+        public static readonly StepDimmingFeature StepDimming = new StepDimmingFeature();
 
-        public static class StepDimming
+        public sealed class StepDimmingFeature : IFeatures
         {
-            public const string FeatureId = "StepDimming";
-            public const string LongName = "StepDimming";
-            public const string ShortName = "StepDimming";
+            public string FeatureId => "StepDimming";
+            public string LongName => "StepDimming";
+            public string ShortName => "StepDimming";
         }
 
-        public static class TouchAndDim
+        public static readonly TouchAndDimFeature TouchAndDim = new TouchAndDimFeature();
+
+        public sealed class TouchAndDimFeature : IFeatures
         {
-            public const string FeatureId = "TouchAndDim";
-            public const string LongName = "TouchAndDim";
-            public const string ShortName = "TouchAndDim";
+            public string FeatureId => "TouchAndDim";
+            public string LongName => "TouchAndDim";
+            public string ShortName => "TouchAndDim";
         }
 
-        public static class TunableWhite
+        public static readonly TunableWhiteFeature TunableWhite = new TunableWhiteFeature();
+
+        public sealed class TunableWhiteFeature : IFeatures
         {
-            public const string FeatureId = "TunableWhite";
-            public const string LongName = "TunableWhite";
-            public const string ShortName = "TunableWhite";
+            public string FeatureId => "TunableWhite";
+            public string LongName => "TunableWhite";
+            public string ShortName => "TunableWhite";
         }
+
+        public static readonly WorkingHoursFeature WorkingHours = new WorkingHoursFeature();
 
-        public static class WorkingHours
+        public sealed class WorkingHoursFeature : IFeatures
         {
-            public const string FeatureId = "WorkingHours";
-            public const string LongName = "WorkingHours";
-            public const string ShortName = "WorkingHours";
+            public string FeatureId => "WorkingHours";
+            public string LongName => "WorkingHours";
+            public string ShortName => "WorkingHours";
         }
 
         /// <summary>
@@ -701,12 +890,11 @@ namespace Utility
         /// </summary>
         public static string GetShortNameByFeatureId(string featureId)
         {
-            foreach (System.Type type in typeof(FeatureSet).GetNestedTypes())
+            foreach (FieldInfo field in typeof(FeatureSet).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
-                FieldInfo id = type.GetField("FeatureId");
-                if (id != null && (string)id.GetValue(null) == featureId)
+                if (field.GetValue(null) is IFeatures feature && feature.FeatureId == featureId)
                 {
-                    return (string)type.GetField("ShortName").GetValue(null);
+                    return feature.ShortName;
                 }
             }
             return featureId;

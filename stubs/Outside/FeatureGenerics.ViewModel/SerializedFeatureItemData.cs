@@ -1,0 +1,22 @@
+// Stand-in for the outside FeatureGenerics.ViewModel.SerializedFeatureItemData: one exported item
+// (name, value text, unit) with its child items.
+using System.Collections.Generic;
+
+namespace FeatureGenerics.ViewModel
+{
+    public class SerializedFeatureItemData
+    {
+        public SerializedFeatureItemData(string itemName, string itemValue, string itemUnit, List<SerializedFeatureItemData> itemValues = null)
+        {
+            ItemName = itemName;
+            ItemValue = itemValue;
+            ItemUnit = itemUnit;
+            ItemValues = itemValues ?? new List<SerializedFeatureItemData>();
+        }
+
+        public string ItemName { get; set; }
+        public string ItemValue { get; set; }
+        public string ItemUnit { get; set; }
+        public List<SerializedFeatureItemData> ItemValues { get; }
+    }
+}

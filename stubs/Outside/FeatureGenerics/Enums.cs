@@ -1,0 +1,39 @@
+// Stand-in for the outside FeatureGenerics enums: the outcome of a feature action (Success), the
+// action (CommunicationAction) and a result type. Each name any caller uses is its own value.
+namespace FeatureGenerics
+{
+    public enum Success
+    {
+        SUCCESSFUL = 0,
+        NOT_SUCCESSFUL,
+        IN_PROGRESS,
+        OK,
+        Ok,
+        Success,
+        Warning,
+        Fail,
+        CommunicationError,
+        ReceivedAndDecoded,
+    }
+
+    public enum CommunicationAction
+    {
+        READ = 0,
+        WRITE,
+        RESET,
+        Read,
+        Write,
+        Reading,
+        Writing,
+        Verifying,
+        ReadingAfterWriting,
+        WriteAndVerify,
+    }
+
+    public enum ResultType
+    {
+        Good = 0,
+        Warning,
+        Fail,
+    }
+}
