@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ActivitiesInterface;
+using FeatureGenerics.DataHandler;
 using FeatureGenerics.FileHandler;
 
 namespace FeaturesHandler.Activity
