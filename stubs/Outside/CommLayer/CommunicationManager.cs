@@ -1,9 +1,10 @@
 // Stand-in for the outside CommLayer communication manager. No device is rebuilt: per node address
 // it keeps a set of memory banks (bank number -> bytes, growing as needed). A read answers the
 // stored bytes of the range asked, a write stores them, a command stores its parameter bytes and
-// command byte in the bank and is then handed to the CommandExecuted listeners (a stand-in device
-// acts on it there). Script steps wait in a job queue and run, in order, when ProcessQueue is
-// called (as replies from a device would arrive later); memory-bank calls themselves are immediate.
+// command byte in the bank; writes and commands are then handed to the MemoryWritten /
+// CommandExecuted listeners (a stand-in device acts on them there). Script steps wait in a job
+// queue and run, in order, when ProcessQueue is called (as replies from a device would arrive
+// later); memory-bank calls themselves are immediate.
 using System;
 using System.Collections.Generic;
 using CommLayerInterface;
@@ -59,6 +60,23 @@ namespace CommLayer
         public byte[] Parameters { get; }
     }
 
+    /// <summary>A write a node received: its bank, start address and bytes.</summary>
+    public class MemoryWrittenEventArgs : EventArgs
+    {
+        public MemoryWrittenEventArgs(NetworkNode node, ushort memoryBank, byte addr, byte[] data)
+        {
+            Node = node;
+            MemoryBank = memoryBank;
+            Addr = addr;
+            Data = data;
+        }
+
+        public NetworkNode Node { get; }
+        public ushort MemoryBank { get; }
+        public byte Addr { get; }
+        public byte[] Data { get; }
+    }
+
     public class CommunicationManager : ICommunicationManager, ICommunicationLayer
     {
         /// <summary>Where a command's parameter bytes start in its bank.</summary>
@@ -82,6 +100,9 @@ namespace CommLayer
 
         /// <summary>Raised after a command was stored in its bank; a stand-in device acts on it here.</summary>
         public event EventHandler<CommandEventArgs> CommandExecuted;
+
+        /// <summary>Raised after a script's write was stored in its bank; a stand-in device acts on it here.</summary>
+        public event EventHandler<MemoryWrittenEventArgs> MemoryWritten;
 
         /// <summary>Number of queued jobs not yet run.</summary>
         public int PendingJobs
@@ -164,6 +185,7 @@ namespace CommLayer
         {
             if (IsMissing(node)) return false;
             SetBytes(node.Address.Value, memoryBank, addr, data);
+            MemoryWritten?.Invoke(this, new MemoryWrittenEventArgs(node, memoryBank, addr, data));
             return true;
         }
 
