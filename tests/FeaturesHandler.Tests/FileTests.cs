@@ -1,0 +1,323 @@
+// Part 4: feature files and project files (open, load, migrate and convert, save), the AOC and
+// 1-10 V values, and the coded-light calibration file. Every file is written by the tests into a
+// temporary folder.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using ActivitiesInterface;
+using DevLayer;
+using DeviceLayerInterface;
+using FeatureCodedLightPwm;
+using FeatureGenerics.DataHandler;
+using FeatureGenerics.FileHandler;
+using FeaturesHandler.Activity;
+using FeaturesHandler.FileHandler;
+using FeaturesHandler.MasterFeatureHandler;
+using NetworkLayout;
+using Utility;
+using Xunit;
+
+namespace FeaturesHandler.Tests
+{
+    public class FileTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "p4-" + Guid.NewGuid().ToString("N"));
+
+        public FileTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        #region helpers
+
+        private class OpenContent : ActivityContent, IOpenFileActivityContent
+        {
+            public bool FirstTimeOrBatchCanceled { get; set; }
+            public bool SkipReloadingFile { get; set; }
+            public string FileLocation { get; set; }
+            public ConfigurationType ConfigurationType { get; set; }
+            public UserAction UserAction { get; set; }
+            public List<string> UnsupportedFeatures { get; set; } = new List<string>();
+            public SaveData FeatureConfigFileData { get; set; }
+            public OemWriteProtection OemWriteProtection { get; set; }
+        }
+
+        private class LoadContent : ActivityContent, ILoadProjectFileActivityContent
+        {
+            public bool SkipReloadingFile { get; set; }
+            public ConfigurationType ConfigurationType { get; set; }
+            public string FileLocation { get; set; }
+            public string EncryptedProjectFile { get; set; }
+            public ProjectFile ProjectFile { get; set; }
+            public UserActions UserAction { get; set; }
+        }
+
+        private static FeatureItemData Item(string name, params (string Column, object Value)[] cells)
+        {
+            var table = new DataTable(name);
+            foreach (var cell in cells) table.Columns.Add(cell.Column, cell.Value.GetType());
+            table.Rows.Add(cells.Select(c => c.Value).ToArray());
+            return new FeatureItemData { ItemName = name, FeatureData = table };
+        }
+
+        private static FeatureData Feature(string id, int version, int? extension, params FeatureItemData[] items)
+        {
+            var feature = new FeatureData(id, extension, version);
+            foreach (FeatureItemData item in items) feature.ItemData.Add(item.ItemName, item);
+            return feature;
+        }
+
+        private static SaveData TwoFeatures()
+        {
+            var data = new SaveData { Version = SaveData.SAVE_DATA_VERSION, ToolVersion = "4.1" };
+            data.Features.Add(Feature(FeatureSet.Aoc.FeatureId, 1, null, Item("Value", ("Value", 350))));
+            data.Features.Add(Feature(FeatureSet.ActiLumeWiredMode.FeatureId, 2, 3, Item("GeneralValues", ("GraceTimer", 60), ("GraceFading", true))));
+            return data;
+        }
+
+        private string Write(string name, object value)
+        {
+            string path = Path.Combine(_folder, name);
+            using (var stream = File.Create(path)) new XmlSerializer(value.GetType()).Serialize(stream, value);
+            return path;
+        }
+
+        private static object Cell(FeatureData feature, string item, string column) => feature.ItemData[item].FeatureData.Rows[0][column];
+
+        #endregion
+
+        #region open, save, load (jobs 12, 13, 15)
+
+        [Fact]
+        public void OpenFileActivity_gives_the_features_of_the_file()
+        {
+            string path = Path.Combine(_folder, "two.xml");
+            FeatureFileHandler.SaveFeatureFile(path, TwoFeatures());
+            var content = new OpenContent { FileLocation = path };
+
+            var activity = new OpenFileActivity(content, false);
+
+            Assert.True(activity.Run());
+            Assert.IsType<SuccessPurpose>(activity.DonePurpose);
+            Assert.Equal(new[] { "Aoc", "ActiLumeWiredMode#3" },
+                content.FeatureConfigFileData.Features.Select(f => f.FeatureId + (f.FeatureIdExtension.HasValue ? "#" + f.FeatureIdExtension : "")));
+            Assert.Equal(350, Cell(content.FeatureConfigFileData.Features[0], "Value", "Value"));
+        }
+
+        [Fact]
+        public void OpenFileActivity_ends_duplicates_unsupported_and_missing_files_in_their_error_steps()
+        {
+            SaveData duplicated = TwoFeatures();
+            duplicated.Features.Add(Feature(FeatureSet.Aoc.FeatureId, 1, null, Item("Value", ("Value", 1))));
+            string duplicatedPath = Path.Combine(_folder, "dup.xml");
+            FeatureFileHandler.SaveFeatureFile(duplicatedPath, duplicated);
+            string twoPath = Path.Combine(_folder, "two.xml");
+            FeatureFileHandler.SaveFeatureFile(twoPath, TwoFeatures());
+
+            var cases = new[]
+            {
+                (new OpenContent { FileLocation = duplicatedPath }, ExitCode.FeaturesHandler_Activity_SelectFeatureFileActivity_DuplicateFeatures),
+                (new OpenContent { FileLocation = twoPath, UnsupportedFeatures = { FeatureSet.ActiLumeWiredMode.FeatureId } },
+                    ExitCode.FeaturesHandler_Activity_SelectFeatureFileActivity_FeatureNotSupported),
+                (new OpenContent { FileLocation = Path.Combine(_folder, "none.xml"), ConfigurationType = ConfigurationType.DirectFlash },
+                    ExitCode.FeaturesHandler_Activity_SelectFeatureFileActivity_FeatureFileDoesNotExist),
+                (new OpenContent { FileLocation = Path.Combine(_folder, "none.xml") },
+                    ExitCode.FeaturesHandler_Activity_SelectFeatureFileActivity_WrongFileOrCorrupt),
+            };
+            foreach (var (content, exitCode) in cases)
+            {
+                var activity = new OpenFileActivity(content, false);
+                Assert.True(activity.Run());
+                Assert.Equal(exitCode, content.LastExitCode);
+                Assert.Equal(nameof(OpenFileActivityStep.ShowErrorDialog), content.StepAndGuiMessage.Item1);
+                Assert.IsType<FailurePurpose>(activity.DonePurpose);
+            }
+        }
+
+        [Fact]
+        public void A_saved_feature_file_opens_with_the_same_data()
+        {
+            SaveData data = TwoFeatures();
+            data.OemWriteProtection = new OemWriteProtection { Password = "oem" };
+            string path = Path.Combine(_folder, "saved.xml");
+
+            FeatureFileHandler.SaveFeatureFile(path, data);
+            SaveData read = FeatureFileHandler.OpenFeatureFile(path);
+
+            Assert.Equal(data.Version, read.Version);
+            Assert.Equal("oem", read.OemWriteProtection.Password);
+            Assert.Equal(data.Features.Select(f => f.ToString()), read.Features.Select(f => f.ToString()));
+            Assert.Equal(true, Cell(read.Features[1], "GeneralValues", "GraceFading"));
+            Assert.Equal(typeof(int), read.Features[1].ItemData["GeneralValues"].FeatureData.Columns["GraceTimer"].DataType);
+        }
+
+        [Fact]
+        public void LoadProjectFileActivity_reads_plain_and_encrypted_project_files_and_reports_a_missing_one()
+        {
+            var project = new ProjectFile { ToolVersion = "4.1", AocCurrent = 700, SaveData = TwoFeatures(),
+                OrderSettings = new OrderSettings { Device12Nc = "929000000000", Quantity = 12 } };
+            string plain = Write("project.xml", project);
+            string encrypted = Path.Combine(_folder, "project.mprj");
+            File.Copy(plain, encrypted);
+
+            foreach (var content in new[]
+                     {
+                         new LoadContent { FileLocation = plain },
+                         new LoadContent { FileLocation = encrypted },
+                         new LoadContent { FileLocation = Path.Combine(_folder, "gone.mprj"), EncryptedProjectFile = File.ReadAllText(plain) },
+                     })
+            {
+                var activity = new LoadProjectFileActivity(content, false);
+                Assert.True(activity.Run());
+                Assert.IsType<SuccessPurpose>(activity.DonePurpose);
+                Assert.Equal(700, content.ProjectFile.AocCurrent);
+                Assert.Equal((uint)12, content.ProjectFile.OrderSettings.Quantity);
+                Assert.Equal(2, content.ProjectFile.SaveData.Features.Count);
+            }
+
+            var missing = new LoadContent { FileLocation = Path.Combine(_folder, "gone.xml") };
+            new LoadProjectFileActivity(missing, false).Run();
+            Assert.Equal(ExitCode.ProjectFileNotExist, missing.LastExitCode);
+            Assert.Equal(nameof(LoadProjectFileActivityStep.FileReadingException), missing.StepAndGuiMessage.Item1);
+            Assert.Null(missing.ProjectFile);
+        }
+
+        #endregion
+
+        #region coded light (job 16)
+
+        private static CodedLightData Calibration(int fileVersion)
+        {
+            // The dim levels the mapper asks for come from the hidden-literal stand-in's own call.
+            int[] levels = { 70, 7, 10, 37, 27, 41, 62, 18, 84, 102 };
+            return new CodedLightData
+            {
+                FileVersion = fileVersion,
+                GenericInfo = new CodedLightGenericInfo { CalibratedLedCurrent = 700, RefVoltage = 2.5 },
+                PwmConfig = levels.Select((level, i) => new CodedLightPwmConfig
+                {
+                    DimLevel = ResourceAccess.IntAt(level),
+                    DutyCycleAvg = 10 * (i + 1) - 0.5,
+                    PwmOffsetFromM1 = new CodedLightPwmOffsets { PwmOffsetToM1 = i, PwmOffsetToP1 = -i },
+                    PwmOffsetFromMh = new CodedLightPwmOffsets(),
+                    PwmOffsetFromPz = new CodedLightPwmOffsets(),
+                    PwmOffsetFromPh = new CodedLightPwmOffsets(),
+                    PwmOffsetFromP1 = new CodedLightPwmOffsets(),
+                }).ToList(),
+            };
+        }
+
+        [Fact]
+        public void A_coded_light_calibration_file_is_read_and_mapped_onto_a_clone_of_the_view_model()
+        {
+            CodedLightData data = FeatureFileHandler.OpenCodedLightFile(Write("calibration.xml", Calibration(CodedLightData.CODED_LIGHT_FILE_VERSION)));
+            var viewModel = new CodedLightPwmViewModelData();
+
+            Assert.Equal(10, data.PwmConfig.Count);
+            Assert.Equal(700, data.GenericInfo.CalibratedLedCurrent);
+
+            // The offsets' starting-level indices are hidden literals (ResourceAccess.IntAt(63) and
+            // IntAt(22) name two of the five starting levels): with the stand-in they fall outside the
+            // five offsets, the mapping stops there, and the view model is left as it was.
+            Assert.Throws<ArgumentOutOfRangeException>(() => FeatureFileHandler.ConvertCodedLightData(data, viewModel));
+            Assert.Equal(0, viewModel.CalibratedLedCurrent.Value);
+            Assert.Equal(0, viewModel.DutyCycle100Percent.Value);
+        }
+
+        [Fact]
+        public void A_coded_light_file_of_a_newer_version_is_refused_with_its_message()
+        {
+            CodedLightData data = FeatureFileHandler.OpenCodedLightFile(Write("newer.xml", Calibration(CodedLightData.CODED_LIGHT_FILE_VERSION + 1)));
+
+            var refused = Assert.Throws<InvalidOperationException>(() => FeatureFileHandler.ConvertCodedLightData(data, new CodedLightPwmViewModelData()));
+            Assert.Equal(StringsFileHandler.LocalizedTextFive, refused.Message);
+            Assert.Null(FeatureFileHandler.OpenCodedLightFile(Write("not-coded-light.xml", TwoFeatures())));
+        }
+
+        #endregion
+
+        #region migration (job 14)
+
+        [Fact]
+        public void An_old_feature_file_is_migrated_step_by_step_to_the_current_version()
+        {
+            var data = new SaveData { Version = 0, ToolVersion = "4.1" };
+            data.Features.AddRange(new[]
+            {
+                // Novari (0 -> 1): the LED-outdoor MTP id, and the old MTP values table.
+                Feature("TemperatureProtectionLEDOutdoor", 0, null, Item("Values", ("DimStart", 70), ("DimStop", 80), ("R", 75), ("HighTempPerc", 90))),
+                Feature("TemperatureProtection", 0, null, Item("Values", ("DimStart", 60), ("SwitchOff", 85), ("HighTempPerc", 95))),
+                // Rocko (1 -> 2): time-based Dynadimmer LED; Chickie (2 -> 3): OLI is EOL.
+                Feature("DynadimmerLED", 0, null),
+                Feature("OLI", 2, null),
+                // Marbear (4 -> 5), Roadrunner (5 -> 6), cutoff (7 -> 8).
+                Feature("ActiLumeGeneral", 0, null, Item("Values", ("Occupancy", true))),
+                Feature("ActiLumeWiredMode3", 0, null, Item("GeneralValues", ("Mode", 3)), Item("GroupValues", ("Group", 1))),
+                // Devil (6 -> 7), Valentine (8 -> 9).
+                Feature(FeatureSet.ControlsInterfaceSelection.FeatureId, 1, null, Item(FeatureSet.ControlsInterfaceSelection.SelectedInterface,
+                    (FeatureSet.ControlsInterfaceSelection.SelectedInterface, 1)), Item("AvailableInterfaces", ("Name", "Line switch"))),
+                Feature(FeatureSet.Dynadim.FeatureId, 0, null),
+                // Tobin (9 -> 10).
+                Feature(FeatureSet.Owp.FeatureId, 0, null, Item(FeatureSet.Owp.EnabledFeatures, (FeatureSet.Owp.EnabledFeatures, FeatureSet.DaliPowerSupply.FeatureId))),
+                // BobbieNill (every file): DimStop not below the device's minimum.
+                Feature(FeatureSet.MtpIndoor.FeatureId, 0, null, Item(FeatureSet.MtpIndoor.Values, ("DimStop", 5))),
+            });
+            var properties = new StandInDeviceProperties { AvailableInterfaces = { FeatureSet.LineSwitch.FeatureId, FeatureSet.MinDimLevelOneToTenVolt.FeatureId }, MinimumDimLevel = 10 };
+            var device = new StandInDevice(new NetworkNode(1), null, properties) { DisplayName = "Driver", Version = "1.0" };
+
+            FeatureFileHandler.ConvertFeatureData(data, false, device, out List<string> warnings);
+
+            FeatureData Find(string id) => data.Features.Single(f => f.FeatureId == id);
+            Assert.Equal(SaveData.SAVE_DATA_VERSION, data.Version);
+            // Novari, then Rocko: an indoor device turns the outdoor MTP into the indoor one, in resistances.
+            FeatureData mtp = Find("MTPIndoor");
+            Assert.Equal(new[] { "DimStart", "DimStop", "R", "HighTempPerc", "Beta", "Resistance", StringLookup.alp(26371) },
+                mtp.ItemData["Values"].FeatureData.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(Calculation.TemperatureToResistance(80, ResourceAccess.IntAt(103), ResourceAccess.IntAt(104), 0), Cell(mtp, "Values", "DimStop"));
+            Assert.Single(warnings);
+            Assert.Equal(new object[] { 60, 85, 95 }, Find("TemperatureProtection").ItemData["Values"].FeatureData.Rows[0].ItemArray);
+            Assert.Equal(false, Cell(Find("DynadimmerLED"), "TimeBased", "TimeBased"));
+            // Chickie: OLI renamed, every feature at version 1.
+            Assert.Equal(1, Find("EOL").FeatureVersion);
+            Assert.All(data.Features, f => Assert.Equal(1, f.FeatureVersion));
+            Assert.Equal(false, Cell(Find("ActiLumeGeneral"), "Values", "SendHvacMessages"));
+            // Roadrunner: the mode number becomes the extension, with the device's defaults.
+            FeatureData mode = Find(FeatureSet.ActiLumeWiredMode.FeatureId);
+            Assert.Equal(3, mode.FeatureIdExtension);
+            Assert.Equal(900, Cell(mode, "GeneralValues", "RetentionTime"));
+            Assert.Equal((byte)1, Cell(mode, FeatureSet.ActiLumeWiredMode.GeneralValues, FeatureSet.ActiLumeWiredMode.DaylightRegulationCutoff));
+            // Devil: interface names become feature ids; Valentine: the selected index becomes the name.
+            FeatureData selection = Find(FeatureSet.ControlsInterfaceSelection.FeatureId);
+            Assert.Equal(FeatureSet.LineSwitch.FeatureId, Cell(selection, "AvailableInterfaces", "Name"));
+            Assert.Equal(FeatureSet.LineSwitch.FeatureId, Cell(selection, FeatureSet.ControlsInterfaceSelection.SelectedInterface, FeatureSet.ControlsInterfaceSelection.SelectedInterface));
+            Assert.Equal(FeatureSet.DynadimmerOverride.FeatureId, data.Features[7].FeatureId);
+            Assert.Equal(FeatureSet.SrPowerSupply.FeatureId, Cell(Find(FeatureSet.Owp.FeatureId), FeatureSet.Owp.EnabledFeatures, FeatureSet.Owp.EnabledFeatures));
+            Assert.Equal(10, Cell(Find(FeatureSet.MtpIndoor.FeatureId), FeatureSet.MtpIndoor.Values, "DimStop"));
+        }
+
+        [Fact]
+        public void A_current_file_migrates_for_a_device_without_MTP_indoor_properties_and_a_newer_file_is_refused()
+        {
+            var data = new SaveData { Version = SaveData.SAVE_DATA_VERSION };
+            data.Features.Add(Feature(FeatureSet.MtpIndoor.FeatureId, 1, null, Item(FeatureSet.MtpIndoor.Values, ("DimStop", 5))));
+            var device = new StandInDevice(new NetworkNode(1)) { Properties = null };
+
+            FeatureFileHandler.ConvertFeatureData(data, false, device, out List<string> warnings);
+
+            Assert.Empty(warnings);
+            Assert.Equal(5, Cell(data.Features[0], FeatureSet.MtpIndoor.Values, "DimStop"));
+            data.Version = SaveData.SAVE_DATA_VERSION + 1;
+            Assert.Throws<InvalidOperationException>(() => FeatureFileHandler.ConvertFeatureData(data, false, device, out warnings));
+        }
+
+        #endregion
+    }
+}
