@@ -18,7 +18,7 @@ namespace FeatureGenerics.DataHandler
         {
         }
 
-        public FeatureData(string featureId, int? featureIdExtension, int featureVersion)
+        public FeatureData(string featureId, int? featureIdExtension = null, int featureVersion = 1)
         {
             FeatureId = featureId;
             FeatureIdExtension = featureIdExtension;

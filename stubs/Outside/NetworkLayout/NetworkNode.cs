@@ -1,16 +1,10 @@
 // Stand-in for the outside NetworkLayout types: a node of the driver network (address, name, type).
+// Its type (DeviceLayerInterface.NodeType) is where FeatureViewModelCorrection.cs finds it.
 using System;
+using DeviceLayerInterface;
 
 namespace NetworkLayout
 {
-    public enum NodeType
-    {
-        Unknown = 0,
-        CoreLighting,
-        Sensor,
-        Gateway,
-    }
-
     /// <summary>An address on the network; two addresses with the same value are equal.</summary>
     public sealed class NetworkAddress : IEquatable<NetworkAddress>
     {

@@ -14,7 +14,7 @@ namespace Utility
 
     public class FeatureSettings : IFeatureSettings, IEquatable<FeatureSettings>
     {
-        public FeatureSettings(string featureId, int featureVersion, int? featureIdExtension)
+        public FeatureSettings(string featureId, int featureVersion, int? featureIdExtension = null)
         {
             FeatureId = featureId;
             FeatureVersion = featureVersion;

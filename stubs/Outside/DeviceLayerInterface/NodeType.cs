@@ -1,0 +1,11 @@
+// Stand-in for the outside DeviceLayerInterface.NodeType: the kind of a network node.
+namespace DeviceLayerInterface
+{
+    public enum NodeType
+    {
+        Unknown = 0,
+        CoreLighting,
+        Sensor,
+        Gateway,
+    }
+}
