@@ -1,0 +1,84 @@
+// Stand-in plugin base: the data handler of a feature kept in memory banks. ReadEnabled /
+// ReadConfiguration queue a read of the enabled flag / the parameters and take the reply into
+// TempModel; WriteEnabled / WriteConfiguration write them from Model. Saving and loading feature
+// files is FeatureDataHandlerBase's default format.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using FeatureGenerics.DataHandler;
+using FeatureGenerics.ViewModel;
+using Utility;
+
+namespace FeaturePlugins
+{
+    public class MemoryBankDataHandler : FeatureDataHandlerBase
+    {
+        /// <summary>Step names (also the names in FeaturesPending and in the script's tables).</summary>
+        public const string EnabledStep = "Enabled";
+        public const string ConfigurationStep = "Configuration";
+
+        public MemoryBankDataHandler(FeatureViewModel model, MemoryBankLayout layout, IFeatures feature = null, PrivilegesData privileges = null)
+            : base(model, feature, privileges)
+        {
+            Layout = layout;
+        }
+
+        public MemoryBankLayout Layout { get; }
+
+        private MemoryBankScript MemoryScript => (MemoryBankScript)Script;
+
+        public override void ReadEnabled()
+        {
+            if (Layout.Enabled == null) return;
+            ExecuteReadWriteFunction(() => MemoryScript.RequestRead(EnabledStep, new[] { Layout.Enabled }, ReadNode), EnabledStep);
+        }
+
+        public override void ReadConfiguration()
+        {
+            if (Layout.Fields.Count == 0) return;
+            ExecuteReadWriteFunction(() => MemoryScript.RequestRead(ConfigurationStep, Layout.Fields, ReadNode), ConfigurationStep);
+        }
+
+        public override void WriteEnabled()
+        {
+            if (Layout.Enabled == null) return;
+            var values = new[] { new KeyValuePair<MemoryBankField, object>(Layout.Enabled, Model.FeatureEnabled) };
+            ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(EnabledStep, values, WriteNode), EnabledStep);
+        }
+
+        public override void WriteConfiguration()
+        {
+            if (Layout.Fields.Count == 0) return;
+            var values = Layout.Fields.Select(f => new KeyValuePair<MemoryBankField, object>(f, ParameterValue(Model, f.Key))).ToList();
+            ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(ConfigurationStep, values, WriteNode), ConfigurationStep);
+        }
+
+        public override void HandleFeatureDataReceived(string featureName)
+        {
+            DataTable table = Script.GetData(featureName);
+            if (table == null || table.Rows.Count == 0 || TempModel == null) return;
+            DataRow row = table.Rows[0];
+            foreach (DataColumn column in table.Columns)
+            {
+                var data = (byte[])row[column];
+                if (column.ColumnName == MemoryBankScript.EnabledColumn && featureName == EnabledStep)
+                {
+                    TempModel.FeatureEnabled = (bool)Layout.Enabled.Decode(data, typeof(bool));
+                    continue;
+                }
+                MemoryBankField field = Layout.Fields.First(f => f.Key == column.ColumnName);
+                if (!TempModel.Parameters.TryGetValue(field.Key, out Parameter parameter)) continue;
+                var valueProperty = parameter.GetType().GetProperty("Value");
+                valueProperty.SetValue(parameter, field.Decode(data, valueProperty.PropertyType));
+            }
+        }
+
+        private static object ParameterValue(FeatureViewModel model, string key)
+        {
+            if (!model.Parameters.TryGetValue(key, out Parameter parameter))
+                throw new ArgumentException("No parameter " + key, nameof(key));
+            return parameter.GetType().GetProperty("Value").GetValue(parameter);
+        }
+    }
+}
