@@ -1,0 +1,9 @@
+// Stand-in for the outside Utility.ApplicationProfile: the host's application profile. The library
+// names no member; it compares with default and casts numbers, so only the default is written.
+namespace Utility
+{
+    public enum ApplicationProfile
+    {
+        Default = 0,
+    }
+}
