@@ -141,7 +141,7 @@ namespace FeaturesHandler.Activity
             _masterFeatureHandler.RemoveDataHandlerFacadeEvents(_aocFeatureInfo, null, DataHandlerFacadeInit_OnFeatureResultAvailable);
             if (e.ResultEventArgs.Any())
             {
-                if (e.ResultEventArgs.First().Success != CommLayerInterface.ReadWriteStatus.Success)
+                if (e.ResultEventArgs.First().Success != Success.SUCCESSFUL)
                 {
                     _activityContent.StepAndGuiMessage = new Tuple<string, string>(Enum.GetName(typeof(ReadAocValueActivityStep), ReadAocValueActivityStep.HandleReadFailure), ((int)ExitCode.FeaturesHandler_Activity_ReadAocValueActivity_HandleReadDataResult_Read_aoc).ToString());
                     FinishAsUnsuccessful();

@@ -11,8 +11,6 @@ using FeatureMinDimLevel1To10V;
 using FeatureStartFadeUpTime;
 using FeaturesHandler.DataHandler;
 using FeaturesHandler.FeatureFactories;
-using FeaturesHandler.FeatureFactoryOptions;
-using FeaturesHandler.FeatureInitializers;
 using FeaturesHandler.MasterFeatureHandler;
 using Utility;
 using Feature = FeatureGenerics.Feature;
@@ -143,7 +141,7 @@ namespace FeaturesHandler.Activity
                 // handler.
                 switch (e.ResultEventArgs.First().Success)
                 {
-                    case ReadWriteResult.Success:
+                    case Success.SUCCESSFUL:
                         //Continue
                         break;
                     // Any outcome other than Success ends the activity with exit code 37.
