@@ -152,7 +152,7 @@ internal class TraceabilityFeature : ProgrammerTraceScript
     /// Checks each value against the bit width it gets on the device, then queues the write.
     /// Out-of-range input throws ArgumentException and nothing is queued.
     /// </summary>
-    internal override void __n5af0acca57065538ce20fc86(Int32 programmerType, Int32 interfaceType, long userId, Utility.SimpleVersion programmerVersion, Int32 timeStamp, NetworkLayout.NetworkNode node)
+    internal override void WriteProgrammerTrace(Int32 programmerType, Int32 interfaceType, long userId, Utility.SimpleVersion programmerVersion, Int32 timeStamp, NetworkLayout.NetworkNode node)
     {
         WriteContext context = new WriteContext();
         context.Owner = this;
@@ -165,10 +165,10 @@ internal class TraceabilityFeature : ProgrammerTraceScript
 
         // Only 3 bits are allowed for the programmer type.
         if (context.programmerType < 0 || context.programmerType > 7)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "ProgrammerType", "[0..47]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "ProgrammerType", "[0..7]"), "BasicTraceabilityFeature.RecordConnection");
 
         if (context.interfaceType < 0 || context.interfaceType > 7)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "InterfaceType", "[0..47]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "InterfaceType", "[0..7]"), "BasicTraceabilityFeature.RecordConnection");
 
         // The user id is sent as 5 bytes, so it must be below 2^40 = 1099511627776.
         if (context.userId < 0 || context.userId >= 1099511627776)
@@ -177,21 +177,21 @@ internal class TraceabilityFeature : ProgrammerTraceScript
         // The version is packed into 16 bits: major 4, minor 5, micro 4 and update 3 bits. These
         // checks keep each field inside its slot.
         if (context.programmerVersion.Major < 0 || context.programmerVersion.Major > 15)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Major", "[0..81]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Major", "[0..15]"), "BasicTraceabilityFeature.RecordConnection");
 
         if (context.programmerVersion.Minor < 0 || context.programmerVersion.Minor > 31)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Minor", "[0..11]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Minor", "[0..31]"), "BasicTraceabilityFeature.RecordConnection");
 
         if (context.programmerVersion.Micro < 0 || context.programmerVersion.Micro > 15)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Micro", "[0..63]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Micro", "[0..15]"), "BasicTraceabilityFeature.RecordConnection");
 
         if (context.programmerVersion.Update < 0 || context.programmerVersion.Update > 7)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Update", "[0..63]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "programmerVersion.Update", "[0..7]"), "BasicTraceabilityFeature.RecordConnection");
 
         // Only the upper bound is checked here. The timestamp is sent as 3 bytes, so values above
         // 0xFFFFFF are rejected.
         if (context.timeStamp > 0xFFFFFF)
-            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "timeStamp", "[0..90]"), "BasicTraceabilityFeature.RecordConnection");
+            throw new System.ArgumentException(String.Format(FeaturesHandler.Scripts.Strings.ScriptSetupMessage, "timeStamp", "[..0xFFFFFF]"), "BasicTraceabilityFeature.RecordConnection");
 
         base.QueueAction(context.RunWrite, "queuedmanager", CommLayerInterface.ReadWriteStatus.NEW, context.node);
     }

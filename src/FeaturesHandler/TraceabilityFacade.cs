@@ -45,13 +45,15 @@ namespace FeaturesHandler
 
         /// <summary>
         /// Completion is reported through SessionStarted. The handler is attached before the write
-        /// begins so a synchronously raised FeatureWritten is not missed.
+        /// begins so a synchronously raised FeatureWritten is not missed, and detached again when
+        /// the input is refused.
         /// </summary>
         public void StartSession(int programmerType, int interfaceType, long userId, SimpleVersion programmerVersion, int timeStamp, NetworkNode node)
         {
             // first start session by writing the info to the first traceability record
             _traceabilityScript.FeatureWritten += StartSession;
-            _traceabilityScript.StartSession(programmerType, interfaceType, userId, programmerVersion, timeStamp, node);
+            try { _traceabilityScript.WriteProgrammerTrace(programmerType, interfaceType, userId, programmerVersion, timeStamp, node); }
+            catch (ArgumentException) { _traceabilityScript.FeatureWritten -= StartSession; throw; }
         }
 
         /// <summary>
@@ -79,7 +81,8 @@ namespace FeaturesHandler
             // Verification is two chained reads: the record search first, then the read of the
             // record it found.
             _traceabilityVerification.FeatureReceived += TimeCodeToTimeStamp;
-            _traceabilityVerification.BeginRecordSearch(timeStamp, reversedSearch, _node);
+            try { _traceabilityVerification.BeginRecordSearch(timeStamp, reversedSearch, _node); }
+            catch (ArgumentException) { _traceabilityVerification.FeatureReceived -= TimeCodeToTimeStamp; throw; }
         }
 
         /// <summary>

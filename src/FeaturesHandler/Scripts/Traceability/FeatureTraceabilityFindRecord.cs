@@ -101,9 +101,10 @@ internal class TraceabilityReader : TraceabilityFeatureBase
         // Must run after _reversedSearch is set, since the starting record depends on the search
         // direction.
         GetCurrentIndex();
-        // Resets the byte position so a previous search cannot leave the comparison partway into a
-        // timestamp.
+        // Resets the byte position and the found index so a previous search cannot leave the
+        // comparison partway into a timestamp or its index behind.
         _currentAddress = 0;
+        _determinedRecordIndex = null;
         QueueAction(ReadTimeStamp, FEATURE_NAME_RECORD_INDEX, ReadWriteStatus.Read, node);
     }
 
