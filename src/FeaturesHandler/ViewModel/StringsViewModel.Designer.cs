@@ -269,5 +269,11 @@ namespace FeaturesHandler.ViewModel
                 return Resources.GetString(StringLookup.alp(29041), resourceCulture);
             }
         }
+
+        internal static string arg {
+            get {
+                return Resources.GetString("arg", resourceCulture);
+            }
+        }
     }
 }
