@@ -143,8 +143,9 @@ namespace FeatureGenerics.DataHandler
                         Type type = ValueType(parameter.Value);
                         if (type == null || !data.ItemData.TryGetValue(parameter.Key, out FeatureItemData item)) continue;
                         object value = item.FeatureData.Rows[0][0];
+                        Type plain = Nullable.GetUnderlyingType(type) ?? type;
                         parameter.Value.GetType().GetProperty("Value").SetValue(parameter.Value,
-                            value is DBNull ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, System.Globalization.CultureInfo.InvariantCulture));
+                            value is DBNull ? null : plain.IsEnum ? Enum.ToObject(plain, value) : Convert.ChangeType(value, plain, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommLayer;
+using DevLayer;
+using FeatureAoc;
+using FeatureGenerics;
+using FeatureGenerics.DataHandler;
+using FeaturesHandler;
+using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.Privileges;
+using Utility;
+using Xunit;
+
+namespace FeaturesHandler.Tests
+{
+    /// <summary>Part 2, the start: feature list (job 1), infos (job 2), one feature's read/write/verify (job 3), Coded Mains (job 20).</summary>
+    [Collection("CommunicationStandIn")]
+    public class StartTests
+    {
+        private const int Address = 21;
+        private const ushort AocBank = 0xC920;
+        private static CommunicationManager Comm => CommunicationManager.Instance;
+
+        public StartTests()
+        {
+            Comm.Clear();
+        }
+
+        private static List<ResultEventArgs> Collect(IFeatureDataHandlerFacade facade)
+        {
+            var results = new List<ResultEventArgs>();
+            facade.ReadDone += (s, e) => results.Add(e);
+            facade.WriteDone += (s, e) => results.Add(e);
+            facade.VerifyDone += (s, e) => results.Add(e);
+            return results;
+        }
+
+        private static IFeatureInfo AocInfo(FeaturePrivileges privileges)
+        {
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc);
+            return TestDevice.BuildInfos(device, privileges, FeatureSet.Aoc).Single();
+        }
+
+        // Job 1
+
+        [Fact]
+        public void FeatureList_UnderTheRealLicence_IsEmpty()
+        {
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+
+            List<IFeatureInfo> infos = FeatureFactoryFactory.GetFeatureFactory().InitializeFeatures(device.Features, device);
+
+            Assert.Empty(infos);
+        }
+
+        [Fact]
+        public void BuildFeatureGroup_GivesOneInfoPerReportedFeatureWithAPlugin_InTheGroupsOrder()
+        {
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.Lcu2070, FeatureSet.OccupancyDaylight);
+            var infos = new List<IFeatureInfo>();
+
+            new WorkflowFeatureFactory().BuildFeatureGroup(
+                new List<IFeatures> { FeatureSet.FieldTaskTuning, FeatureSet.OccupancyDaylight, FeatureSet.Lcu2070, FeatureSet.Aoc },
+                ref infos, device.Features, new TestPrivileges());
+
+            Assert.Equal(new[] { FeatureSet.OccupancyDaylight.FeatureId, FeatureSet.Aoc.FeatureId }, infos.Select(i => i.Feature.FeatureId));
+            Assert.IsType<AocViewModel>(infos[1].ViewModel);
+        }
+
+        // Job 2
+
+        [Fact]
+        public void InitViewModelsAndDataHandlers_GivesEachInfoItsScriptAndNodes()
+        {
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+
+            Assert.Equal(2, infos.Count);
+            Assert.All(infos, info =>
+            {
+                Assert.NotNull(info.ScriptHandler.Script);
+                Assert.Equal(device.Node, info.ScriptHandler.ReadNode);
+                Assert.Equal(device.Node, info.ScriptHandler.WriteNode);
+            });
+        }
+
+        [Fact]
+        public void InitViewModelsAndDataHandlers_LeavesAFeatureTheDeviceLacksWithoutScript()
+        {
+            StandInDevice full = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+            var infos = new List<IFeatureInfo>();
+            new WorkflowFeatureFactory().BuildFeatureGroup(new List<IFeatures> { FeatureSet.Aoc, FeatureSet.OccupancyDaylight },
+                ref infos, full.Features, new TestPrivileges());
+
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(TestDevice.Create(Address + 1, FeatureSet.Aoc), infos);
+
+            Assert.NotNull(infos[0].ScriptHandler.Script);
+            Assert.Null(infos[1].ScriptHandler.Script);
+            Assert.Null(infos[1].ScriptHandler.ReadNode);
+        }
+
+        // Job 3
+
+        [Fact]
+        public void Facade_WritesReadsBackAndVerifiesOnTheCommunicationStandIn()
+        {
+            IFeatureInfo info = AocInfo(new TestPrivileges());
+            var model = (AocViewModel)info.ViewModel;
+            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
+
+            model.FeatureEnabled = true;
+            model.AocValue.Value = 700;
+            info.DataHandlerFacade.Write();
+            Comm.ProcessQueue();
+            Assert.Equal(new byte[] { 1, 0x02, 0xBC }, Comm.GetBytes(Address, AocBank, 0, 3));
+
+            model.AocValue.Value = 5;
+            info.DataHandlerFacade.Read();
+            Comm.ProcessQueue();
+            Assert.Equal(700, model.AocValue.Value);
+
+            info.DataHandlerFacade.Verify();
+            Comm.ProcessQueue();
+
+            Assert.Equal(new[] { Success.SUCCESSFUL, Success.SUCCESSFUL, Success.SUCCESSFUL }, results.Select(r => r.Success));
+            Assert.Equal(FeatureSet.Aoc.FeatureId, results.Last().FeatureName);
+        }
+
+        [Fact]
+        public void WriteAndVerify_EndsOnceAsSuccess()
+        {
+            IFeatureInfo info = AocInfo(new TestPrivileges());
+            ((AocViewModel)info.ViewModel).AocValue.Value = 350;
+            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
+
+            info.DataHandlerFacade.WriteAndVerify();
+            Comm.ProcessQueue();
+
+            ResultEventArgs result = Assert.Single(results);
+            Assert.Equal(Success.SUCCESSFUL, result.Success);
+            Assert.Equal(CommunicationAction.ReadingAfterWriting, result.CommunicationAction);
+        }
+
+        [Fact]
+        public void Verify_FailsWhenTheDeviceHoldsOtherValues()
+        {
+            IFeatureInfo info = AocInfo(new TestPrivileges());
+            ((AocViewModel)info.ViewModel).AocValue.Value = 350;
+            Comm.SetBytes(Address, AocBank, 1, 0x01, 0x00);
+            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
+
+            info.DataHandlerFacade.Verify();
+            Comm.ProcessQueue();
+
+            Assert.Equal(Success.CommunicationError, Assert.Single(results).Success);
+        }
+
+        [Fact]
+        public void Read_ThePrivilegesDeny_EndsInAnErrorNamingTheFeature()
+        {
+            var privileges = new TestPrivileges();
+            privileges.Denied.UnionWith(new[] { FeatureOperation.READ, FeatureOperation.READ_GROUP });
+            IFeatureInfo info = AocInfo(privileges);
+            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
+
+            info.DataHandlerFacade.Read();
+            Comm.ProcessQueue();
+
+            ResultEventArgs result = Assert.Single(results);
+            Assert.Equal(Success.CommunicationError, result.Success);
+            Assert.Equal(FeatureSet.Aoc.FeatureId, result.FeatureName);
+            Assert.Equal(0, Comm.PendingJobs);
+        }
+
+        [Fact]
+        public void SetFeatureData_LoadsValidDataIntoTheModel_AndRefusesInvalidData()
+        {
+            IFeatureInfo info = AocInfo(new TestPrivileges());
+            var model = (AocViewModel)info.ViewModel;
+            var source = new AocViewModel(1);
+            source.AocValue.Value = 900;
+            FeatureData data = FeaturePluginLoader.FindPlugin(FeatureSet.Aoc.FeatureId).GetDataHandler(source).GetFeatureData(true);
+
+            Assert.True(info.DataHandlerFacade.SetFeatureData(data, true));
+            Assert.Equal(900, model.AocValue.Value);
+
+            data.ItemData[nameof(AocViewModel.AocValue)].FeatureData.Rows[0][0] = 99999;
+            Assert.False(info.DataHandlerFacade.SetFeatureData(data, true));
+            Assert.Equal(900, model.AocValue.Value);
+        }
+
+        [Fact]
+        public void FeatureInfo_WithoutScriptOrFileHandler_BuildsAFacadeThatRefusesReading()
+        {
+            var info = new FeatureInfo(null, FeatureSet.Aoc, new AocViewModel(1), new FeatureSettings(FeatureSet.Aoc.FeatureId, 1), new TestPrivileges());
+
+            Assert.False(info.DataHandlerFacade.CanRead);
+            Assert.True(((FeatureDataHandlerFacade)info.DataHandlerFacade).IsDataValidForSaving());
+        }
+
+        // Job 20
+
+        [Fact]
+        public void CodedMains_IsRemovedFromTheInterfaces_UnderTheRealLicence()
+        {
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.CodedMains, FeatureSet.ControlsInterfaceSelection);
+            device.Properties.AvailableInterfaces = new List<string> { "A", FeatureSet.CodedMains.FeatureId, "B" };
+            device.FeatureParameters[FeatureSet.ControlsInterfaceSelection.FeatureId] =
+                new Dictionary<string, string> { { "AvailableInterfaces", "A," + FeatureSet.CodedMains.FeatureId + ",B" } };
+
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, new List<IFeatureInfo>());
+
+            Assert.Equal(new[] { "A", "B" }, device.Properties.AvailableInterfaces);
+            Assert.Equal("A,B", device.GetFeatureParameters(FeatureSet.ControlsInterfaceSelection.FeatureId)["AvailableInterfaces"]);
+        }
+    }
+}
