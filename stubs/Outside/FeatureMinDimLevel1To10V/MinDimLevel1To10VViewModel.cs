@@ -1,0 +1,29 @@
+// Stand-in for the outside plugin view model FeatureMinDimLevel1To10V.MinDimLevel1To10VViewModel:
+// the minimum dim level of the 1-10 V interface (percent) and whether dimming goes on to off.
+// Parameter keys are the feature-file item names of the feature.
+using FeatureGenerics.ViewModel;
+using Utility;
+
+namespace FeatureMinDimLevel1To10V
+{
+    public class MinDimLevel1To10VViewModel : FeatureViewModel
+    {
+        public MinDimLevel1To10VViewModel(int featureVersion)
+            : base(FeatureSet.MinDimLevelOneToTenVolt.FeatureId, FeatureSet.MinDimLevelOneToTenVolt.LongName, featureVersion)
+        {
+            InitializeParameterDictionary();
+        }
+
+        public Parameter<int> LightLevel => (Parameter<int>)Parameters[FeatureSet.MinDimLevelOneToTenVolt.MinDimLevel];
+
+        public Parameter<bool> EnabledDimToOff => (Parameter<bool>)Parameters[FeatureSet.MinDimLevelOneToTenVolt.EnabledDimToOff];
+
+        public override void InitializeParameterDictionary()
+        {
+            string level = FeatureSet.MinDimLevelOneToTenVolt.MinDimLevel;
+            string dimToOff = FeatureSet.MinDimLevelOneToTenVolt.EnabledDimToOff;
+            Parameters[level] = new Parameter<int>(level, level) { Min = 0, Max = 100, Unit = "%" };
+            Parameters[dimToOff] = new Parameter<bool>(dimToOff, dimToOff);
+        }
+    }
+}
