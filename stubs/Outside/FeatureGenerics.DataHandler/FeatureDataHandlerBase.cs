@@ -117,9 +117,9 @@ namespace FeatureGenerics.DataHandler
             if (Model.HasEnabled) AddItem(data, EnabledItemName, typeof(bool), Model.FeatureEnabled);
             foreach (KeyValuePair<string, Parameter> parameter in Model.Parameters)
             {
-                Type type = ValueType(parameter.Value);
+                Type type = PlainValueType(parameter.Value);
                 if (type == null) continue;
-                AddItem(data, parameter.Key, type, parameter.Value.GetType().GetProperty("Value").GetValue(parameter.Value));
+                AddItem(data, parameter.Key, type, parameter.Value.ObjectValue);
             }
             return data;
         }
@@ -140,11 +140,13 @@ namespace FeatureGenerics.DataHandler
                 {
                     foreach (KeyValuePair<string, Parameter> parameter in model.Parameters)
                     {
-                        Type type = ValueType(parameter.Value);
+                        Type type = PlainValueType(parameter.Value);
                         if (type == null || !data.ItemData.TryGetValue(parameter.Key, out FeatureItemData item)) continue;
                         object value = item.FeatureData.Rows[0][0];
-                        parameter.Value.GetType().GetProperty("Value").SetValue(parameter.Value,
-                            value is DBNull ? null : Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, System.Globalization.CultureInfo.InvariantCulture));
+                        Type plain = Nullable.GetUnderlyingType(type) ?? type;
+                        parameter.Value.ObjectValue = value is DBNull ? null
+                            : plain.IsEnum ? Enum.ToObject(plain, value)
+                            : Convert.ChangeType(value, plain, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -157,18 +159,13 @@ namespace FeatureGenerics.DataHandler
             return model;
         }
 
-        private static Type ValueType(Parameter parameter)
+        /// <summary>The value type of a parameter saved as one item (a number, bool, enum or text), else null.</summary>
+        private static Type PlainValueType(Parameter parameter)
         {
-            for (Type type = parameter.GetType(); type != null; type = type.BaseType)
-            {
-                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Parameter<>))
-                {
-                    Type valueType = type.GetGenericArguments()[0];
-                    Type plain = Nullable.GetUnderlyingType(valueType) ?? valueType;
-                    return plain.IsPrimitive || plain == typeof(string) || plain == typeof(decimal) || plain.IsEnum ? valueType : null;
-                }
-            }
-            return null;
+            Type type = parameter.ValueType;
+            if (type == null) return null;
+            Type plain = Nullable.GetUnderlyingType(type) ?? type;
+            return plain.IsPrimitive || plain == typeof(string) || plain == typeof(decimal) || plain.IsEnum ? type : null;
         }
 
         private static void AddItem(FeatureData data, string name, Type type, object value)

@@ -92,6 +92,16 @@ namespace FeatureGenerics.ViewModel
         /// <summary>The value as text (for export and logs).</summary>
         public abstract string ValueText { get; }
 
+        /// <summary>The type of the value (null for a parameter without a single value).</summary>
+        public virtual Type ValueType => null;
+
+        /// <summary>The value as an object (for the data-handler and plugin bases).</summary>
+        public virtual object ObjectValue
+        {
+            get { return null; }
+            set { }
+        }
+
         /// <summary>Sets the status back to valid and checks the value against its limits.</summary>
         public virtual void Validate()
         {
@@ -174,6 +184,14 @@ namespace FeatureGenerics.ViewModel
         }
 
         public override string ValueText => Convert.ToString(_value, CultureInfo.InvariantCulture) ?? string.Empty;
+
+        public override Type ValueType => typeof(T);
+
+        public override object ObjectValue
+        {
+            get { return _value; }
+            set { Value = (T)value; }
+        }
 
         public static explicit operator T(Parameter<T> parameter)
         {

@@ -69,8 +69,7 @@ namespace FeaturePlugins
                 }
                 MemoryBankField field = Layout.Fields.First(f => f.Key == column.ColumnName);
                 if (!TempModel.Parameters.TryGetValue(field.Key, out Parameter parameter)) continue;
-                var valueProperty = parameter.GetType().GetProperty("Value");
-                valueProperty.SetValue(parameter, field.Decode(data, valueProperty.PropertyType));
+                parameter.ObjectValue = field.Decode(data, parameter.ValueType);
             }
         }
 
@@ -78,7 +77,7 @@ namespace FeaturePlugins
         {
             if (!model.Parameters.TryGetValue(key, out Parameter parameter))
                 throw new ArgumentException("No parameter " + key, nameof(key));
-            return parameter.GetType().GetProperty("Value").GetValue(parameter);
+            return parameter.ObjectValue;
         }
     }
 }
