@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ActivitiesInterface;
+using CommLayer;
+using CommLayer.InterfaceProxy;
+using DevLayer;
+using DeviceLayerInterface;
+using FeatureAlo;
+using FeatureAloMin;
+using FeatureGenerics;
+using FeatureGenerics.FileHandler;
+using FeatureMinDimLevel1To10V;
+using FeaturesHandler.Activity;
+using FeaturesHandler.DataHandler;
+using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.MasterFeatureHandler;
+using NetworkLayout;
+using Utility;
+using Xunit;
+
+namespace FeaturesHandler.Tests
+{
+    /// <summary>
+    /// Part 3: bulk read, write, verify, write flags, handlers to write and the master feature
+    /// handlers, run through the activity engine on the communication stand-in. The feature infos
+    /// are built behind the licence with the test's own privileges.
+    /// </summary>
+    [Collection("CommunicationStandIn")]
+    public class ReadWriteTests : IDisposable
+    {
+        private static readonly ushort AloBank = FeatureAlo.AloPlugin.MemoryBank;
+        private static readonly ushort AloMinBank = FeatureAloMin.AloMinPlugin.MemoryBank;
+        private static readonly ushort MinDimBank = FeatureMinDimLevel1To10V.MinDimLevel1To10VPlugin.MemoryBank;
+
+        private readonly CommunicationManager _comm = CommunicationManager.Instance;
+        private EventHandler<MemoryWrittenEventArgs> _deviceBehaviour;
+
+        public ReadWriteTests()
+        {
+            _comm.Clear();
+        }
+
+        public void Dispose()
+        {
+            if (_deviceBehaviour != null) _comm.MemoryWritten -= _deviceBehaviour;
+            _comm.Clear();
+        }
+
+        [Fact]
+        public void BulkReadFillsTheViewModelsFromTheDeviceAndEndsSuccess()
+        {
+            StandInDevice device = Device(11, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            _comm.SetBytes(11, AloBank, 0, 1, 60);
+            _comm.SetBytes(11, AloMinBank, 0, 1, 20);
+            _comm.SetBytes(11, MinDimBank, 0, 1, 15, 1);
+            Content content = Content(device, Handlers(device));
+
+            ReadFeatureDataActivity read = new ReadFeatureDataActivity(content, false);
+            Run(read);
+
+            Assert.Equal(ExitCode.Success, content.LastExitCode);
+            Assert.IsType<SuccessPurpose>(read.DonePurpose);
+            AloViewModel alo = Model<AloViewModel>(content, FeatureSet.Alo);
+            Assert.True(alo.FeatureEnabled);
+            Assert.Equal(60, alo.AloValue.Value);
+            Assert.Equal(20, Model<AloMinViewModel>(content, FeatureSet.AloMin).AloMinValue.Value);
+            MinDimLevel1To10VViewModel minDim = Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt);
+            Assert.Equal(15, minDim.LightLevel.Value);
+            Assert.True(minDim.EnabledDimToOff.Value);
+        }
+
+        [Fact]
+        public void BulkReadWithoutHandlersFailsAndAnUnansweredReadEndsAsReadError()
+        {
+            StandInDevice device = Device(12, FeatureSet.MinDimLevelOneToTenVolt);
+            Content empty = Content(device, new LinkedList<IMasterFeatureHandler>());
+
+            ReadFeatureDataActivity read = new ReadFeatureDataActivity(empty, false);
+            Run(read);
+
+            // The device entry holds no feature to read: the run stops before any handler.
+            Assert.True(read.FinishedUnsuccessful);
+            Assert.Equal(ExitCode.ReadFailure, empty.LastExitCode);
+            Assert.Equal(nameof(ReadFeatureDataActivityStep.ReadingFeatures), empty.StepAndGuiMessage.Item1);
+
+            Content content = Content(device, Handlers(device));
+            _comm.MissingNodes.Add(12);
+            read = new ReadFeatureDataActivity(content, false);
+            Run(read);
+
+            // The script handler raises NOT_SUCCESSFUL with its message: the read ends as ReadError.
+            Assert.True(read.FinishedUnsuccessful);
+            Assert.Equal(ExitCode.ReadError, content.LastExitCode);
+            Assert.Equal(nameof(ReadFeatureDataActivityStep.AllFeaturesRead), content.StepAndGuiMessage.Item1);
+            Assert.Equal(DataHandlerStrings.ResourceText01, content.StepAndGuiMessage.Item2);
+        }
+
+        [Fact]
+        public void WriteSendsTheSelectedFeaturesAndListsThemAsWritten()
+        {
+            StandInDevice device = Device(13, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            _comm.SetBytes(13, AloMinBank, 0, 1, 20);
+            Content content = Content(device, Handlers(device));
+            AloViewModel alo = Model<AloViewModel>(content, FeatureSet.Alo);
+            alo.FeatureEnabled = true;
+            alo.AloValue.Value = 70;
+            Info(content, FeatureSet.AloMin).Selected = false;
+            Info(content, FeatureSet.MinDimLevelOneToTenVolt).Selected = false;
+            Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 40;
+
+            WriteFeatureDataActivity write = new WriteFeatureDataActivity(content, false);
+            Run(write);
+
+            // ALO (not below the ALO-min of the device) is written; a good result is a success.
+            Assert.Equal(ExitCode.Success, content.LastExitCode);
+            Assert.IsType<SuccessPurpose>(write.DonePurpose);
+            Assert.Equal(new byte[] { 1, 70 }, _comm.GetBytes(13, AloBank, 0, 2));
+            Assert.Contains(Info(content, FeatureSet.Alo), content.FeaturesWrittenToDevice);
+            // The unselected feature is neither sent nor listed.
+            Assert.Equal(new byte[3], _comm.GetBytes(13, MinDimBank, 0, 3));
+            Assert.DoesNotContain(Info(content, FeatureSet.MinDimLevelOneToTenVolt), content.FeaturesWrittenToDevice);
+        }
+
+        [Fact]
+        public void WriteAndVerifyReportsAValueTheDeviceDidNotKeep()
+        {
+            StandInDevice device = Device(14, FeatureSet.MinDimLevelOneToTenVolt);
+            Content content = Content(device, Handlers(device));
+            content.WriteAndVerify = true;
+            Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
+            // A device that keeps a lower level than the one written.
+            _deviceBehaviour = (s, e) =>
+            {
+                if (e.MemoryBank == MinDimBank && e.Addr == 1) _comm.SetBytes(14, MinDimBank, 1, 29);
+            };
+            _comm.MemoryWritten += _deviceBehaviour;
+
+            WriteFeatureDataActivity write = new WriteFeatureDataActivity(content, false);
+            Run(write);
+
+            Assert.True(write.FinishedUnsuccessful);
+            Assert.Equal(ExitCode.FailedToWriteFeatures, content.LastExitCode);
+            Assert.Equal(nameof(WriteFeatureDataActivityStep.SaveToFile), content.StepAndGuiMessage.Item1);
+            Assert.Equal(DataHandlerStrings.ResourceText05, content.StepAndGuiMessage.Item2);
+        }
+
+        [Fact]
+        public void VerifyEndsSuccessOnTheWrittenValuesAndErrorWhenAByteDiffers()
+        {
+            StandInDevice device = Device(15, FeatureSet.MinDimLevelOneToTenVolt);
+            Content content = Content(device, Handlers(device));
+            Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
+            Run(new WriteFeatureDataActivity(content, false));
+            Assert.Equal(ExitCode.Success, content.LastExitCode);
+            content.WriteAndVerify = true;
+
+            VerifyFeatureDataActivity verify = new VerifyFeatureDataActivity(content, false);
+            Run(verify);
+
+            Assert.Equal(ExitCode.Success, content.LastExitCode);
+            Assert.IsType<SuccessPurpose>(verify.DonePurpose);
+
+            _comm.SetBytes(15, MinDimBank, 1, 31);
+            Run(verify);
+
+            Assert.True(verify.FinishedUnsuccessful);
+            Assert.Equal(ExitCode.Error, content.LastExitCode);
+            Assert.Equal(nameof(VerifyFeatureDataActivityStep.Fail), content.StepAndGuiMessage.Item1);
+        }
+
+        [Fact]
+        public void WriteFlagsPassTheBanksOfTheUnselectedFeaturesToTheDirtyBytesProxy()
+        {
+            StandInDevice device = Device(16, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            Content content = Content(device, Handlers(device));
+            Info(content, FeatureSet.MinDimLevelOneToTenVolt).Selected = false;
+
+            SetFeatureWriteFlagsActivity flags = new SetFeatureWriteFlagsActivity(content, false);
+            Run(flags);
+
+            Assert.IsType<SuccessPurpose>(flags.DonePurpose);
+            Assert.Equal(new[] { MinDimBank }, DirtyBytesProxy.Flags[16].Readable);
+            Assert.Equal(new[] { AloBank, AloMinBank, MinDimBank }, DirtyBytesProxy.Flags[16].Writable.OrderBy(b => b));
+
+            // An invalid bank outside the unselected features' banks stops the activity.
+            content.InvalidDirtyBitsMemoryBanks.Add(AloBank);
+            Run(flags);
+
+            Assert.True(flags.FinishedUnsuccessful);
+            Assert.Equal(ExitCode.FeatureMemorybankMismath120, content.LastExitCode);
+        }
+
+        [Fact]
+        public void FeaturesToWriteAreRefusedByTheLicenceOrNotSupportedWithoutValues()
+        {
+            StandInDevice readDevice = Device(17, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice writeDevice = Device(18, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            Content content = Content(readDevice, null);
+            content.WriteDevice = writeDevice;
+            content.AocValueToWrite = 50;
+            content.LightLevelToWrite = 10;
+
+            InitializeFeaturesToWriteActivity init = new InitializeFeaturesToWriteActivity(content, false);
+            Run(init);
+
+            // The workflow factory asks the real licence, which shows no feature: the write device
+            // gets an empty handler list.
+            Assert.IsType<SuccessPurpose>(init.DonePurpose);
+            Assert.Empty(Assert.Single(content.DeviceFeatures, d => d.Key == writeDevice).Value);
+
+            content.AocValueToWrite = null;
+            content.LightLevelToWrite = null;
+            Run(init);
+
+            Assert.True(init.FinishedUnsuccessful);
+            Assert.Equal(nameof(InitializeFeaturesToWriteStep.HandleFeaturesErrors), content.StepAndGuiMessage.Item1);
+            Assert.Equal(((long)ExitCode.FeaturesNotSupported).ToString(), content.StepAndGuiMessage.Item2);
+        }
+
+        [Fact]
+        public void HandlersBehindTheLicenceWriteTheLevelToTheWriteDevice()
+        {
+            StandInDevice readDevice = Device(19, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice writeDevice = Device(20, FeatureSet.MinDimLevelOneToTenVolt);
+            List<IFeatureInfo> infos = Infos(readDevice);
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(readDevice, infos, readDevice.Node, writeDevice.Node);
+            IMasterFeatureHandler handler = MasterFeatureHandlerFactory.CreateMasterFeatureHandler(infos, infos);
+            ((MinDimLevel1To10VViewModel)infos[0].ViewModel).LightLevel.Value = 10;
+            Content content = Content(readDevice, new LinkedList<IMasterFeatureHandler>(new[] { handler }));
+
+            Run(new WriteFeatureDataActivity(content, false));
+
+            Assert.Equal(ExitCode.Success, content.LastExitCode);
+            Assert.Equal(10, _comm.GetBytes(20, MinDimBank, 1, 1)[0]);
+            Assert.Equal(0, _comm.GetBytes(19, MinDimBank, 1, 1)[0]);
+        }
+
+        [Fact]
+        public void BuilderMergesOccupancyDaylightAndTaskTuningFromTheVersionTheFactoryMerges()
+        {
+            var version1 = new List<IFeatureSettings> { new FeatureSettings(FeatureSet.OccupancyDaylight.FeatureId, 1), new FeatureSettings(FeatureSet.FieldTaskTuning.FeatureId, 1) };
+            var version2 = new List<IFeatureSettings> { new FeatureSettings(FeatureSet.OccupancyDaylight.FeatureId, 2), new FeatureSettings(FeatureSet.FieldTaskTuning.FeatureId, 1) };
+
+            FeatureHandlerBuilder.EnsureRequiredFeatureSettings(version1);
+            FeatureHandlerBuilder.EnsureRequiredFeatureSettings(version2);
+
+            Assert.Equal(2, version1.Count);
+            Assert.Equal(new FeatureSettings(FeatureSet.FttOsdh.FeatureId, 1), Assert.Single(version2));
+        }
+
+        [Fact]
+        public void AloBelowAloMinIsRefusedWithItsMessageAndWritesNothing()
+        {
+            StandInDevice device = Device(21, FeatureSet.Alo, FeatureSet.AloMin);
+            _comm.SetBytes(21, AloBank, 0, 1, 60);
+            _comm.SetBytes(21, AloMinBank, 0, 1, 50);
+            Content content = Content(device, Handlers(device));
+            Model<AloViewModel>(content, FeatureSet.Alo).AloValue.Value = 40;
+            Info(content, FeatureSet.AloMin).Selected = false;
+            List<ResultEventArgs> results = new List<ResultEventArgs>();
+            content.DeviceFeatures[device].First.Value.ActionDone += (s, e) => results.AddRange(e.ResultEventArgs);
+
+            WriteFeatureDataActivity write = new WriteFeatureDataActivity(content, false);
+            Run(write);
+
+            Assert.Equal(ExitCode.FailedToWriteFeatures, content.LastExitCode);
+            ResultEventArgs refused = Assert.Single(results);
+            Assert.Equal(Success.Fail, refused.Success);
+            Assert.Equal(MasterFeatureHandlerStrings.AloValueLowerThenAloMinValue, refused.Message);
+            Assert.Equal(new byte[] { 1, 60 }, _comm.GetBytes(21, AloBank, 0, 2));
+        }
+
+        /// <summary>Runs the activity as the host does: the device answers while the queue is processed.</summary>
+        private void Run(ActivitiesInterface.Activity activity)
+        {
+            activity.Run(0);
+            _comm.ProcessQueue();
+            Assert.True(activity.IsFinished);
+            Assert.Equal(1, activity.FinishCount);
+        }
+
+        private static StandInDevice Device(int address, params IFeatures[] features)
+        {
+            return new StandInDevice(new NetworkNode(address), features.Select(f => (IFeatureSettings)new FeatureSettings(f.FeatureId, 1)));
+        }
+
+        /// <summary>The device's feature infos, built by the factory's feature group with the test's privileges.</summary>
+        private static List<IFeatureInfo> Infos(StandInDevice device)
+        {
+            var infos = new List<IFeatureInfo>();
+            List<IFeatures> features = new List<IFeatures> { FeatureSet.Aoc, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt };
+            new WorkflowFeatureFactory().BuildFeatureGroup(features, ref infos, device.Features, new AllowAll());
+            return infos;
+        }
+
+        /// <summary>One master feature handler per feature, as the host's workflow builds them.</summary>
+        private static LinkedList<IMasterFeatureHandler> Handlers(StandInDevice device)
+        {
+            List<IFeatureInfo> infos = Infos(device);
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos);
+            var handlers = new LinkedList<IMasterFeatureHandler>();
+            foreach (IFeatureInfo info in infos)
+            {
+                IMasterFeatureHandler handler = MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { info }, infos);
+                if (handler != null) handlers.AddLast(handler);
+            }
+            return handlers;
+        }
+
+        private static Content Content(StandInDevice device, LinkedList<IMasterFeatureHandler> handlers)
+        {
+            return new Content
+            {
+                ReadDevice = device,
+                WriteDevice = device,
+                DeviceFeatures = handlers == null ? null : new Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> { { device, handlers } },
+            };
+        }
+
+        private static IFeatureInfo Info(Content content, IFeatures feature)
+        {
+            return content.DeviceFeatures.First().Value.SelectMany(h => h.FeatureInfos).Single(i => i.Feature.FeatureId == feature.FeatureId);
+        }
+
+        private static T Model<T>(Content content, IFeatures feature)
+        {
+            return (T)(object)Info(content, feature).ViewModel;
+        }
+
+        private sealed class AllowAll : FeaturePrivileges
+        {
+            public bool IsShowAllowedOnFeature(PrivilegeFeature feature) => true;
+
+            public bool IsOperationAllowedOnFeature(PrivilegeFeature feature, FeatureOperation operation) => true;
+        }
+
+        /// <summary>The host's content of the write workflow, shared by its activities.</summary>
+        private sealed class Content : ActivityContent, IReadFeatureDataActivityContent, IWriteFeatureDataActivityContent,
+            IVerifyFeatureDataActivityContent, ISetFeatureWriteFlagsActivityContent, IInitializeFeaturesToWriteActivityContent
+        {
+            public Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
+            public IDevice ReadDevice { get; set; }
+            public IDevice WriteDevice { get; set; }
+            public IFeaturesHandlerInitializers FeaturesHandlerInitializers { get; } = new FeaturesHandlerInitializers();
+            public SaveData FeatureConfigFileData { get; } = new SaveData();
+            public bool WriteAndVerify { get; set; }
+            public List<IFeatureInfo> FeaturesWrittenToDevice { get; set; } = new List<IFeatureInfo>();
+            public ICommunicationManager CommunicationManager => CommLayer.CommunicationManager.Instance;
+            public List<ushort> InvalidDirtyBitsMemoryBanks { get; } = new List<ushort>();
+            public int? AocValueToWrite { get; set; }
+            public int? LightLevelToWrite { get; set; }
+        }
+    }
+}
