@@ -18,6 +18,7 @@ namespace FeaturesHandler
     using FeatureStartFadeUpTime;
     using FeatureTouchAndDim;
     using FeatureWorkingHours;
+    using Languages;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -261,7 +262,7 @@ namespace FeaturesHandler
 
             // The check is on the input model's type, but the error is reported under the CLO-Lite
             // feature id, because CLO-Lite is the result being requested.
-            var convertCLOConfig = cloViewModel as CLOViewModel;
+            var convertCLOConfig = cloViewModel as CLOViewModelData;
 
             if (convertCLOConfig == null)
             {
@@ -864,24 +865,24 @@ namespace FeaturesHandler
 
             // Only an exactly empty string skips this. The first option whose text is contained in
             // the input wins, so the order of these checks decides which option an input that
-            // mentions several of them maps to. Only the first resistance entry is renamed.
+            // mentions several of them maps to.
             if (ntc != string.Empty)
             {
                 if (ntc.Contains(ScenarioModelLanguage.MtpIndoorNtc))
                 {
-                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.Ntc100K;
+                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.Ntc100K;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MTPIndoorResistorMode100R))
                 {
-                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.R100;
+                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.R100;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MtpIndoorRResistorMode))
                 {
-                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.RResistorMode;
+                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.RResistorMode;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MtpIndoorResistorMode))
                 {
-                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.ResistorMode;
+                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.ResistorMode;
                 }
                 else
                 {
