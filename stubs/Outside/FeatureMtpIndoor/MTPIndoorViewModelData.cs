@@ -47,8 +47,8 @@ namespace FeatureMtpIndoor
             Parameters["AvailableResistances"] = options;
             Parameters["SelectedResistance"] = new Parameter<string>("SelectedResistance", "Sensor", NtcOptions.Ntc100K);
             Parameters["LightEnginesEnabled"] = new Parameter<bool>("LightEnginesEnabled", "Light engines");
-            Parameters["BetaValue"] = new Parameter<int>("BetaValue", "NTC beta") { Min = 1000, Max = 10000, Unit = "K" };
-            Parameters["ResistanceValue"] = new Parameter<int>("ResistanceValue", "NTC resistance") { Min = 100, Max = 1000000, Unit = "Ohm" };
+            Parameters["BetaValue"] = new Parameter<int>("BetaValue", "NTC beta", 4000) { Min = 1000, Max = 10000, Unit = "K" };
+            Parameters["ResistanceValue"] = new Parameter<int>("ResistanceValue", "NTC resistance", 100000) { Min = 100, Max = 1000000, Unit = "Ohm" };
             Parameters["RStartDim"] = new Parameter<int>("RStartDim", "Resistance at start of dimming") { Min = 0, Max = 1000000, Unit = "Ohm" };
             Parameters["RStopDim"] = new Parameter<int>("RStopDim", "Resistance at stop of dimming") { Min = 0, Max = 1000000, Unit = "Ohm" };
             Parameters["DimLevel"] = new Parameter<int>("DimLevel", "Dim level") { Min = 0, Max = 100, Unit = "%" };

@@ -1,6 +1,6 @@
 // Stand-in plugin of FeatureMtpIndoor: builds its view model and keeps its values in memory bank
 // 0xC908 of the stand-in device (enabled flag at address 0, then the parameters).
-// The device's minimum dim level is the lowest dim level of the schedule.
+// The device's minimum dim level is the lowest (and the initial) dim level of the schedule.
 using DeviceLayerInterface;
 using DeviceLayerInterface.FeatureProperties;
 using FeatureGenerics.ViewModel;
@@ -26,6 +26,7 @@ namespace FeaturePlugins
             if (properties?.MinimumDimLevel != null && model != null)
             {
                 model.Schedule.DimLevel.Min = properties.MinimumDimLevel.Value;
+                model.Schedule.DimLevel.Value = properties.MinimumDimLevel.Value;
             }
         }
 
