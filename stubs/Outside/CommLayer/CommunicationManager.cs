@@ -135,6 +135,23 @@ namespace CommLayer
             }
         }
 
+        /// <summary>
+        /// Processes the queue on the calling thread until done() is true (checked after each pass)
+        /// or the time is up; between passes it waits briefly for jobs queued by other threads.
+        /// Returns done().
+        /// </summary>
+        public bool ProcessUntil(Func<bool> done, int timeoutMilliseconds = 10000)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (true)
+            {
+                ProcessQueue();
+                if (done()) return true;
+                if (clock.ElapsedMilliseconds >= timeoutMilliseconds) return done();
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
         /// <summary>Forgets all banks of all nodes and the missing nodes.</summary>
         public void Clear()
         {
