@@ -372,9 +372,6 @@ namespace FeaturesHandler
         /// </summary>
         private void HandleReadDone(object sender, ResultEventArgs resultEventArgs)
         {
-            // IN_PROGRESS only says the handler's steps are still pending; its final result follows.
-            if (resultEventArgs.Success == Success.IN_PROGRESS) return;
-
             if (_state != HandlerState.ReadingBeforeVerifyAfterWriting
                 && _state != HandlerState.ReadingBeforeVerify)
             {
@@ -407,9 +404,6 @@ namespace FeaturesHandler
         /// </summary>
         private void HandleWriteDone(object sender, ResultEventArgs resultEventArgs)
         {
-            // IN_PROGRESS only says the handler's steps are still pending; its final result follows.
-            if (resultEventArgs.Success == Success.IN_PROGRESS) return;
-
             if (_state != HandlerState.WritingBeforeVerify)
             {
                 HandleWriteDone(resultEventArgs);
