@@ -216,7 +216,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Read not finished yet!"); }
+            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Read not finished yet!"); }
         }
     }
 
@@ -254,7 +254,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Write not finished yet!"); }
+            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Write not finished yet!"); }
         }
     }
 
@@ -280,7 +280,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         List<string> pending = _dataHandler.FeaturesPending;
         lock (pending)
         {
-            if (_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Reset not finished yet!"); }
+            if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Reset not finished yet!"); }
         }
     }
     #endregion Public methods

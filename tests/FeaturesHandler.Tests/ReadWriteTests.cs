@@ -29,9 +29,10 @@ namespace FeaturesHandler.Tests
     [Collection("CommunicationStandIn")]
     public class ReadWriteTests : IDisposable
     {
-        private static readonly ushort AloBank = FeatureAlo.AloPlugin.MemoryBank;
-        private static readonly ushort AloMinBank = FeatureAloMin.AloMinPlugin.MemoryBank;
-        private static readonly ushort MinDimBank = FeatureMinDimLevel1To10V.MinDimLevel1To10VPlugin.MemoryBank;
+        // The banks of the stand-in plugins (byte 0: enabled, then the values; see stubs/Plugins).
+        private const ushort AloBank = 0xC911;
+        private const ushort AloMinBank = 0xC912;
+        private const ushort MinDimBank = 0xC913;
 
         private readonly CommunicationManager _comm = CommunicationManager.Instance;
         private EventHandler<MemoryWrittenEventArgs> _deviceBehaviour;
@@ -54,7 +55,7 @@ namespace FeaturesHandler.Tests
             _comm.SetBytes(11, AloBank, 0, 1, 60);
             _comm.SetBytes(11, AloMinBank, 0, 1, 20);
             _comm.SetBytes(11, MinDimBank, 0, 1, 15, 1);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
 
             ReadFeatureDataActivity read = new ReadFeatureDataActivity(content, false);
             Run(read);
@@ -74,7 +75,7 @@ namespace FeaturesHandler.Tests
         public void BulkReadWithoutHandlersFailsAndAnUnansweredReadEndsAsReadError()
         {
             StandInDevice device = Device(12, FeatureSet.MinDimLevelOneToTenVolt);
-            Content empty = Content(device, new LinkedList<IMasterFeatureHandler>());
+            WorkflowContent empty = Content(device, new LinkedList<IMasterFeatureHandler>());
 
             ReadFeatureDataActivity read = new ReadFeatureDataActivity(empty, false);
             Run(read);
@@ -84,7 +85,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(ExitCode.ReadFailure, empty.LastExitCode);
             Assert.Equal(nameof(ReadFeatureDataActivityStep.ReadingFeatures), empty.StepAndGuiMessage.Item1);
 
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             _comm.MissingNodes.Add(12);
             read = new ReadFeatureDataActivity(content, false);
             Run(read);
@@ -101,7 +102,7 @@ namespace FeaturesHandler.Tests
         {
             StandInDevice device = Device(13, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
             _comm.SetBytes(13, AloMinBank, 0, 1, 20);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             AloViewModel alo = Model<AloViewModel>(content, FeatureSet.Alo);
             alo.FeatureEnabled = true;
             alo.AloValue.Value = 70;
@@ -126,7 +127,7 @@ namespace FeaturesHandler.Tests
         public void WriteAndVerifyReportsAValueTheDeviceDidNotKeep()
         {
             StandInDevice device = Device(14, FeatureSet.MinDimLevelOneToTenVolt);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             content.WriteAndVerify = true;
             Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
             // A device that keeps a lower level than the one written.
@@ -149,7 +150,7 @@ namespace FeaturesHandler.Tests
         public void VerifyEndsSuccessOnTheWrittenValuesAndErrorWhenAByteDiffers()
         {
             StandInDevice device = Device(15, FeatureSet.MinDimLevelOneToTenVolt);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
             Run(new WriteFeatureDataActivity(content, false));
             Assert.Equal(ExitCode.Success, content.LastExitCode);
@@ -173,7 +174,7 @@ namespace FeaturesHandler.Tests
         public void WriteFlagsPassTheBanksOfTheUnselectedFeaturesToTheDirtyBytesProxy()
         {
             StandInDevice device = Device(16, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             Info(content, FeatureSet.MinDimLevelOneToTenVolt).Selected = false;
 
             SetFeatureWriteFlagsActivity flags = new SetFeatureWriteFlagsActivity(content, false);
@@ -196,7 +197,7 @@ namespace FeaturesHandler.Tests
         {
             StandInDevice readDevice = Device(17, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
             StandInDevice writeDevice = Device(18, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
-            Content content = Content(readDevice, null);
+            WorkflowContent content = Content(readDevice, null);
             content.WriteDevice = writeDevice;
             content.AocValueToWrite = 50;
             content.LightLevelToWrite = 10;
@@ -227,7 +228,7 @@ namespace FeaturesHandler.Tests
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(readDevice, infos, readDevice.Node, writeDevice.Node);
             IMasterFeatureHandler handler = MasterFeatureHandlerFactory.CreateMasterFeatureHandler(infos, infos);
             ((MinDimLevel1To10VViewModel)infos[0].ViewModel).LightLevel.Value = 10;
-            Content content = Content(readDevice, new LinkedList<IMasterFeatureHandler>(new[] { handler }));
+            WorkflowContent content = Content(readDevice, new LinkedList<IMasterFeatureHandler>(new[] { handler }));
 
             Run(new WriteFeatureDataActivity(content, false));
 
@@ -255,7 +256,7 @@ namespace FeaturesHandler.Tests
             StandInDevice device = Device(21, FeatureSet.Alo, FeatureSet.AloMin);
             _comm.SetBytes(21, AloBank, 0, 1, 60);
             _comm.SetBytes(21, AloMinBank, 0, 1, 50);
-            Content content = Content(device, Handlers(device));
+            WorkflowContent content = Content(device, Handlers(device));
             Model<AloViewModel>(content, FeatureSet.Alo).AloValue.Value = 40;
             Info(content, FeatureSet.AloMin).Selected = false;
             List<ResultEventArgs> results = new List<ResultEventArgs>();
@@ -308,9 +309,9 @@ namespace FeaturesHandler.Tests
             return handlers;
         }
 
-        private static Content Content(StandInDevice device, LinkedList<IMasterFeatureHandler> handlers)
+        private static WorkflowContent Content(StandInDevice device, LinkedList<IMasterFeatureHandler> handlers)
         {
-            return new Content
+            return new WorkflowContent
             {
                 ReadDevice = device,
                 WriteDevice = device,
@@ -318,12 +319,12 @@ namespace FeaturesHandler.Tests
             };
         }
 
-        private static IFeatureInfo Info(Content content, IFeatures feature)
+        private static IFeatureInfo Info(WorkflowContent content, IFeatures feature)
         {
             return content.DeviceFeatures.First().Value.SelectMany(h => h.FeatureInfos).Single(i => i.Feature.FeatureId == feature.FeatureId);
         }
 
-        private static T Model<T>(Content content, IFeatures feature)
+        private static T Model<T>(WorkflowContent content, IFeatures feature)
         {
             return (T)(object)Info(content, feature).ViewModel;
         }
@@ -336,7 +337,7 @@ namespace FeaturesHandler.Tests
         }
 
         /// <summary>The host's content of the write workflow, shared by its activities.</summary>
-        private sealed class Content : ActivityContent, IReadFeatureDataActivityContent, IWriteFeatureDataActivityContent,
+        private sealed class WorkflowContent : ActivityContent, IReadFeatureDataActivityContent, IWriteFeatureDataActivityContent,
             IVerifyFeatureDataActivityContent, ISetFeatureWriteFlagsActivityContent, IInitializeFeaturesToWriteActivityContent
         {
             public Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
