@@ -8,12 +8,16 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using ActivitiesInterface;
+using CommLayer;
 using DevLayer;
 using DeviceLayerInterface;
+using FeatureAoc;
 using FeatureCodedLightPwm;
 using FeatureGenerics.DataHandler;
 using FeatureGenerics.FileHandler;
+using FeatureMinDimLevel1To10V;
 using FeaturesHandler.Activity;
+using FeaturesHandler.FeatureFactories;
 using FeaturesHandler.FileHandler;
 using FeaturesHandler.MasterFeatureHandler;
 using NetworkLayout;
@@ -22,13 +26,18 @@ using Xunit;
 
 namespace FeaturesHandler.Tests
 {
+    [Collection("CommunicationStandIn")]
     public class FileTests : IDisposable
     {
+        private const ushort AocBank = 0xC920;
+        private const ushort MinDimBank = 0xC913;
+        private static CommunicationManager Comm => CommunicationManager.Instance;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "p4-" + Guid.NewGuid().ToString("N"));
 
         public FileTests()
         {
             Directory.CreateDirectory(_folder);
+            Comm.Clear();
         }
 
         public void Dispose()
@@ -58,6 +67,54 @@ namespace FeaturesHandler.Tests
             public string EncryptedProjectFile { get; set; }
             public ProjectFile ProjectFile { get; set; }
             public UserActions UserAction { get; set; }
+        }
+
+        private class ConvertContent : ActivityContent, IConvertFeatureDataActivityContent
+        {
+            public SaveData FeatureConfigFileData { get; set; }
+            public IDevice ReadDevice { get; set; }
+            public IDevice WriteDevice { get; set; }
+            public IDeviceLayer DevLayer { get; set; }
+            public bool EcoFactoryLinkEnabled { get; set; }
+            public IFeaturesHandlerInitializers FeaturesHandlerInitializers { get; set; } = new FeaturesHandlerInitializers();
+            public List<IFeatureSettings> ConvertedFeatureConfigFileData { get; set; }
+            public List<IFeatureSettings> UnknownFeatures { get; set; }
+            public List<IFeatureInfo> UnmappedFeatures { get; set; }
+            public Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
+            public UserActions UserAction { get; set; }
+        }
+
+        private class CreateContent : ActivityContent, ICreateAocFeatureActivityContent, ICreateMinDimLevel1To10VFeatureActivityContent
+        {
+            public int? AocValueToWrite { get; set; }
+            public int? LightLevelToWrite { get; set; }
+            public IDevice ReadDevice { get; set; }
+            public IDevice WriteDevice { get; set; }
+            public Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> DeviceFeatures { get; set; }
+            public Tuple<string, string, object[]> StepAndGuiMessageParams { get; set; }
+        }
+
+        private class ReadContent : ActivityContent, IReadAocValueActivityContent, IReadMinDimLevel1To10VActivityContent
+        {
+            public bool ShouldReadAocValue { get; set; } = true;
+            public bool ShouldReadMinDimLevel1To10V { get; set; } = true;
+            public IDevice ReadDevice { get; set; }
+            public IFeaturesHandlerInitializers FeaturesHandlerInitializers { get; set; } = new FeaturesHandlerInitializers();
+            public int ReadAocValue { get; set; }
+            public int ReadLightLevel { get; set; }
+        }
+
+        /// <summary>The workflow factory's features of a device, built behind the licence with the test's privileges.</summary>
+        private sealed class FactoryBehindLicence : IFeatureFactory
+        {
+            public TestPrivileges Privileges { get; } = new TestPrivileges();
+
+            public List<IFeatureInfo> InitializeFeatures(List<IFeatureSettings> deviceFeatures, IDevice device = null)
+            {
+                var infos = new List<IFeatureInfo>();
+                new WorkflowFeatureFactory().BuildFeatureGroup(new List<IFeatures> { FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt }, ref infos, deviceFeatures, Privileges);
+                return infos;
+            }
         }
 
         private static FeatureItemData Item(string name, params (string Column, object Value)[] cells)
@@ -240,6 +297,141 @@ namespace FeaturesHandler.Tests
             var refused = Assert.Throws<InvalidOperationException>(() => FeatureFileHandler.ConvertCodedLightData(data, new CodedLightPwmViewModelData()));
             Assert.Equal(StringsFileHandler.LocalizedTextFive, refused.Message);
             Assert.Null(FeatureFileHandler.OpenCodedLightFile(Write("not-coded-light.xml", TwoFeatures())));
+        }
+
+        #endregion
+
+        #region convert (job 14)
+
+        [Fact]
+        public void ConvertFeatureDataActivity_reports_the_features_the_refusing_licence_left_out_after_migrating_MTP_by_the_read_device()
+        {
+            var file = new SaveData { Version = 0 };
+            file.Features.Add(Feature("TemperatureProtectionLEDOutdoor", 0, null, Item("Values", ("DimStart", 70), ("DimStop", 80), ("R", 75), ("HighTempPerc", 90))));
+            file.Features.Add(Feature("OLI", 0, null));
+            file.Features.Add(Feature(FeatureSet.Aoc.FeatureId, 0, null, Item(FeatureSet.Aoc.Value, (FeatureSet.Aoc.Value, 350))));
+
+            foreach (bool outdoor in new[] { false, true })
+            {
+                var device = TestDevice.Create(31, outdoor ? new IFeatures[] { FeatureSet.Aoc, FeatureSet.MtpOutdoor } : new IFeatures[] { FeatureSet.Aoc });
+                var layer = new DeviceLayer();
+                layer.PhysicalDevices.Add(device);
+                var content = new ConvertContent { FeatureConfigFileData = file, ReadDevice = device, WriteDevice = device, DevLayer = layer };
+
+                var activity = new ConvertFeatureDataActivity(content, false);
+
+                Assert.True(activity.Run());
+                Assert.IsType<FailurePurpose>(activity.DonePurpose);
+                Assert.Equal(ExitCode.ConversationFailedUnknownoldFeaturesInFile, content.LastExitCode);
+                Assert.Equal(nameof(ConvertFeatureDataActivityStep.Conversion), content.StepAndGuiMessage.Item1);
+                Assert.Equal(new[] { outdoor ? "MTPOutdoor" : "MTPIndoor", "EOL", FeatureSet.Aoc.FeatureId },
+                    content.ConvertedFeatureConfigFileData.Select(f => f.FeatureId));
+                Assert.Equal(content.ConvertedFeatureConfigFileData, content.UnknownFeatures);
+                Assert.Null(content.DeviceFeatures);
+            }
+            Assert.Equal(0, file.Version);
+            Assert.Equal("OLI", file.Features[1].FeatureId);
+        }
+
+        #endregion
+
+        #region AOC and 1-10 V values (jobs 10, 11)
+
+        [Fact]
+        public void The_users_AOC_value_and_1_10V_level_land_in_their_view_models()
+        {
+            var device = TestDevice.Create(33, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            var handlers = new LinkedList<IMasterFeatureHandler>(infos.Select(i => MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { i }, infos)));
+            var content = new CreateContent { AocValueToWrite = 500, LightLevelToWrite = 15, ReadDevice = device, WriteDevice = device,
+                DeviceFeatures = new Dictionary<IDevice, LinkedList<IMasterFeatureHandler>> { { device, handlers } } };
+
+            var aoc = new CreateAocFeatureActivity(content, false);
+            var minDim = new CreateMinDimLevel1To10VFeatureActivity(content, false);
+
+            Assert.True(aoc.Run());
+            Assert.IsType<SuccessPurpose>(aoc.DonePurpose);
+            Assert.Equal(500, ((AocViewModel)infos[0].ViewModel).AocValue.Value);
+            Assert.True(infos[0].ViewModel.FeatureEnabled);
+            Assert.True(minDim.Run());
+            Assert.IsType<SuccessPurpose>(minDim.DonePurpose);
+            Assert.Equal(15, ((MinDimLevel1To10VViewModel)infos[1].ViewModel).LightLevel.Value);
+            Assert.True(infos[1].ViewModel.FeatureEnabled);
+        }
+
+        [Fact]
+        public void The_users_values_are_refused_for_a_device_without_the_feature_and_when_out_of_range()
+        {
+            var device = TestDevice.Create(33, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            var features = new Dictionary<IDevice, LinkedList<IMasterFeatureHandler>>
+            {
+                { device, new LinkedList<IMasterFeatureHandler>(infos.Select(i => MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { i }, infos))) },
+            };
+            var withoutFeatures = new CreateContent { AocValueToWrite = 500, LightLevelToWrite = 15, WriteDevice = TestDevice.Create(34), DeviceFeatures = features };
+            var withInterfaceSelection = new CreateContent { LightLevelToWrite = 15, DeviceFeatures = features,
+                WriteDevice = TestDevice.Create(35, FeatureSet.MinDimLevelOneToTenVolt, FeatureSet.ControlsInterfaceSelection) };
+            var outOfRange = new CreateContent { AocValueToWrite = 5000, LightLevelToWrite = 150, WriteDevice = device, DeviceFeatures = features };
+
+            foreach (var (activity, content, step) in new (ActivitiesInterface.Activity, CreateContent, string)[]
+                     {
+                         (new CreateAocFeatureActivity(withoutFeatures, false), withoutFeatures, nameof(CreateAocFeatureActivityStep.CommissioningFailed)),
+                         (new CreateMinDimLevel1To10VFeatureActivity(withoutFeatures, false), withoutFeatures, nameof(CreateMinDimLevel1To10VFeatureActivityStep.Failed)),
+                         (new CreateMinDimLevel1To10VFeatureActivity(withInterfaceSelection, false), withInterfaceSelection, nameof(CreateMinDimLevel1To10VFeatureActivityStep.Failed)),
+                         (new CreateAocFeatureActivity(outOfRange, false), outOfRange, nameof(CreateAocFeatureActivityStep.CommissioningFailed)),
+                         (new CreateMinDimLevel1To10VFeatureActivity(outOfRange, false), outOfRange, nameof(CreateMinDimLevel1To10VFeatureActivityStep.Failed)),
+                     })
+            {
+                content.StepAndGuiMessage = null;
+                content.StepAndGuiMessageParams = null;
+                Assert.True(activity.Run());
+                Assert.True(activity.FinishedUnsuccessful);
+                Assert.Equal(step, content.StepAndGuiMessage?.Item1 ?? content.StepAndGuiMessageParams.Item1);
+            }
+            Assert.Equal(0, ((AocViewModel)infos[0].ViewModel).AocValue.Value);
+            Assert.Equal(0, ((MinDimLevel1To10VViewModel)infos[1].ViewModel).LightLevel.Value);
+        }
+
+        [Fact]
+        public void The_AOC_and_1_10V_reads_return_the_values_the_device_holds()
+        {
+            Comm.SetBytes(36, AocBank, 0, 1, 0x01, 0xF4);
+            Comm.SetBytes(36, MinDimBank, 0, 1, 25, 0);
+            var content = new ReadContent { ReadDevice = TestDevice.Create(36, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt) };
+            var readAoc = new ReadAocValueActivity(content, false) { FeatureFactory = new FactoryBehindLicence() };
+            var readMinDim = new ReadMinDimLevel1To10VActivity(content, false) { FeatureFactory = new FactoryBehindLicence() };
+
+            foreach (ActivitiesInterface.Activity activity in new ActivitiesInterface.Activity[] { readAoc, readMinDim })
+            {
+                activity.Run(0);
+                Comm.ProcessQueue();
+                Assert.True(activity.IsFinished);
+                Assert.IsType<SuccessPurpose>(activity.DonePurpose);
+                Assert.Equal(1, activity.FinishCount);
+            }
+            Assert.Equal(500, content.ReadAocValue);
+            Assert.Equal(25, content.ReadLightLevel);
+        }
+
+        [Fact]
+        public void A_read_the_privileges_refuse_ends_both_read_activities_unsuccessfully()
+        {
+            var content = new ReadContent { ReadDevice = TestDevice.Create(37, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt) };
+            var factory = new FactoryBehindLicence();
+            factory.Privileges.Denied.UnionWith(new[] { FeatureOperation.READ, FeatureOperation.READ_GROUP });
+
+            var readAoc = new ReadAocValueActivity(content, false) { FeatureFactory = factory };
+            Assert.True(readAoc.Run(0));
+            Assert.True(readAoc.FinishedUnsuccessful);
+            Assert.Equal(((int)ExitCode.FeaturesHandler_Activity_ReadAocValueActivity_HandleReadDataResult_Read_aoc).ToString(), content.StepAndGuiMessage.Item2);
+
+            // The refusal comes back inside the call that starts the read: the 1-10 V read sees it
+            // only because its handlers are attached before the read starts.
+            var readMinDim = new ReadMinDimLevel1To10VActivity(content, false) { FeatureFactory = factory };
+            Assert.True(readMinDim.Run(0));
+            Assert.True(readMinDim.FinishedUnsuccessful);
+            Assert.Equal(((int)ExitCode.ReadMinDimLevelFailed37).ToString(), content.StepAndGuiMessage.Item2);
+            Assert.Equal(0, Comm.PendingJobs);
         }
 
         #endregion

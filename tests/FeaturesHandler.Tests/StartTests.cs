@@ -186,7 +186,7 @@ namespace FeaturesHandler.Tests
             Assert.True(info.DataHandlerFacade.SetFeatureData(data, true));
             Assert.Equal(900, model.AocValue.Value);
 
-            data.ItemData[nameof(AocViewModel.AocValue)].FeatureData.Rows[0][0] = 99999;
+            data.ItemData[FeatureSet.Aoc.Value].FeatureData.Rows[0][0] = 99999;
             Assert.False(info.DataHandlerFacade.SetFeatureData(data, true));
             Assert.Equal(900, model.AocValue.Value);
         }

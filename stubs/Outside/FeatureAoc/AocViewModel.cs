@@ -19,7 +19,7 @@ namespace FeatureAoc
             InitializeParameterDictionary();
         }
 
-        public Parameter<int> AocValue => (Parameter<int>)Parameters[nameof(AocValue)];
+        public Parameter<int> AocValue => (Parameter<int>)Parameters[FeatureSet.Aoc.Value];
 
         public AocEnablingMode EnablingMode
         {
@@ -29,7 +29,7 @@ namespace FeatureAoc
 
         public override void InitializeParameterDictionary()
         {
-            Parameters[nameof(AocValue)] = new Parameter<int>(nameof(AocValue), nameof(AocValue)) { Min = 0, Max = 2000, Unit = "mA" };
+            Parameters[FeatureSet.Aoc.Value] = new Parameter<int>(FeatureSet.Aoc.Value, nameof(AocValue)) { Min = 0, Max = 2000, Unit = "mA" };
             Parameters[nameof(EnablingMode)] = new Parameter<AocEnablingMode>(nameof(EnablingMode), nameof(EnablingMode));
         }
     }

@@ -20,7 +20,7 @@ namespace FeaturePlugins
         {
             return new MemoryBankLayout()
                 .EnabledAt(0xC920, 0)
-                .Field(nameof(AocViewModelData.AocValue), 0xC920, 1, 2)
+                .Field(FeatureSet.Aoc.Value, 0xC920, 1, 2)
                 .Field(nameof(AocViewModelData.EnablingMode), 0xC920, 3, 1);
         }
     }
