@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using CommLayer;
+using DatabaseHandler;
 using DevLayer;
 using FeatureAoc;
 using FeatureGenerics;
@@ -66,6 +68,35 @@ namespace FeaturesHandler.Tests
 
             Assert.Equal(new[] { FeatureSet.OccupancyDaylight.FeatureId, FeatureSet.Aoc.FeatureId }, infos.Select(i => i.Feature.FeatureId));
             Assert.IsType<AocViewModel>(infos[1].ViewModel);
+        }
+
+        [Fact]
+        public void FeatureTypes_ComeFromTheDatabase_AndAMissingDatabaseIsADatabaseException()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "p2-start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string schema = Path.Combine(folder, "types.sql");
+            File.WriteAllText(schema, string.Format(
+                "CREATE TABLE FeatureType ({0} INT, {1} TEXT, {2} TEXT);" +
+                "INSERT INTO FeatureType VALUES (1, '{3}', '{4}'), (2, '{3}', 'unknown');",
+                StringLookup.alp(25937), StringLookup.alp(25974), StringLookup.alp(25958), FeatureSet.Aoc.FeatureId, StringLookup.alp(25748)));
+            string shipped = SqliteDatabaseHandler.SchemaFile;
+            try
+            {
+                SqliteDatabaseHandler.SchemaFile = schema;
+                Dictionary<IFeatureSettings, FeatureType> types = new AdvancedFeatureFactory().GetFeaturesTypeFromDatabase();
+
+                Assert.Equal(FeatureType.Hidden, types[new FeatureSettings(FeatureSet.Aoc.FeatureId, 1)]);
+                Assert.Equal(FeatureType.Undefined, types[new FeatureSettings(FeatureSet.Aoc.FeatureId, 2)]);
+
+                SqliteDatabaseHandler.SchemaFile = Path.Combine(folder, "missing.sql");
+                Assert.Throws<DatabaseException>(() => new AdvancedFeatureFactory().GetFeaturesTypeFromDatabase());
+            }
+            finally
+            {
+                SqliteDatabaseHandler.SchemaFile = shipped;
+                Directory.Delete(folder, true);
+            }
         }
 
         // Job 2
