@@ -100,17 +100,17 @@ namespace ActivitiesInterface
     {
     }
 
-    /// <summary>The user's answer in the open-file dialog.</summary>
+    /// <summary>The user's answer in the open-file dialog; 0 (no member) is no answer.</summary>
     public enum UserAction
     {
-        Open,
-        Cancel,
+        Open = 1,
+        Cancel = 2,
     }
 
-    /// <summary>The user's answer in the error dialogs of the load and convert activities.</summary>
+    /// <summary>The user's answer in the error dialogs of the load and convert activities; 0 (no member) is no answer.</summary>
     public enum UserActions
     {
-        Cancel,
+        Cancel = 1,
     }
 
     public enum ConfigurationType
