@@ -1,14 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using CommLayer;
 using DevLayer;
+using FeatureAlo;
+using FeatureAloMin;
+using FeatureAoc;
 using FeatureClo;
+using FeatureControlsInterfaceSelection;
 using FeatureCorridor;
+using FeatureDynadimmer;
 using FeatureEmergency;
 using FeatureEol;
+using FeatureFieldTaskTuning;
+using FeatureGenerics;
 using FeatureGenerics.ViewModel;
 using FeatureLineSwitch;
+using FeatureMinDimLevel1To10V;
 using FeatureMtpIndoor;
+using FeatureOccupancyDaylight;
+using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.ViewModel;
 using FeatureStartFadeUpTime;
 using FeatureTouchAndDim;
 using FeatureWorkingHours;
@@ -20,8 +33,11 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>Part 5: configured view models from plain values, corrections, combined view models.</summary>
+    [Collection("CommunicationStandIn")]
     public class ViewModelTests
     {
+        private static CommunicationManager Comm => CommunicationManager.Instance;
+
         private static StandInDevice Device(StandInDeviceProperties properties = null, params (string Id, int Version)[] features)
         {
             return new StandInDevice(new NetworkNode(5), features.Select(f => (IFeatureSettings)new FeatureSettings(f.Id, f.Version)), properties);
@@ -32,7 +48,7 @@ namespace FeaturesHandler.Tests
         {
             Assert.True(result.Succeeded, result.ErrorMessage);
             Assert.Equal(featureId, result.FeatureId);
-            T model = Assert.IsType<T>(Assert.Single(result.FeatureViewModels));
+            T model = Assert.IsAssignableFrom<T>(Assert.Single(result.FeatureViewModels));
             Assert.Equal(version, model.FeatureVersion);
             model.Validate();
             Assert.True(model.IsValid);
@@ -55,6 +71,11 @@ namespace FeaturesHandler.Tests
         {
             StandInDevice device = Device();
 
+            var aoc = Built<AocViewModelData>(ViewableConfigConverter.GetAocViewModel(device, true, true, 700), FeatureSet.Aoc.FeatureId, 1);
+            Assert.Equal((true, AocViewModelData.AocEnablingMode.External, 700), (aoc.FeatureEnabled, aoc.EnablingMode, aoc.AocValue.Value));
+            Assert.Equal(AocViewModelData.AocEnablingMode.Internal, Built<AocViewModelData>(ViewableConfigConverter.GetAocViewModel(device, null, false, null), FeatureSet.Aoc.FeatureId, 1).EnablingMode);
+            Assert.Equal(60, Built<AloViewModelData>(ViewableConfigConverter.GetAloViewModel(device, true, 60), FeatureSet.Alo.FeatureId, 2).AloValue.Value);
+            Assert.Equal(20, Built<AloMinViewModelData>(ViewableConfigConverter.GetAloMinViewModel(device, 20), FeatureSet.AloMin.FeatureId, 1).AloMinValue.Value);
             Assert.Equal(7, Built<EOLViewModelData>(ViewableConfigConverter.GetEolViewModel(device, null, 7), FeatureSet.Eol.FeatureId, 1).EOLValue.Value);
             Assert.True(Built<EOLViewModelData>(ViewableConfigConverter.GetEolViewModel(device, true, null), FeatureSet.Eol.FeatureId, 2).FeatureEnabled);
             Assert.Equal(40000, Built<WorkingHoursViewModelData>(ViewableConfigConverter.GetLightSourceAgeViewModel(device, 40000), FeatureSet.WorkingHours.FeatureId, 2).WorkingHours.Value);
@@ -69,6 +90,8 @@ namespace FeaturesHandler.Tests
             Assert.True(arcPower.LevelInArcPower);
             Assert.Equal(200, arcPower.EmergencyLevel.Value);
 
+            AssertOutOfRange(ViewableConfigConverter.GetAocViewModel(device, null, null, 5000), m => ((AocViewModelData)m).AocValue);
+            AssertOutOfRange(ViewableConfigConverter.GetAloViewModel(device, null, 101), m => ((AloViewModelData)m).AloValue);
             AssertOutOfRange(ViewableConfigConverter.GetDcEmergencyViewModel(device, null, null, 200, null), m => ((EmergencyViewModelData)m).EmergencyLevel);
             AssertOutOfRange(ViewableConfigConverter.GetEolViewModel(device, null, 300), m => ((EOLViewModelData)m).EOLValue);
             AssertOutOfRange(ViewableConfigConverter.GetAdjustableStartupTimeViewModel(device, -1), m => ((AdjustableStartupTimeViewModelData)m).AstValue);
@@ -175,6 +198,207 @@ namespace FeaturesHandler.Tests
 
             // Below the device's minimum dim level.
             AssertOutOfRange(ViewableConfigConverter.GetMtpIndoorViewModel(device, null, null, string.Empty, null, null, null, null, 10), m => ((MTPIndoorViewModelData)m).Schedule.DimLevel);
+        }
+
+        [Fact]
+        public void DeviceReloadingConvertersSelectTheCurveAndTheInterfaceByName()
+        {
+            var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "Dali", "OneToTenVolt", "LineSwitch" } };
+            StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 5));
+            device.DisplayName = "Driver";
+
+            var level = Built<MinDimLevel1To10VViewModel>(ViewableConfigConverter.GetZeroToTenVViewModel(device, true, 15, "Logarithmic"), FeatureSet.MinDimLevelOneToTenVolt.FeatureId, 3);
+            Assert.Equal((true, 15, 1), (level.FeatureEnabled, level.LightLevel.Value, level.CurveSelection.Value));
+            var noCurve = ViewableConfigConverter.GetZeroToTenVViewModel(device, null, null, "Square");
+            Assert.Equal((false, WarningsLanguage.ErrorReplayScriptCurveOutOfRange), (noCurve.Succeeded, noCurve.ErrorMessage));
+
+            // Only the device named ControlDialogRDTXX keeps its own feature version.
+            var selection = Built<ControlsInterfaceSelectionViewModel>(ViewableConfigConverter.GetDimmingInterfaceViewModel(device, "OneToTenVolt"), FeatureSet.ControlsInterfaceSelection.FeatureId, 3);
+            Assert.Equal(1, selection.SelectedInterface.Value);
+            Assert.Equal(0, Built<ControlsInterfaceSelectionViewModel>(ViewableConfigConverter.GetDimmingInterfaceViewModel(device, "Dalk"), FeatureSet.ControlsInterfaceSelection.FeatureId, 3).SelectedInterface.Value);
+            device.DisplayName = ScenarioModelLanguage.ControlDialogRDTXX;
+            Built<ControlsInterfaceSelectionViewModel>(ViewableConfigConverter.GetDimmingInterfaceViewModel(device, "LineSwitch"), FeatureSet.ControlsInterfaceSelection.FeatureId, 5);
+            Assert.Equal(5, device.LoadDeviceValuesCount);
+
+            AssertOutOfRange(ViewableConfigConverter.GetZeroToTenVViewModel(device, null, 101, string.Empty), m => ((MinDimLevel1To10VViewModel)m).LightLevel);
+            var noDevice = ViewableConfigConverter.GetZeroToTenVViewModel(null, null, null, string.Empty);
+            Assert.Equal((ScenarioModelLanguage.FeatureControlDialogPresenter_DialogTitle, false, ScenarioModelLanguage.ReplayScriptVerifyDeviceType), (noDevice.FeatureId, noDevice.Succeeded, noDevice.ErrorMessage));
+        }
+
+        [Fact]
+        public void DynadimmerConverterTakesTheMidnightShiftFromTheLocationAndRefusesIncompleteScenes()
+        {
+            StandInDevice device = Device(null, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1));
+
+            // 15 degrees east, time zone +2: the night's midpoint is one hour after midnight.
+            var located = Built<DynadimmerViewModelData>(ViewableConfigConverter.GetDynadimmerViewModel(device, null, false, true, null, null, 52, 0, 0, 15, 0, 0, 2, false, true, false, true, false),
+                FeatureSet.Dynadim.FeatureId, 4);
+            Assert.Equal(60, located.MidnightOffset.Value);
+            Assert.True(located.TimeBased.Value);
+            Assert.Equal((true, false), (located.HasOverride, located.OverrideEnabled.Value));
+            // The controls interface selection hides the enable option.
+            Assert.False(located.HasEnabled);
+
+            // A latitude beyond 85 degrees gives no shift, so the initial offset stays.
+            var polar = Built<DynadimmerViewModelData>(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, null, null, 86, 0, 0, 15, 0, 0, 2, false, true, false, true, false),
+                FeatureSet.Dynadim.FeatureId, 4);
+            Assert.Equal(0, polar.MidnightOffset.Value);
+
+            var incomplete = ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, 0, new List<Tuple<string, int?, int?>> { Tuple.Create<string, int?, int?>("22:00", 50, null) },
+                null, null, null, null, null, null, null, null, null, null, null, null);
+            Assert.Equal((false, WarningsLanguage.Dynadimmer_SceneIncomplete), (incomplete.Succeeded, incomplete.ErrorMessage));
+
+            AssertOutOfRange(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, 900, null, null, null, null, null, null, null, null, null, null, null, null, null),
+                m => ((DynadimmerViewModelData)m).MidnightOffset);
+        }
+
+        [Fact]
+        public void InterfaceSelectionValidationRefusesAnInterfaceTheDeviceLacks()
+        {
+            var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "OneToTenVolt", Utility.ControlsInterfaceSelection.DaliInterface } };
+            StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1), (FeatureSet.LineSwitch.FeatureId, 1));
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.ControlsInterfaceSelection, FeatureSet.LineSwitch);
+
+            Assert.True(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, "OneToTenVolt", out string id, out string message));
+            Assert.Equal((string.Empty, string.Empty), (id, message));
+            Assert.True(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, Utility.ControlsInterfaceSelection.DaliInterface, out id, out message));
+
+            Assert.False(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, "AmpDim", out id, out message));
+            Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "AmpDimdoes not matches configured interface"), (id, message));
+            Assert.False(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, Utility.ControlsInterfaceSelection.DalkInterface, out id, out message));
+            Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "Configured interface is not available on this device."), (id, message));
+            Assert.False(infos.Single(i => i.Feature.FeatureId == FeatureSet.LineSwitch.FeatureId).ViewModel.HasEnabled);
+        }
+
+        [Fact]
+        public void DynadimValidationPairsTimeBasedWithReferenceBasedAndNotTimeBasedWithFixed()
+        {
+            StandInDevice device = Device(null, (FeatureSet.Dynadim.FeatureId, 1));
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Dynadim);
+            var dynadim = (DynadimmerViewModel)infos.Single().ViewModel;
+            var outcomes = new List<(bool, string)>();
+
+            foreach (var (timeBased, type) in new[] { (true, DynadimTimeBased.ReferenceBased), (false, DynadimTimeBased.Fixed), (true, DynadimTimeBased.Fixed), (false, DynadimTimeBased.ReferenceBased) })
+            {
+                dynadim.TimeBased.Value = timeBased;
+                dynadim.TimeBasedType = type;
+                bool valid = FeatureViewModelCorrection.PerformValidation(device, infos, out string id, out string message);
+                Assert.Equal(valid ? string.Empty : FeatureSet.Dynadim.FeatureId, id);
+                outcomes.Add((valid, message));
+            }
+
+            Assert.Equal(new[]
+            {
+                (true, string.Empty),
+                (true, string.Empty),
+                (false, "Dynadim is disabled if time based is configured to True and is with reference based."),
+                (false, "Dynadim is disabled if time based is configured to False and is with reference based."),
+            }, outcomes);
+        }
+
+        [Fact]
+        public void ApplyCorrectionLocksTheFeaturesTheInterfaceSelectionConflictsWith()
+        {
+            var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "OneToTenVolt", FeatureSet.LineSwitch.FeatureId } };
+            StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1), (FeatureSet.LineSwitch.FeatureId, 1),
+                (FeatureSet.Dynadim.FeatureId, 1), (FeatureSet.MinDimLevelOneToTenVolt.FeatureId, 3), (FeatureSet.Eol.FeatureId, 1));
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.ControlsInterfaceSelection, FeatureSet.LineSwitch,
+                FeatureSet.Dynadim, FeatureSet.MinDimLevelOneToTenVolt, FeatureSet.Eol);
+            var selection = (ControlsInterfaceSelectionViewModel)infos[0].ViewModel;
+            foreach (IFeatureInfo info in infos) info.ViewModel.HasEnabled = true;
+            selection.SetSelectedInterface(0);
+
+            FeatureViewModelCorrection.ApplyCorrection(infos);
+
+            Assert.Equal(new[] { false, false, false, true }, infos.Skip(1).Select(i => i.ViewModel.HasEnabled));
+            Assert.Equal(1, selection.SelectedInterface.Value);
+
+            // Without the selection feature nothing is locked and the 1-10 V level is editable again.
+            infos.RemoveAt(0);
+            infos[2].ViewModel.HasEnabled = false;
+            infos[0].ViewModel.HasEnabled = true;
+            FeatureViewModelCorrection.ApplyCorrection(infos);
+            Assert.Equal(new[] { true, false, true, true }, infos.Select(i => i.ViewModel.HasEnabled));
+        }
+
+        /// <summary>The factory's OccupancyDaylight (version 2) + FTT merge, behind the licence's show filter.</summary>
+        private static IFeatureInfo MergedFttOsdh(StandInDevice device)
+        {
+            var factory = new WorkflowFeatureFactory();
+            Assert.Empty(factory.InitializeFeatures(device.Features, device));
+            var privileges = new TestPrivileges();
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, privileges, FeatureSet.OccupancyDaylight, FeatureSet.FieldTaskTuning);
+            typeof(AbstractFeatureFactory).GetMethod("MergeFttOsdhFeatures", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(factory, new object[] { infos, device.Features, privileges });
+            return Assert.Single(infos);
+        }
+
+        [Fact]
+        public void FttOsdhModelBuiltByTheFactoryValidatesWithTheDaylightTuningRules()
+        {
+            StandInDevice device = Device(null, (FeatureSet.OccupancyDaylight.FeatureId, 2), (FeatureSet.FieldTaskTuning.FeatureId, 1));
+            IFeatureInfo info = MergedFttOsdh(device);
+            var master = Assert.IsType<FttOsDhViewModel>(info.ViewModel);
+            Assert.Equal((FeatureSet.FttOsdh.FeatureId, 1), (info.Feature.FeatureId, info.FeatureSettings.FeatureVersion));
+            var daylight = (OccupancyDaylightViewModel)master.ViewModels[0];
+            var tuning = (FieldTaskTuningViewModel)master.ViewModels[1];
+
+            // Rules hold only while occupancy daylight is enabled: background <= eco <= tuning.
+            master.UnsubscribeEvents();
+            daylight.BackgroundLightLevel.Value = 50;
+            daylight.EcoLevel.Value = 40;
+            tuning.FieldTaskTuningValue.Value = 30;
+            master.Validate();
+            Assert.True(master.IsValid);
+            daylight.FeatureEnabled = true;
+            master.Validate();
+            Assert.False(master.IsValid);
+            Assert.Equal(ParameterStatus.Information, daylight.BackgroundLightLevel.Status);
+            Assert.Equal(StringLookup.Get(30562), daylight.BackgroundLightLevel.StatusMessage);
+            // Eco breaks both rules: the combined message.
+            Assert.Equal(StringLookup.Get(30352), daylight.EcoLevel.StatusMessage);
+            Assert.Equal(StringLookup.Get(30450), tuning.FieldTaskTuningValue.StatusMessage);
+
+            // A change through the subscribed model corrects: tuning to Max, background to Min, eco a third up.
+            master.SubscribeEvents();
+            tuning.FieldTaskTuningValue.Value = 35;
+            Assert.Equal(new byte[] { 0, 33, 100 }, new[] { daylight.BackgroundLightLevel.Value, daylight.EcoLevel.Value, tuning.FieldTaskTuningValue.Value });
+            // The statuses of the validation before the correction stay until the next change re-validates.
+            Assert.False(master.IsValid);
+            daylight.EcoLevel.Value = 34;
+            Assert.True(master.IsValid);
+        }
+
+        [Fact]
+        public void MasterViewModelReadsAndWritesThroughBothHandlers()
+        {
+            Comm.Clear();
+            StandInDevice device = Device(null, (FeatureSet.OccupancyDaylight.FeatureId, 2), (FeatureSet.FieldTaskTuning.FeatureId, 1));
+            IFeatureInfo info = MergedFttOsdh(device);
+            var master = (MasterViewModel)info.ViewModel;
+            var daylight = (OccupancyDaylightViewModel)master.ViewModels[0];
+            var tuning = (FieldTaskTuningViewModel)master.ViewModels[1];
+            var results = new List<ResultEventArgs>();
+            info.DataHandlerFacade.WriteDone += (s, e) => results.Add(e);
+            info.DataHandlerFacade.ReadDone += (s, e) => results.Add(e);
+
+            master.UnsubscribeEvents();
+            daylight.FeatureEnabled = true;
+            daylight.BackgroundLightLevel.Value = 10;
+            daylight.EcoLevel.Value = 20;
+            tuning.FieldTaskTuningValue.Value = 90;
+            info.DataHandlerFacade.Write();
+            Comm.ProcessQueue();
+            Assert.Equal(new byte[] { 1, 10, 20 }, Comm.GetBytes(5, 0xC921, 0, 3));
+            Assert.Equal(90, Comm.GetBytes(5, 0xC922, 1, 1)[0]);
+
+            Comm.SetBytes(5, 0xC921, 1, 15, 25);
+            Comm.SetBytes(5, 0xC922, 1, 80);
+            info.DataHandlerFacade.Read();
+            Comm.ProcessQueue();
+            Assert.Equal(new byte[] { 15, 25, 80 }, new[] { daylight.BackgroundLightLevel.Value, daylight.EcoLevel.Value, tuning.FieldTaskTuningValue.Value });
+            Assert.All(results, r => Assert.Equal(Success.SUCCESSFUL, r.Success));
+            Assert.NotEmpty(results);
         }
     }
 }
