@@ -301,7 +301,7 @@ namespace FeaturesHandler.Tests
         {
             var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "OneToTenVolt", FeatureSet.LineSwitch.FeatureId } };
             StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1), (FeatureSet.LineSwitch.FeatureId, 1),
-                (FeatureSet.Dynadim.FeatureId, 1), (FeatureSet.MinDimLevelOneToTenVolt.FeatureId, 3), (FeatureSet.Eol.FeatureId, 1));
+                (FeatureSet.Dynadim.FeatureId, 1), (FeatureSet.MinDimLevelOneToTenVolt.FeatureId, ResourceAccess.IntAt(3)), (FeatureSet.Eol.FeatureId, 1));
             List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.ControlsInterfaceSelection, FeatureSet.LineSwitch,
                 FeatureSet.Dynadim, FeatureSet.MinDimLevelOneToTenVolt, FeatureSet.Eol);
             var selection = (ControlsInterfaceSelectionViewModel)infos[0].ViewModel;
