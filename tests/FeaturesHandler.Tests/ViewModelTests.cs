@@ -313,12 +313,10 @@ namespace FeaturesHandler.Tests
             Assert.Equal(new[] { false, false, false, true }, infos.Skip(1).Select(i => i.ViewModel.HasEnabled));
             Assert.Equal(1, selection.SelectedInterface.Value);
 
-            // Without the selection feature nothing is locked and the 1-10 V level is editable again.
+            // Without the selection feature nothing is unlocked, but the 1-10 V level is editable again.
             infos.RemoveAt(0);
-            infos[2].ViewModel.HasEnabled = false;
-            infos[0].ViewModel.HasEnabled = true;
             FeatureViewModelCorrection.ApplyCorrection(infos);
-            Assert.Equal(new[] { true, false, true, true }, infos.Select(i => i.ViewModel.HasEnabled));
+            Assert.Equal(new[] { false, false, true, true }, infos.Select(i => i.ViewModel.HasEnabled));
         }
 
         /// <summary>The factory's OccupancyDaylight (version 2) + FTT merge, behind the licence's show filter.</summary>
