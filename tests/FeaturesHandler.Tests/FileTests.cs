@@ -496,6 +496,29 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void The_selected_interface_of_a_saved_device_type_is_named_from_that_type_on_the_device_layer()
+        {
+            var data = new SaveData { Version = ResourceAccess.IntAt(46), DeviceInfo = new DeviceInfo { DeviceName = "Driver", DeviceVersion = "2.0" } };
+            data.Features.Add(Feature(FeatureSet.ControlsInterfaceSelection.FeatureId, 2, null, Item(FeatureSet.ControlsInterfaceSelection.SelectedInterface,
+                (FeatureSet.ControlsInterfaceSelection.SelectedInterface, 1))));
+            var savedType = new StandInDevice(new NetworkNode(38), null, new StandInDeviceProperties
+                { AvailableInterfaces = { FeatureSet.MinDimLevelOneToTenVolt.FeatureId, FeatureSet.LineSwitch.FeatureId } }) { DisplayName = "Driver", Version = "2.0" };
+            var readDevice = new StandInDevice(new NetworkNode(39), null, new StandInDeviceProperties { AvailableInterfaces = { FeatureSet.LineSwitch.FeatureId } });
+            DeviceLayer.GetInstance.PhysicalDevices.Add(savedType);
+            try
+            {
+                FeatureFileHandler.ConvertFeatureData(data, false, readDevice, out List<string> warnings);
+            }
+            finally
+            {
+                DeviceLayer.GetInstance.PhysicalDevices.Remove(savedType);
+            }
+
+            Assert.Equal(FeatureSet.MinDimLevelOneToTenVolt.FeatureId,
+                Cell(data.Features[0], FeatureSet.ControlsInterfaceSelection.SelectedInterface, FeatureSet.ControlsInterfaceSelection.SelectedInterface));
+        }
+
+        [Fact]
         public void A_current_file_migrates_for_a_device_without_MTP_indoor_properties_and_a_newer_file_is_refused()
         {
             var data = new SaveData { Version = SaveData.SAVE_DATA_VERSION };
