@@ -240,6 +240,12 @@ namespace FeaturesHandler.Tests
                 Assert.Equal(2, content.ProjectFile.SaveData.Features.Count);
             }
 
+            string corrupt = Path.Combine(_folder, "corrupt.xml");
+            File.WriteAllText(corrupt, "<PF Version=\"0\"><ac>many</ac></PF>");
+            var wrongType = new LoadContent { FileLocation = corrupt };
+            new LoadProjectFileActivity(wrongType, false).Run();
+            Assert.Equal(ExitCode.ProjectFileWrongType, wrongType.LastExitCode);
+
             var missing = new LoadContent { FileLocation = Path.Combine(_folder, "gone.xml") };
             new LoadProjectFileActivity(missing, false).Run();
             Assert.Equal(ExitCode.ProjectFileNotExist, missing.LastExitCode);
@@ -331,6 +337,29 @@ namespace FeaturesHandler.Tests
             }
             Assert.Equal(0, file.Version);
             Assert.Equal("OLI", file.Features[1].FeatureId);
+        }
+
+        [Fact]
+        public void ConvertFeatureDataActivity_refuses_an_empty_file_a_newer_file_and_interfaces_for_an_old_gear_type()
+        {
+            var device = TestDevice.Create(40, FeatureSet.LineSwitch);
+            var newer = new SaveData { Version = SaveData.SAVE_DATA_VERSION + 1 };
+            newer.Features.Add(Feature(FeatureSet.LineSwitch.FeatureId, 1, null));
+            var interfaces = new SaveData { Version = SaveData.SAVE_DATA_VERSION };
+            interfaces.Features.Add(Feature(FeatureSet.LineSwitch.FeatureId, 1, null, Item("Interface", ("Interface", 1))));
+
+            foreach (var (file, exitCode) in new[]
+                     {
+                         (new SaveData(), ExitCode.ConversationFailedNoFeaturesInFile),
+                         (newer, ExitCode.ConversationFailedUnknownoldFeaturesInFile),
+                         (interfaces, ExitCode.ConversationFailedInvalidFeaturesInFile),
+                     })
+            {
+                var content = new ConvertContent { FeatureConfigFileData = file, ReadDevice = device, WriteDevice = device, DevLayer = new DeviceLayer() };
+                Assert.True(new ConvertFeatureDataActivity(content, false).Run());
+                Assert.Equal(exitCode, content.LastExitCode);
+                Assert.Equal(nameof(ConvertFeatureDataActivityStep.Conversion), content.StepAndGuiMessage.Item1);
+            }
         }
 
         #endregion
