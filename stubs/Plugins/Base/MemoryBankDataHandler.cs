@@ -1,7 +1,8 @@
 // Stand-in plugin base: the data handler of a feature kept in memory banks. ReadEnabled /
 // ReadConfiguration queue a read of the enabled flag / the parameters and take the reply into
-// TempModel; WriteEnabled / WriteConfiguration write them from Model. Saving and loading feature
-// files is FeatureDataHandlerBase's default format.
+// TempModel; WriteEnabled / WriteConfiguration write them from Model; ResetConfiguration writes the
+// values of a new view model (the feature's defaults). Saving and loading feature files is
+// FeatureDataHandlerBase's default format.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -17,11 +18,17 @@ namespace FeaturePlugins
         /// <summary>Step names (also the names in FeaturesPending and in the script's tables).</summary>
         public const string EnabledStep = "Enabled";
         public const string ConfigurationStep = "Configuration";
+        public const string ResetStep = "Reset";
 
-        public MemoryBankDataHandler(FeatureViewModel model, MemoryBankLayout layout, IFeatures feature = null, PrivilegesData privileges = null)
+        private readonly Func<FeatureViewModel> _defaults;
+
+        /// <param name="defaults">Makes a view model with the feature's default values (for Reset); null: no reset.</param>
+        public MemoryBankDataHandler(FeatureViewModel model, MemoryBankLayout layout, IFeatures feature = null, PrivilegesData privileges = null,
+            Func<FeatureViewModel> defaults = null)
             : base(model, feature, privileges)
         {
             Layout = layout;
+            _defaults = defaults;
         }
 
         public MemoryBankLayout Layout { get; }
@@ -52,6 +59,16 @@ namespace FeaturePlugins
             if (Layout.Fields.Count == 0) return;
             var values = Layout.Fields.Select(f => new KeyValuePair<MemoryBankField, object>(f, ParameterValue(Model, f.Key))).ToList();
             ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(ConfigurationStep, values, WriteNode), ConfigurationStep);
+        }
+
+        public override void ResetConfiguration()
+        {
+            if (_defaults == null) return;
+            FeatureViewModel defaults = _defaults();
+            var values = Layout.Fields.Select(f => new KeyValuePair<MemoryBankField, object>(f, ParameterValue(defaults, f.Key))).ToList();
+            if (Layout.Enabled != null) values.Add(new KeyValuePair<MemoryBankField, object>(Layout.Enabled, defaults.FeatureEnabled));
+            if (values.Count == 0) return;
+            ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(ResetStep, values, WriteNode), ResetStep);
         }
 
         public override void HandleFeatureDataReceived(string featureName)

@@ -24,7 +24,8 @@ namespace FeaturePlugins
 
         public virtual FeatureDataHandlerBase GetDataHandler(FeatureViewModel viewModel, IFeatures feature = null, PrivilegesData privileges = null)
         {
-            return new MemoryBankDataHandler(viewModel, GetLayout(viewModel.FeatureVersion), feature, privileges);
+            return new MemoryBankDataHandler(viewModel, GetLayout(viewModel.FeatureVersion), feature, privileges,
+                () => GetViewModel(viewModel.FeatureVersion, viewModel.FeatureId, viewModel.ReadableName));
         }
 
         /// <summary>The script for the layout of version 1 (the data handler reads the version from its model).</summary>
