@@ -8,6 +8,7 @@ using DevLayer;
 using DeviceLayerInterface;
 using FeatureAlo;
 using FeatureAloMin;
+using FeatureAoc;
 using FeatureGenerics;
 using FeatureGenerics.FileHandler;
 using FeatureMinDimLevel1To10V;
@@ -33,6 +34,7 @@ namespace FeaturesHandler.Tests
         private const ushort AloBank = 0xC911;
         private const ushort AloMinBank = 0xC912;
         private const ushort MinDimBank = 0xC913;
+        private const ushort AocBank = 0xC920;
 
         private readonly CommunicationManager _comm = CommunicationManager.Instance;
         private EventHandler<MemoryWrittenEventArgs> _deviceBehaviour;
@@ -220,21 +222,24 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void HandlersBehindTheLicenceWriteTheLevelToTheWriteDevice()
+        public void HandlersBehindTheLicenceWriteAocAndLevelToTheWriteDevice()
         {
-            StandInDevice readDevice = Device(19, FeatureSet.MinDimLevelOneToTenVolt);
-            StandInDevice writeDevice = Device(20, FeatureSet.MinDimLevelOneToTenVolt);
-            List<IFeatureInfo> infos = Infos(readDevice);
+            StandInDevice readDevice = Device(19, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice writeDevice = Device(20, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(readDevice, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            // As InitializeFeaturesToWriteActivity does: read on the read device, write to the write device.
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(readDevice, infos, readDevice.Node, writeDevice.Node);
-            IMasterFeatureHandler handler = MasterFeatureHandlerFactory.CreateMasterFeatureHandler(infos, infos);
-            ((MinDimLevel1To10VViewModel)infos[0].ViewModel).LightLevel.Value = 10;
-            WorkflowContent content = Content(readDevice, new LinkedList<IMasterFeatureHandler>(new[] { handler }));
+            var handlers = new LinkedList<IMasterFeatureHandler>(infos.Select(i => MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { i }, infos)));
+            ((AocViewModel)infos[0].ViewModel).AocValue.Value = 500;
+            ((MinDimLevel1To10VViewModel)infos[1].ViewModel).LightLevel.Value = 10;
+            WorkflowContent content = Content(readDevice, handlers);
 
             Run(new WriteFeatureDataActivity(content, false));
 
             Assert.Equal(ExitCode.Success, content.LastExitCode);
+            Assert.Equal(new byte[] { 0x01, 0xF4 }, _comm.GetBytes(20, AocBank, 1, 2));
             Assert.Equal(10, _comm.GetBytes(20, MinDimBank, 1, 1)[0]);
-            Assert.Equal(0, _comm.GetBytes(19, MinDimBank, 1, 1)[0]);
+            Assert.Equal(new byte[3], _comm.GetBytes(19, AocBank, 1, 2).Concat(_comm.GetBytes(19, MinDimBank, 1, 1)));
         }
 
         [Fact]
@@ -283,23 +288,13 @@ namespace FeaturesHandler.Tests
 
         private static StandInDevice Device(int address, params IFeatures[] features)
         {
-            return new StandInDevice(new NetworkNode(address), features.Select(f => (IFeatureSettings)new FeatureSettings(f.FeatureId, 1)));
-        }
-
-        /// <summary>The device's feature infos, built by the factory's feature group with the test's privileges.</summary>
-        private static List<IFeatureInfo> Infos(StandInDevice device)
-        {
-            var infos = new List<IFeatureInfo>();
-            List<IFeatures> features = new List<IFeatures> { FeatureSet.Aoc, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt };
-            new WorkflowFeatureFactory().BuildFeatureGroup(features, ref infos, device.Features, new AllowAll());
-            return infos;
+            return TestDevice.Create(address, features);
         }
 
         /// <summary>One master feature handler per feature, as the host's workflow builds them.</summary>
         private static LinkedList<IMasterFeatureHandler> Handlers(StandInDevice device)
         {
-            List<IFeatureInfo> infos = Infos(device);
-            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos);
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
             var handlers = new LinkedList<IMasterFeatureHandler>();
             foreach (IFeatureInfo info in infos)
             {
@@ -327,13 +322,6 @@ namespace FeaturesHandler.Tests
         private static T Model<T>(WorkflowContent content, IFeatures feature)
         {
             return (T)(object)Info(content, feature).ViewModel;
-        }
-
-        private sealed class AllowAll : FeaturePrivileges
-        {
-            public bool IsShowAllowedOnFeature(PrivilegeFeature feature) => true;
-
-            public bool IsOperationAllowedOnFeature(PrivilegeFeature feature, FeatureOperation operation) => true;
         }
 
         /// <summary>The host's content of the write workflow, shared by its activities.</summary>
