@@ -117,11 +117,13 @@ internal class FactoryLinkDataHandler :
     public override void WriteConfiguration() { }
 
     /// <summary>
-    /// Names other than the two factory-link items are ignored.
+    /// Names other than the two factory-link items are ignored, and so is a table without a row
+    /// (a failed read).
     /// </summary>
     public override void HandleFeatureDataReceived(string featureName)
     {
         DataTable featureData = Script.GetData(featureName);
+        if (featureData == null || featureData.Rows.Count == 0) return;
 
         if (featureName == Utility.FeatureSet.EcoFactoryLink.Luminaire)
         {

@@ -49,7 +49,8 @@ internal static class FactoryLinkSynchronizer
         {
             results = cloudDbHandler.GetLuminaireTypes();
 
-            // Entries are appended, so repeated calls add duplicates to the shared list.
+            // The list is refilled from the cloud on every call, so repeated calls add no duplicates.
+            model.Luminaires.Clear();
             foreach (var r in results)
             {
                 model.Luminaires.Add(Tuple.Create(r.IdLuminaire12Nc, r.LuminaireVersion));

@@ -25,8 +25,8 @@ internal static class LuminaireStatusUpdater
         // Invalid view models are left untouched.
         if (specific.IsValid)
         {
-            // The helper returns true when the value is missing, so this branch runs for a value
-            // that is present.
+            // The helper returns false when the value is missing, so this branch marks a missing
+            // value.
             if (!ParameterValueNotNullOrEmpty(specific.Luminaire.Value))
             {
                 specific.Luminaire.Status = ParameterStatus.Information;
@@ -71,12 +71,12 @@ internal static class LuminaireStatusUpdater
     /// Check weather the value of a parameter is not null or an empty string
     /// </summary>
     /// <param name="inputStr">The string value of a parameter under validation</param>
-    /// <returns>True if the value is null or empty string, otherwise return false</returns>
+    /// <returns>False if the value is null or empty string, otherwise return true</returns>
     private static bool ParameterValueNotNullOrEmpty(string inputStr)
     {
         // Null, empty, or only control characters (all below code 32) count as missing; e.g.
         // "\t\r" is missing while " " is not.
-        return inputStr == null || inputStr.Any(c => c >= 32) == false;
+        return !(inputStr == null || inputStr.Any(c => c >= 32) == false);
     }
 }
 
