@@ -158,11 +158,15 @@ namespace FeaturesHandler.Tests
             var facade = new TraceabilityFacade(_comm);
             var version = new SimpleVersion(2, 3, 4, 5);
             for (int i = 1; i <= 4; i++)
+            {
                 facade.StartSession(i, 1, 1000 + i, version, 0x100 * i, _node);
-            _comm.ProcessQueue();
+                _comm.ProcessQueue();
+            }
             var verified = new List<bool>();
             facade.SessionDataVerified += (s, e) => verified.Add(e.Success);
 
+            // A refused search leaves no handler behind, so each verify below is reported once.
+            Assert.Throws<ArgumentException>(() => facade.VerifySession(3, 1, 1003, version, -1, _node, false));
             // Four sessions: the device keeps the newest three.
             facade.VerifySession(3, 1, 1003, version, 0x300, _node, false);
             _comm.ProcessQueue();
