@@ -3,6 +3,7 @@
 // finished (done with which purpose, or unsuccessful) and the exit code its content holds then.
 // Log messages are handed on through LoggableEvent; a wait for the user raises
 // UserInteractionRequested and lasts until the host calls CompleteUserInteraction or Terminate.
+// While Run waits it handles the stand-in device's replies on its thread, as the host does.
 using System;
 using System.Threading;
 
@@ -59,8 +60,9 @@ namespace ActivitiesInterface
 
         /// <summary>
         /// Resets and runs the activity on the calling thread, then waits until it has finished
-        /// (it may finish later from another thread). Exceptions of the activity pass through.
-        /// Returns false when it did not finish within the timeout.
+        /// (it may finish later from another thread); meanwhile the queued device replies are processed
+        /// on this thread. Exceptions of the activity pass through. Returns false when it did not
+        /// finish within the timeout.
         /// </summary>
         public bool Run(int timeoutMilliseconds = 10000)
         {
@@ -76,7 +78,7 @@ namespace ActivitiesInterface
             ResetActivity();
             RunActivity();
 
-            return _finished.Wait(timeoutMilliseconds);
+            return CommLayer.CommunicationManager.Instance.ProcessUntil(() => _finished.IsSet, timeoutMilliseconds);
         }
 
         /// <summary>Ends a wait for the user; the user's answer is set in the content first.</summary>
