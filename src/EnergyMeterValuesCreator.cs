@@ -61,8 +61,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
     /// <returns>The energy meter values.</returns>
     internal override List<EnergyMeterValue> CalculateEnergyMeterValues(EnergyMeterViewModelData modelData)
     {
-        // Every value is shown with zero decimal digits, and each consumption is cast to ulong, so
-        // a fractional reading is truncated in the display.
+        // Every value is shown with zero decimal digits.
         var energyMeterValues = new List<EnergyMeterValue>();
 
         var activeEnergy = new EnergyMeterValue
@@ -70,7 +69,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText05,
             DisplayUnit = modelData.GetActiveEnergyUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyConsumption
+            DisplayValue = (ulong)modelData.ActiveEnergyConsumption.Value
         };
 
         var activeEnergyResettable = new EnergyMeterValue
@@ -78,7 +77,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText06,
             DisplayUnit = modelData.GetActiveEnergyResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyResettableConsumption
+            DisplayValue = (ulong)modelData.ActiveEnergyResettableConsumption.Value
         };
 
         var activeEnergyLoadSide = new EnergyMeterValue
@@ -86,7 +85,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText03,
             DisplayUnit = modelData.GetActiveEnergyLoadsideUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideConsumption
+            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideConsumption.Value
         };
 
         var activeEnergyLoadSideResettable = new EnergyMeterValue
@@ -94,7 +93,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText04,
             DisplayUnit = modelData.GetActiveEnergyLoadsideResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideResettableConsumption
+            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideResettableConsumption.Value
         };
 
         var apparentEnergy = new EnergyMeterValue
@@ -102,7 +101,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText10,
             DisplayUnit = modelData.GetApparentEnergyUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentEnergyConsumption
+            DisplayValue = (ulong)modelData.ApparentEnergyConsumption.Value
         };
 
         var apparentEnergyResettable = new EnergyMeterValue
@@ -110,7 +109,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText11,
             DisplayUnit = modelData.GetApparentEnergyResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentEnergyResettableConsumption
+            DisplayValue = (ulong)modelData.ApparentEnergyResettableConsumption.Value
         };
 
         // List order is the display order: active energy pair, optional active power, apparent
@@ -127,7 +126,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
                 DisplayName = StringsViewModel.LocalizedText08,
                 DisplayUnit = modelData.GetActivePowerUnit(),
                 DisplayNumberOfDecimalDigits = 0,
-                DisplayValue = (ulong)modelData.ActivePowerConsumption
+                DisplayValue = (ulong)modelData.ActivePowerConsumption.Value
             };
             energyMeterValues.Add(activePower);
         }
@@ -137,7 +136,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText12,
             DisplayUnit = modelData.GetApparentPowerUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentPowerConsumption
+            DisplayValue = (ulong)modelData.ApparentPowerConsumption.Value
         };
 
         var activePowerLoadSide = new EnergyMeterValue
@@ -145,7 +144,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText07,
             DisplayUnit = modelData.GetActivePowerLoadsideUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActivePowerLoadsideConsumption
+            DisplayValue = (ulong)modelData.ActivePowerLoadsideConsumption.Value
         };
 
         energyMeterValues.Add(apparentEnergy);

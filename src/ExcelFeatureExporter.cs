@@ -33,6 +33,9 @@ internal class ExcelFeatureExporter : ISerializedFeatureItemDataExporter, IDispo
                 AddItemDataToRow(itemValue.ItemName, itemValue, false);
             }
 
+            // An item without children is a value of its own, written in the column of its name.
+            if (itemData.ItemValues.Count == 0) AddItemDataToRow(itemData.ItemName, itemData, false);
+
             _result.Rows.Add(_rowUnderProcess);
         }
 

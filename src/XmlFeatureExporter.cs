@@ -38,6 +38,8 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
         {
             XmlElement nodeElement = _savefile.CreateElement(ToCapitalSplittedName(e.ItemName));
             node.AppendChild(nodeElement);
+            // An item without children is a value of its own and keeps it as element text.
+            if (e.ItemValues.Count == 0) nodeElement.InnerText = e.ItemValue.TrimEnd('\0');
 
             foreach (var dataType in e.ItemValues)
             {
@@ -102,7 +104,8 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
 
     /// <summary>
     /// Joins dot-separated parts, capitalising each unless it starts with a digit, e.g. "a.b.1c"
-    /// becomes "AB1c"; empty parts are dropped.
+    /// becomes "AB1c"; empty parts are dropped. Characters an XML name can't hold are encoded
+    /// (XmlConvert), e.g. "Bit x" becomes "Bit_x0020_x".
     /// </summary>
     private string ToCapitalSplittedName(string name)
     {
@@ -125,7 +128,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
             }
         }
 
-        return sb.ToString();
+        return XmlConvert.EncodeLocalName(sb.ToString());
     }
 
     private void ReplaceMinDimLevel10Volt(SerializedFeatureItemData itemData)

@@ -202,5 +202,53 @@ namespace FeaturesHandler {
                 return ResourceManagerInstance.GetString(StringLookup.Get(31923), resourceCulture);
             }
         }
+        
+        internal static string M_WARNING_WRONG_MODEL_IN_METHOD {
+            get {
+                return ResourceManagerInstance.GetString("M_WARNING_WRONG_MODEL_IN_METHOD", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_KWH {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_KWH", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_KAH {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_KAH", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_WHR {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_WHR", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_AHR {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_AHR", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_OHM {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_OHM", resourceCulture);
+            }
+        }
+        
+        internal static string EMVD_KOHM {
+            get {
+                return ResourceManagerInstance.GetString("EMVD_KOHM", resourceCulture);
+            }
+        }
+        
+        internal static string ARR_UNKNOWN {
+            get {
+                return ResourceManagerInstance.GetString("ARR_UNKNOWN", resourceCulture);
+            }
+        }
     }
 }

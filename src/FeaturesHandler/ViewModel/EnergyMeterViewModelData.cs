@@ -328,7 +328,7 @@ namespace FeaturesHandler.ViewModel
         {
             // The calculator is chosen by FeatureVersion, so the list of values depends on the
             // version as well as on the parameter contents.
-            return EnergyMeterCalculatorFactory.CreateCalculator(FeatureVersion).GetValues(this);
+            return EnergyMeterCalculatorFactory.CreateCalculator(FeatureVersion).CalculateEnergyMeterValues(this);
         }
 
         /// <summary>

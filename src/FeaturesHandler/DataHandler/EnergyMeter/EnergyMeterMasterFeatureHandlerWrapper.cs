@@ -65,7 +65,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             // Subscribe before starting, so a completion raised during HandleFeatureInfos is not
             // missed.
             _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnReadActionDone;
-            _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureRead, false, false, false, false);
+            _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, false, false, false, false);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 }
 
                 _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnReadActionDone;
-                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureRead, false, false, false, false);
+                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, false, false, false, false);
             }
             else
             {
@@ -108,8 +108,8 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 }
 
                 _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnResetActionDone;
-                // Unlike the read, this runs FeatureWrite with the third flag set to true.
-                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureWrite, false, true, false, false);
+                // Unlike the read, this runs Write with the third flag set to true.
+                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Write, false, true, false, false);
             }
         }
 
@@ -131,7 +131,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
             if (energyMeterViewModelFromFeatureInfo != null)
             {
-                energyMeterViewModelFromFeatureInfo.Copy(energyMeterViewModel);
+                energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);
                 // AutoResetEnergy is assigned explicitly after Copy, so it always comes from the
                 // feature info's model.
                 energyMeterViewModel.AutoResetEnergy = energyMeterViewModelFromFeatureInfo.AutoResetEnergy;
@@ -165,7 +165,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
             if (energyMeterViewModelFromFeatureInfo != null)
             {
-                energyMeterViewModelFromFeatureInfo.Copy(energyMeterViewModel);
+                energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);
                 energyMeterViewModel.AutoResetEnergy = energyMeterViewModelFromFeatureInfo.AutoResetEnergy;
             }
 

@@ -162,10 +162,11 @@ namespace FeaturesHandler.Export.Diagnostics
                 _viewModel.Devices.Where(x => x.Selected).ToList();
             ReportProgress(filteredList, ExportProcessState.Queued);
             // Nothing is queued when every selected device is already Saved, or when cancellation
-            // was requested before starting.
+            // was requested before starting; the export then ends at once.
             if (!filteredList.Any(x => x.ExportState != ExportProcessState.Saved) ||
                 CancellationToken_IsCancellationRequested(cancellationToken))
             {
+                ReportFinished();
                 return;
             }
 
@@ -280,10 +281,13 @@ namespace FeaturesHandler.Export.Diagnostics
             var deviceLayer = DeviceLayer.GetInstance;
             deviceLayer.SetSelectedDevice(device.Device.Node);
             var dataHandler = TabbedFeatureFactory.GetDiagnosticsDataHandler(deviceLayer, _communicationLayer, _applicationProfile, _cancellationToken);
-            // With no data handler, nothing further is subscribed. No ReadDone arrives for this
-            // device, so the chain stops here.
+            // With no data handler the device fails, and the export goes on with the next one.
             if(dataHandler == null)
             {
+                device.ExportState = ExportProcessState.Failed;
+                device.ExportData = _serializedFeatureList;
+                lock (_devicesToProcess) { _devicesToProcess.Remove(device); }
+                if (GetFirstDeviceWithExportableState() != null) InitializeCommsAndReadDevice(); else ReportFinished();
                 return;
             }
             dataHandler.ReadDone += OnDiagnosticsReadDone;
@@ -397,6 +401,11 @@ namespace FeaturesHandler.Export.Diagnostics
         private void ReportFinished()
         {
             IsExporting = false;
+            // The cancel handler of this run is removed, so a later cancel does nothing.
+            if (_cancellationToken != null)
+            {
+                _cancellationToken.ValueChanged -= OnCancellationRequested;
+            }
             // Listeners are not notified once the export view is closing. IsExporting is still
             // cleared.
             if (_exportIsClosing == false && ActionFinished != null)

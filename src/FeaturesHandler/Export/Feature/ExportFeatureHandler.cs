@@ -158,19 +158,22 @@ namespace FeaturesHandler.Export.Feature
                 // means every selected device is processed again.
                 _devicesToProcess = selectedDevices.Where(x => x.ExportState != ExportProcessState.Successful).ToList();
 
-                // Each device in the list is handled one after another. The next one starts only
-                // when HandleResult removes the finished device, so this call returns before the
-                // export has ended.
-                this.ExportDeviceAndFeatureData();
-
-                // This runs as soon as the first device has been started, not after the export has
-                // ended. It resets every device still in the list to NotRelevant and clears
-                // DeviceFailed.
+                // Every device in the list is reset to NotRelevant and DeviceFailed is cleared
+                // before the first device starts, so no result of this run is overwritten.
                 foreach (IExportDevice device in this._devicesToProcess)
                 {
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotRelevant;
                 }
+
+                // Each device in the list is handled one after another. The next one starts only
+                // when HandleResult removes the finished device, so this call returns before the
+                // export has ended.
+                this.ExportDeviceAndFeatureData();
+            }
+            else
+            {
+                OnActionFinished();
             }
         }
 
@@ -271,7 +274,7 @@ namespace FeaturesHandler.Export.Feature
         {
             this._currentFeatureHandler = featureHandler;
 
-            featureHandler.Value.HandleFeatureInfos(ReadWriteStatus.NominalValueWritten);
+            featureHandler.Value.HandleFeatureInfos(ReadWriteStatus.Read, false, false);
         }
 
         private void HandleResult()
@@ -354,10 +357,15 @@ namespace FeaturesHandler.Export.Feature
         private void OnActionFinished()
         {
             // When the export is closing, listeners are not notified, but IsExporting is still
-            // cleared.
+            // cleared. The cancel handler of this run is removed, so a later cancel does nothing.
             bool closing = this._exportIsClosing;
 
             IsExporting = false;
+
+            if (this._cancellationToken != null)
+            {
+                this._cancellationToken.ValueChanged -= this.Cancel;
+            }
 
             if (!closing)
             {

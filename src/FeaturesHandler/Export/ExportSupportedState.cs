@@ -1,0 +1,8 @@
+namespace FeaturesHandler.Export
+{
+    public enum ExportSupportedState
+    {
+        Supported,
+        NotSupported
+    }
+}

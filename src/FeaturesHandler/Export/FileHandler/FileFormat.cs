@@ -1,0 +1,9 @@
+namespace FeaturesHandler.Export.FileHandler
+{
+    public enum FileFormat
+    {
+        Excel,
+        Xml,
+        Null
+    }
+}
