@@ -183,6 +183,9 @@ namespace FeaturesHandler.Export.Feature
             {
                 _deviceUnderProcess = _devicesToProcess.First();
                 this._serializedFeatureList = new List<SerializedFeatureItemData>();
+                // Hooked before the host is told of the device, so a cancel requested meanwhile
+                // unhooks it and the device is not started.
+                _deviceUnderProcess.Device.CommInitializationDone += this.InitializationDone;
 
                 if (this._updateDeviceLabel != null)
                 {
@@ -193,7 +196,6 @@ namespace FeaturesHandler.Export.Feature
                         _devicesToProcess.Count));
                 }
 
-                _deviceUnderProcess.Device.CommInitializationDone += this.InitializationDone;
                 _deviceUnderProcess.Device.InitializeCommunication(ReadWriteStatus.NominalValueWritten);
             }
         }
