@@ -1,6 +1,5 @@
 // Stand-in for the outside diagnostics values of FeatureMtpIndoor.MtpService.Diagnostics: one value a
-// device reports (its name, unit and the value read from the driver, none before a read) and the
-// texts shown with them. Each text member returns its own name.
+// device reports: its name, unit and the value read from the driver (none before a read).
 namespace FeatureMtpIndoor.MtpService.Diagnostics
 {
     public abstract class DiagnosticsValue
@@ -40,12 +39,5 @@ namespace FeatureMtpIndoor.MtpService.Diagnostics
         public BitDiagnosticsValue(string displayName) : base(displayName, string.Empty) { }
 
         public bool DriverValue { get; set; }
-    }
-
-    public static class MultiOneDiagnosticsStrings
-    {
-        public static string DiagnosticsVersion => nameof(DiagnosticsVersion);
-        public static string Unavailable => nameof(Unavailable);
-        public static string TimeRepresentation => nameof(TimeRepresentation);
     }
 }

@@ -140,8 +140,8 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             EnergyMeterViewModel = energyMeterViewModel;
 
             // All is true on an empty sequence, so no results reports ReceivedAndDecoded. Any
-            // result not ReceivedAndDecoded downgrades the whole action to Ok.
-            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.ReceivedAndDecoded) ? Success.ReceivedAndDecoded : Success.Ok;
+            // result not SUCCESSFUL downgrades the whole action to Ok.
+            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.SUCCESSFUL) ? Success.ReceivedAndDecoded : Success.Ok;
 
             // Duplicate messages are dropped. For example, "A", "A", "B" gives "A\nB".
             var message = string.Join("\n", e.ResultEventArgs.Select(arg => arg.Message).Distinct().ToArray());
@@ -171,7 +171,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
 
             EnergyMeterViewModel = energyMeterViewModel;
 
-            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.ReceivedAndDecoded) ? Success.ReceivedAndDecoded : Success.Ok;
+            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.SUCCESSFUL) ? Success.ReceivedAndDecoded : Success.Ok;
 
             var message = string.Join("\n", e.ResultEventArgs.Select(arg => arg.Message).Distinct().ToArray());
 

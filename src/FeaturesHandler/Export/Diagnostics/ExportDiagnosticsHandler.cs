@@ -319,7 +319,7 @@ namespace FeaturesHandler.Export.Diagnostics
             }
             var dataHandler = (IDiagnosticsDataHandler)sender;
             bool result = false;
-            if (e.Success == ReadWriteResult.Success)
+            if (e.Success == Success.SUCCESSFUL)
             {
                 device.ExportState = ExportProcessState.Saved;
                 _serializedFeatureList.Add(new SerializedFeatureItemData(MultiOneDiagnosticsStrings.DiagnosticsVersion, dataHandler.ScriptVersion.ToString(CultureInfo.CurrentCulture), "")); 

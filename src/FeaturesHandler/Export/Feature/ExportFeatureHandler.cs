@@ -331,7 +331,7 @@ namespace FeaturesHandler.Export.Feature
 
             // A failed EcoFactoryLink result does not fail the device. Any other failed result
             // marks the whole device Failed.
-            if (e.ResultEventArgs.Any(r => r.Success == false))
+            if (e.ResultEventArgs.Any(r => r.Success != Success.SUCCESSFUL))
                 foreach (var fi in feature.FeatureInfos)
                 {
                     if (fi.ScriptHandler.FeatureId != Utility.FeatureSet.EcoFactoryLink.FeatureId)
