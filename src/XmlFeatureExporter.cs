@@ -15,7 +15,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
     public void Export(List<SerializedFeatureItemData> serializedFeatureItemDatas, string exportFile)
     {
         // The path is checked before any document is built, so a bad path leaves no partial file.
-        if (!Utility.String.IsValidFilePath(exportFile))
+        if (!Utility.StringExtensions.IsValidFilePath(exportFile))
             throw new ArgumentException("Invalid file path");
 
         CreateCarrier();
@@ -121,7 +121,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
                 string result = s;
                 if (!char.IsDigit(s[0]))
                 {
-                    result = Utility.String.ToUpperFirstLetter(s);
+                    result = Utility.StringExtensions.ToUpperFirstLetter(s);
                 }
 
                 sb.Append(result);

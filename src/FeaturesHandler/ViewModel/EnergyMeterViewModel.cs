@@ -1,4 +1,3 @@
-using DeviceLayer;
 using FeatureGenerics.ViewModel;
 using Languages;
 

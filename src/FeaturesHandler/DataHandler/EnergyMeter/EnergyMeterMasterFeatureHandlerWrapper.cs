@@ -125,10 +125,10 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 _masterFeatureHandler.RemoveDataHandlerFacadeEvents(info, null, null);
             }
 
-            // A fresh model is built so a missing or null feature info view model still yields a
-            // non-null EnergyMeterViewModel with ReceivedData.None.
-            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, ReceivedData.None, null);
+            // A fresh model of the read model's version is built, so a missing or null feature info
+            // view model still yields a non-null EnergyMeterViewModel (of the default version).
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
+            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, energyMeterViewModelFromFeatureInfo?.FeatureVersion ?? 1, null);
             if (energyMeterViewModelFromFeatureInfo != null)
             {
                 energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);
@@ -161,8 +161,8 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 _masterFeatureHandler.RemoveDataHandlerFacadeEvents(info, null, null);
             }
 
-            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, ReceivedData.None, null);
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
+            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, energyMeterViewModelFromFeatureInfo?.FeatureVersion ?? 1, null);
             if (energyMeterViewModelFromFeatureInfo != null)
             {
                 energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);

@@ -4,6 +4,7 @@ using DeviceLayerInterface;
 using FeatureDiagnostics;
 using FeatureGenerics;
 using FeatureGenerics.ViewModel;
+using FeaturesHandler.DataHandler.Diagnostics;
 using FeatureMtpIndoor.MtpService.Diagnostics;
 using Languages.Resources;
 using System;

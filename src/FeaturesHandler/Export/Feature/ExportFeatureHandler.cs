@@ -12,7 +12,7 @@ using FeatureGenerics.ViewModel;
 using FeaturesHandler.MasterFeatureHandler;
 using NetworkLayout;
 using Utility;
-using Utility.FeatureSet;
+using static Utility.FeatureSet;
 using Utility.Types;
 using CancellationToken = Utility.Types.CancellationToken;
 
