@@ -293,9 +293,10 @@ namespace FeaturesHandler.Export.Diagnostics
                 if (GetFirstDeviceWithExportableState() != null) InitializeCommsAndReadDevice(); else ReportFinished();
                 return;
             }
+            // Set before the read starts, because a read can end (ReadDone) inside ReadConfiguration.
+            _currentDiagnosticsInfo = new KeyValuePair<IExportDevice, IDiagnosticsDataHandler>(device, dataHandler);
             dataHandler.ReadDone += OnDiagnosticsReadDone;
             dataHandler.ReadConfiguration();
-            _currentDiagnosticsInfo = new KeyValuePair<IExportDevice, IDiagnosticsDataHandler>(device, dataHandler);
         }
         
         private void OnDiagnosticsReadDone(object sender, ResultEventArgs e)

@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml;
+using ClosedXML.Excel;
+using CommLayer;
+using DevLayer;
+using FeatureDiagnostics;
+using FeatureGenerics.ViewModel;
+using FeaturesHandler.DataHandler;
+using FeaturesHandler.DataHandler.Diagnostics;
+using FeaturesHandler.Export;
+using FeaturesHandler.Export.Diagnostics;
+using FeaturesHandler.Export.Feature;
+using FeaturesHandler.Export.FileHandler;
+using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.MasterFeatureHandler;
+using NetworkLayout;
+using Utility;
+using Xunit;
+using CancellationToken = Utility.Types.CancellationToken;
+
+namespace FeaturesHandler.Tests
+{
+    /// <summary>
+    /// Jobs 21 and 22: the export of feature settings and of diagnostics. Through the real licence
+    /// both handlers run from Export; behind it the test builds the handlers with its own privileges
+    /// the way the export handlers join them and lets the export handler read them.
+    /// </summary>
+    public class ExportTests : IDisposable
+    {
+        private static readonly CommunicationManager Comm = CommunicationManager.Instance;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "p67-export-" + Guid.NewGuid().ToString("N"));
+        private readonly ExportViewModel _viewModel = new ExportViewModel();
+        private int _finished;
+
+        public ExportTests()
+        {
+            Comm.Clear();
+            DeviceLayer.GetInstance.PhysicalDevices.Clear();
+        }
+
+        public void Dispose()
+        {
+            DeviceLayer.GetInstance.PhysicalDevices.Clear();
+            DeviceLayer.GetInstance.SelectedDevice = null;
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private class ExportViewModel : IExportViewModel
+        {
+            private readonly List<IExportDevice> _devices = new List<IExportDevice>();
+            public IEnumerable<IExportDevice> Devices => _devices;
+            public void AddSelectedDevice(IExportDevice device) => _devices.Add(device);
+            public void ClearSelectedDevices() => _devices.Clear();
+        }
+
+        private class AllowAll : FeaturePrivileges
+        {
+            public bool IsShowAllowedOnFeature(PrivilegeFeature feature) => true;
+            public bool IsOperationAllowedOnFeature(PrivilegeFeature feature, FeatureOperation operation) => true;
+        }
+
+        private static StandInDevice Device(int address, params IFeatureSettings[] features)
+        {
+            var device = new StandInDevice(new NetworkNode(address), features) { DisplayName = "Driver" + address, Version = "1.0" };
+            DeviceLayer.GetInstance.PhysicalDevices.Add(device);
+            return device;
+        }
+
+        /// <summary>Runs an export on its thread to its end (ActionFinished counted).</summary>
+        private void ExportToTheEnd(IExportHandler handler, UpdateDeviceLabelDelegate label = null, CancellationToken token = null)
+        {
+            handler.ActionFinished += (s, e) => Interlocked.Increment(ref _finished);
+            handler.Export(label, token);
+            var thread = (Thread)handler.GetType().GetField("_exportThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
+            Assert.True(thread.Join(10000));
+        }
+
+        private static object Field(object owner, string name, object value = null)
+        {
+            FieldInfo field = owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            if (value != null) field.SetValue(owner, value);
+            return field.GetValue(owner);
+        }
+
+        private static void Call(object owner, string name, params object[] arguments)
+        {
+            owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, arguments);
+        }
+
+        [Fact]
+        public void FeatureExportThroughTheLicenceEndsWithTheDeviceStateAndOneActionFinished()
+        {
+            StandInDevice device = Device(6721, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
+            var handler = new ExportFeatureHandler(_viewModel, default(ApplicationProfile), null);
+            handler.AddDevice(device);
+
+            ExportToTheEnd(handler);
+
+            // The licence shows no feature, so the device has nothing it may read.
+            Assert.Equal(ExportProcessState.NotRelevant, _viewModel.Devices.Single().ExportState);
+            Assert.Equal(1, _finished);
+            Assert.False(handler.IsExporting);
+        }
+
+        [Fact]
+        public void DiagnosticsExportThroughTheLicenceEndsWithTheDeviceStateAndOneActionFinished()
+        {
+            StandInDevice device = Device(6722);
+            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            handler.AddDevice(device);
+
+            ExportToTheEnd(handler);
+
+            IExportDevice exported = _viewModel.Devices.Single();
+            Assert.Equal(ExportProcessState.Failed, exported.ExportState);
+            Assert.Empty(exported.ExportData);
+            Assert.Equal(1, _finished);
+            Assert.False(handler.IsExporting);
+        }
+
+        [Fact]
+        public void CancelEndsTheExportAndStopsTheRemainingDevices()
+        {
+            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            foreach (int address in new[] { 6723, 6724, 6725 }) handler.AddDevice(Device(address));
+            var token = new CancellationToken();
+            var labels = new List<string>();
+
+            ExportToTheEnd(handler, text => { labels.Add(text); if (labels.Count == 2) token.Cancel(); }, token);
+
+            Assert.Equal(2, labels.Count);
+            Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
+            Assert.Null(_viewModel.Devices.Last().ExportData);
+            Assert.Equal(1, _finished);
+            Assert.False(handler.IsExporting);
+            // The cancel handler went with the export: a later cancel changes nothing.
+            token.IsCancellationRequested = false;
+            token.Cancel();
+            Assert.Equal(1, _finished);
+        }
+
+        [Fact]
+        public void FeatureSettingsOfTwoDevicesAreWrittenToXmlAndExcel()
+        {
+            var files = new List<string>();
+            foreach (byte level in new byte[] { 41, 42 })
+            {
+                StandInDevice device = Device(6730 + level, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
+                Comm.SetBytes(device.Node.Address.Value, 0xC904, 0, 1, level);
+                List<SerializedFeatureItemData> data = ReadFeatureSettings(device);
+                foreach (FileFormat format in new[] { FileFormat.Xml, FileFormat.Excel })
+                {
+                    string file = Path.Combine(_folder, device.DisplayName + (format == FileFormat.Xml ? ".xml" : ".xlsx"));
+                    SerializedFeatureItemDataExporterFactory.CreateExporter(format).Export(data, file);
+                    files.Add(file);
+                }
+            }
+
+            var xml = new XmlDocument();
+            xml.Load(files[0]);
+            Assert.Equal("41", xml.SelectSingleNode("/SerializedFeature/*/HighVoltageLevel").InnerText);
+            xml.Load(files[2]);
+            Assert.Equal("42", xml.SelectSingleNode("/SerializedFeature/*/HighVoltageLevel").InnerText);
+            Assert.Equal("41", Cell(files[1], "HighVoltageLevel"));
+            Assert.Equal("42", Cell(files[3], "HighVoltageLevel"));
+        }
+
+        /// <summary>
+        /// Builds the device's handlers as ExportFeatureHandler does, behind the licence (the
+        /// factory's feature group with the test's privileges), and lets the export handler read
+        /// them: its own ActionDone collects the serialised models.
+        /// </summary>
+        private List<SerializedFeatureItemData> ReadFeatureSettings(StandInDevice device)
+        {
+            var infos = new List<IFeatureInfo>();
+            var factory = (AbstractFeatureFactory)FeatureFactoryFactory.GetFeatureFactory(default(ApplicationProfile));
+            factory.BuildFeatureGroup(new List<IFeatures> { FeatureSet.LineSwitch }, ref infos, device.Features, new AllowAll());
+            List<IMasterFeatureHandler> handlers = infos.Select(i => MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { i }, infos)).ToList();
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos, null);
+
+            var handler = new ExportFeatureHandler(_viewModel, default(ApplicationProfile), null);
+            var exportDevice = new ExportDevice(device);
+            Field(handler, "_deviceUnderProcess", exportDevice);
+            Field(handler, "_devicesToProcess", new List<IExportDevice> { exportDevice });
+            Field(handler, "_serializedFeatureList", new List<SerializedFeatureItemData>());
+            var toRead = (LinkedList<IMasterFeatureHandler>)Field(handler, "_featuresToRead");
+            foreach (IMasterFeatureHandler master in handlers)
+            {
+                toRead.AddLast(master);
+                foreach (IFeatureInfo info in master.FeatureInfos) Call(handler, "SetupHandler", master, info);
+            }
+            handler.ActionFinished += (s, e) => _finished++;
+            Call(handler, "SendCommand", toRead.First);
+            Comm.ProcessQueue();
+
+            Assert.Equal(ExportProcessState.Successful, exportDevice.ExportState);
+            return exportDevice.ExportData;
+        }
+
+        [Fact]
+        public void DiagnosticsValuesAreWrittenToXmlAndExcelWithTheTopLevelValues()
+        {
+            StandInDevice device = Device(6740, new FeatureSettings(FeatureSet.DiagnosticsLed.FeatureId, 2, null));
+            device.DiagnosticsFileContent = "led";
+            // 3 h 25 min 10 s, 513 starts, -5 degrees, overheat bit set.
+            Comm.SetBytes(6740, 0xC811, 0x04, 0x00, 0x00, 0x30, 0x1E, 0x02, 0x01, 0xFB, 0x01);
+            var exportDevice = new ExportDevice(device);
+
+            ReadDiagnostics(exportDevice, BehindTheLicence(device));
+
+            Assert.Equal(ExportProcessState.Saved, exportDevice.ExportState);
+            string xmlFile = Path.Combine(_folder, "diagnostics");
+            string excelFile = Path.Combine(_folder, "diagnostics.xlsx");
+            SerializedFeatureItemDataExporterFactory.CreateExporter(FileFormat.Xml).Export(exportDevice.ExportData, xmlFile);
+            SerializedFeatureItemDataExporterFactory.CreateExporter(FileFormat.Excel).Export(exportDevice.ExportData, excelFile);
+
+            var xml = new XmlDocument();
+            xml.Load(xmlFile + ".xml");
+            string Value(string name) => xml.SelectSingleNode("/SerializedFeature/" + XmlConvert.EncodeLocalName(name)).InnerText;
+            Assert.Equal("2", Value(Languages.Resources.MultiOneDiagnosticsStrings.DiagnosticsVersion));
+            Assert.Equal(string.Format(Languages.Resources.MultiOneDiagnosticsStrings.TimeRepresentation, 3, 25), Value("OperatingTime"));
+            Assert.Equal("513", Value("StartCounter"));
+            Assert.Equal("-5", Value("Temperature"));
+            Assert.Equal("True", Value("Bit Overheat"));
+            Assert.Equal("513", Cell(excelFile, "StartCounter"));
+            Assert.Equal("True", Cell(excelFile, "Bit Overheat"));
+        }
+
+        /// <summary>Joined as TabbedFeatureFactory joins the LED diagnostics, with the test's privileges.</summary>
+        private static IDiagnosticsDataHandler BehindTheLicence(StandInDevice device)
+        {
+            FeaturePrivileges privileges = new AllowAll();
+            var plugin = (FeatureDiagnostics.FeatureDiagnostics)FeaturePluginLoader.FindPlugin(FeatureSet.Diagnostics.FeatureId);
+            FeatureViewModel viewModel = plugin.GetViewModel(2, FeatureSet.DiagnosticsLed.FeatureId, FeatureSet.DiagnosticsLed.ShortName);
+            var dataHandler = plugin.GetDataHandler(viewModel);
+            IScriptDataHandler scriptDataHandler = new ScriptDataHandler(dataHandler, privileges, default(ApplicationProfile), false);
+            dataHandler.Script = plugin.GetScript(device.GetFeatureScriptId(FeatureSet.DiagnosticsLed.FeatureId), Comm);
+            dataHandler.ReadNode = device.Node;
+            var master = new MasterFeatureHandlerBase();
+            master.AddFeatureInfo(new FeatureInfo(scriptDataHandler, null, FeatureSet.DiagnosticsLed, viewModel, 2, privileges));
+            return new DiagnosticsMasterFeatureHandlerWrapper(master);
+        }
+
+        /// <summary>Lets ExportDiagnosticsHandler take the read of a handler built behind the licence.</summary>
+        private void ReadDiagnostics(IExportDevice exportDevice, IDiagnosticsDataHandler dataHandler)
+        {
+            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            ((List<IExportDevice>)Field(handler, "_devicesToProcess")).Add(exportDevice);
+            Field(handler, "_serializedFeatureList", new List<SerializedFeatureItemData>());
+            Field(handler, "_currentDiagnosticsInfo", new KeyValuePair<IExportDevice, IDiagnosticsDataHandler>(exportDevice, dataHandler));
+            dataHandler.ReadDone += (s, e) => Call(handler, "OnDiagnosticsReadDone", s, e);
+            handler.ActionFinished += (s, e) => _finished++;
+            dataHandler.ReadConfiguration();
+            Comm.ProcessQueue();
+            Assert.Equal(1, _finished);
+        }
+
+        /// <summary>The first filled cell of the column with this header.</summary>
+        private static string Cell(string file, string header)
+        {
+            using (var workbook = new XLWorkbook(file))
+            {
+                IXLWorksheet sheet = workbook.Worksheet(1);
+                IXLCell head = sheet.Row(1).CellsUsed().Single(c => c.GetString() == header);
+                return sheet.Column(head.Address.ColumnNumber).CellsUsed().Skip(1).First().GetString();
+            }
+        }
+    }
+}
