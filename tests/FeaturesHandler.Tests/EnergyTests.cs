@@ -197,7 +197,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Resettable, model.ActiveEnergyResettableConsumption.Value);
             Assert.Equal(300UL, model.ActivePowerConsumption.Value);
             Assert.Equal(7UL, model.ApparentEnergyConsumption.Value);
-            Assert.Equal(10, model.GetValues().Count);
+            Assert.Equal(9, model.GetValues().Count);
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace FeaturesHandler.Tests
         {
             Comm.Clear();
             DeviceLayer.GetInstance.PhysicalDevices.Clear();
+            Directory.CreateDirectory(_folder);
         }
 
         public void Dispose()
@@ -148,10 +149,10 @@ namespace FeaturesHandler.Tests
         public void FeatureSettingsOfTwoDevicesAreWrittenToXmlAndExcel()
         {
             var files = new List<string>();
-            foreach (byte level in new byte[] { 41, 42 })
+            foreach (byte value in new byte[] { 41, 42 })
             {
-                StandInDevice device = Device(6730 + level, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
-                Comm.SetBytes(device.Node.Address.Value, 0xC904, 0, 1, level);
+                StandInDevice device = Device(6730 + value, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
+                Comm.SetBytes(device.Node.Address.Value, 0xC904, 0, 1, value);
                 List<SerializedFeatureItemData> data = ReadFeatureSettings(device);
                 foreach (FileFormat format in new[] { FileFormat.Xml, FileFormat.Excel })
                 {
@@ -161,13 +162,15 @@ namespace FeaturesHandler.Tests
                 }
             }
 
+            // Parameter names are readable texts ("High voltage level"): the XML names encode them.
+            string level = new FeatureLineSwitch.LineSwitchViewModelData(1).HighVoltageLevel.Name;
             var xml = new XmlDocument();
             xml.Load(files[0]);
-            Assert.Equal("41", xml.SelectSingleNode("/SerializedFeature/*/HighVoltageLevel").InnerText);
+            Assert.Equal("41", xml.SelectSingleNode("/SerializedFeature/*/" + XmlConvert.EncodeLocalName(level)).InnerText);
             xml.Load(files[2]);
-            Assert.Equal("42", xml.SelectSingleNode("/SerializedFeature/*/HighVoltageLevel").InnerText);
-            Assert.Equal("41", Cell(files[1], "HighVoltageLevel"));
-            Assert.Equal("42", Cell(files[3], "HighVoltageLevel"));
+            Assert.Equal("42", xml.SelectSingleNode("/SerializedFeature/*/" + XmlConvert.EncodeLocalName(level)).InnerText);
+            Assert.Equal("41", Cell(files[1], level));
+            Assert.Equal("42", Cell(files[3], level));
         }
 
         /// <summary>
