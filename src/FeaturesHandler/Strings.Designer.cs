@@ -248,6 +248,9 @@ namespace FeaturesHandler {
         internal static string ARR_UNKNOWN {
             get {
                 return ResourceManagerInstance.GetString("ARR_UNKNOWN", resourceCulture);
+            }
+        }
+        
         internal static string ErrorFeatureFileContainsDuplicates {
             get {
                 return ResourceManagerInstance.GetString("ErrorFeatureFileContainsDuplicates", resourceCulture);
