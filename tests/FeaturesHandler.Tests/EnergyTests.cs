@@ -46,12 +46,6 @@ namespace FeaturesHandler.Tests
                 Comm.SetBytes(e.Node.Address.Value, MeterBank, 0x0A, new byte[6]);
         }
 
-        private class AllowAll : FeaturePrivileges
-        {
-            public bool IsShowAllowedOnFeature(PrivilegeFeature feature) => true;
-            public bool IsOperationAllowedOnFeature(PrivilegeFeature feature, FeatureOperation operation) => true;
-        }
-
         /// <summary>A selected device with the meter (script id the stand-in's own placeholder) and its bytes.</summary>
         private static StandInDevice MeterDevice(int version, string scriptId)
         {
@@ -71,7 +65,7 @@ namespace FeaturesHandler.Tests
         private IEnergyMeterDataHandler BehindTheLicence(StandInDevice device)
         {
             int version = device.Features[0].FeatureVersion;
-            FeaturePrivileges privileges = new AllowAll();
+            FeaturePrivileges privileges = new TestPrivileges();
             var viewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.ShortName, version);
             EnergyMeterPropertyMapper.MapProperties(device.DeviceProperties, viewModel);
             var feature = new EnergyMeterFeature(viewModel, version);

@@ -16,7 +16,6 @@ using FeaturesHandler.Export;
 using FeaturesHandler.Export.Diagnostics;
 using FeaturesHandler.Export.Feature;
 using FeaturesHandler.Export.FileHandler;
-using FeaturesHandler.FeatureFactories;
 using FeaturesHandler.MasterFeatureHandler;
 using NetworkLayout;
 using Utility;
@@ -57,12 +56,6 @@ namespace FeaturesHandler.Tests
             public IEnumerable<IExportDevice> Devices => _devices;
             public void AddSelectedDevice(IExportDevice device) => _devices.Add(device);
             public void ClearSelectedDevices() => _devices.Clear();
-        }
-
-        private class AllowAll : FeaturePrivileges
-        {
-            public bool IsShowAllowedOnFeature(PrivilegeFeature feature) => true;
-            public bool IsOperationAllowedOnFeature(PrivilegeFeature feature, FeatureOperation operation) => true;
         }
 
         private static StandInDevice Device(int address, params IFeatureSettings[] features)
@@ -180,11 +173,8 @@ namespace FeaturesHandler.Tests
         /// </summary>
         private List<SerializedFeatureItemData> ReadFeatureSettings(StandInDevice device)
         {
-            var infos = new List<IFeatureInfo>();
-            var factory = (AbstractFeatureFactory)FeatureFactoryFactory.GetFeatureFactory(default(ApplicationProfile));
-            factory.BuildFeatureGroup(new List<IFeatures> { FeatureSet.LineSwitch }, ref infos, device.Features, new AllowAll());
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.LineSwitch);
             List<IMasterFeatureHandler> handlers = infos.Select(i => MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { i }, infos)).ToList();
-            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos, null);
 
             var handler = new ExportFeatureHandler(_viewModel, default(ApplicationProfile), null);
             var exportDevice = new ExportDevice(device);
@@ -237,7 +227,7 @@ namespace FeaturesHandler.Tests
         /// <summary>Joined as TabbedFeatureFactory joins the LED diagnostics, with the test's privileges.</summary>
         private static IDiagnosticsDataHandler BehindTheLicence(StandInDevice device)
         {
-            FeaturePrivileges privileges = new AllowAll();
+            FeaturePrivileges privileges = new TestPrivileges();
             var plugin = (FeatureDiagnostics.FeatureDiagnostics)FeaturePluginLoader.FindPlugin(FeatureSet.Diagnostics.FeatureId);
             FeatureViewModel viewModel = plugin.GetViewModel(2, FeatureSet.DiagnosticsLed.FeatureId, FeatureSet.DiagnosticsLed.ShortName);
             var dataHandler = plugin.GetDataHandler(viewModel);
