@@ -139,6 +139,39 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void AnExportWithNoSelectedDeviceEndsAtOnce()
+        {
+            StandInDevice device = Device(6726);
+            device.DiagnosticsFileContent = "no diagnostics feature";
+            var diagnostics = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            diagnostics.AddDevice(device);
+            var features = new ExportFeatureHandler(new ExportViewModel(), default(ApplicationProfile), null);
+
+            ExportToTheEnd(diagnostics);
+            ExportToTheEnd(features);
+
+            Assert.False(_viewModel.Devices.Single().Selected);
+            Assert.Equal(2, _finished);
+            Assert.False(diagnostics.IsExporting || features.IsExporting);
+        }
+
+        [Fact]
+        public void ADeviceWithoutADiagnosticsHandlerFailsAndTheExportGoesOn()
+        {
+            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            // Not on the device layer, so it can't be selected and gets no data handler.
+            handler.AddDevice(new StandInDevice(new NetworkNode(6727)));
+            handler.AddDevice(Device(6728));
+            var labels = new List<string>();
+
+            ExportToTheEnd(handler, labels.Add);
+
+            Assert.Equal(2, labels.Count);
+            Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
+            Assert.Equal(1, _finished);
+        }
+
+        [Fact]
         public void FeatureSettingsOfTwoDevicesAreWrittenToXmlAndExcel()
         {
             var files = new List<string>();
