@@ -15,7 +15,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
     public void Export(List<SerializedFeatureItemData> serializedFeatureItemDatas, string exportFile)
     {
         // The path is checked before any document is built, so a bad path leaves no partial file.
-        if (!Utility.String.IsValidFilePath(exportFile))
+        if (!Utility.StringExtensions.IsValidFilePath(exportFile))
             throw new ArgumentException("Invalid file path");
 
         CreateCarrier();
@@ -38,6 +38,8 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
         {
             XmlElement nodeElement = _savefile.CreateElement(ToCapitalSplittedName(e.ItemName));
             node.AppendChild(nodeElement);
+            // An item without children is a value of its own and keeps it as element text.
+            if (e.ItemValues.Count == 0) nodeElement.InnerText = e.ItemValue.TrimEnd('\0');
 
             foreach (var dataType in e.ItemValues)
             {
@@ -102,7 +104,8 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
 
     /// <summary>
     /// Joins dot-separated parts, capitalising each unless it starts with a digit, e.g. "a.b.1c"
-    /// becomes "AB1c"; empty parts are dropped.
+    /// becomes "AB1c"; empty parts are dropped. Characters an XML name can't hold are encoded
+    /// (XmlConvert), e.g. "Bit x" becomes "Bit_x0020_x".
     /// </summary>
     private string ToCapitalSplittedName(string name)
     {
@@ -118,14 +121,14 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
                 string result = s;
                 if (!char.IsDigit(s[0]))
                 {
-                    result = Utility.String.ToUpperFirstLetter(s);
+                    result = Utility.StringExtensions.ToUpperFirstLetter(s);
                 }
 
                 sb.Append(result);
             }
         }
 
-        return sb.ToString();
+        return XmlConvert.EncodeLocalName(sb.ToString());
     }
 
     private void ReplaceMinDimLevel10Volt(SerializedFeatureItemData itemData)

@@ -65,7 +65,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             // Subscribe before starting, so a completion raised during HandleFeatureInfos is not
             // missed.
             _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnReadActionDone;
-            _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureRead, false, false, false, false);
+            _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, false, false, false, false);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 }
 
                 _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnReadActionDone;
-                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureRead, false, false, false, false);
+                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, false, false, false, false);
             }
             else
             {
@@ -108,8 +108,8 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 }
 
                 _masterFeatureHandler.ActionDone += MasterFeatureHandlerOnResetActionDone;
-                // Unlike the read, this runs FeatureWrite with the third flag set to true.
-                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.FeatureWrite, false, true, false, false);
+                // Unlike the read, this runs Write with the third flag set to true.
+                _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Write, false, true, false, false);
             }
         }
 
@@ -125,13 +125,13 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 _masterFeatureHandler.RemoveDataHandlerFacadeEvents(info, null, null);
             }
 
-            // A fresh model is built so a missing or null feature info view model still yields a
-            // non-null EnergyMeterViewModel with ReceivedData.None.
-            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, ReceivedData.None, null);
+            // A fresh model of the read model's version is built, so a missing or null feature info
+            // view model still yields a non-null EnergyMeterViewModel (of the default version).
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
+            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, energyMeterViewModelFromFeatureInfo?.FeatureVersion ?? 1, null);
             if (energyMeterViewModelFromFeatureInfo != null)
             {
-                energyMeterViewModelFromFeatureInfo.Copy(energyMeterViewModel);
+                energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);
                 // AutoResetEnergy is assigned explicitly after Copy, so it always comes from the
                 // feature info's model.
                 energyMeterViewModel.AutoResetEnergy = energyMeterViewModelFromFeatureInfo.AutoResetEnergy;
@@ -140,8 +140,8 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             EnergyMeterViewModel = energyMeterViewModel;
 
             // All is true on an empty sequence, so no results reports ReceivedAndDecoded. Any
-            // result not ReceivedAndDecoded downgrades the whole action to Ok.
-            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.ReceivedAndDecoded) ? Success.ReceivedAndDecoded : Success.Ok;
+            // result not SUCCESSFUL downgrades the whole action to Ok.
+            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.SUCCESSFUL) ? Success.ReceivedAndDecoded : Success.Ok;
 
             // Duplicate messages are dropped. For example, "A", "A", "B" gives "A\nB".
             var message = string.Join("\n", e.ResultEventArgs.Select(arg => arg.Message).Distinct().ToArray());
@@ -161,17 +161,17 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
                 _masterFeatureHandler.RemoveDataHandlerFacadeEvents(info, null, null);
             }
 
-            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, ReceivedData.None, null);
             var energyMeterViewModelFromFeatureInfo = _masterFeatureHandler.FeatureInfos.Select(info => info.ViewModel).Cast<EnergyMeterViewModel>().FirstOrDefault();
+            var energyMeterViewModel = new EnergyMeterViewModel(FeatureSet.EnergyMeter.FeatureId, FeatureSet.EnergyMeter.LongName, energyMeterViewModelFromFeatureInfo?.FeatureVersion ?? 1, null);
             if (energyMeterViewModelFromFeatureInfo != null)
             {
-                energyMeterViewModelFromFeatureInfo.Copy(energyMeterViewModel);
+                energyMeterViewModel.Copy(energyMeterViewModelFromFeatureInfo);
                 energyMeterViewModel.AutoResetEnergy = energyMeterViewModelFromFeatureInfo.AutoResetEnergy;
             }
 
             EnergyMeterViewModel = energyMeterViewModel;
 
-            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.ReceivedAndDecoded) ? Success.ReceivedAndDecoded : Success.Ok;
+            Success success = e.ResultEventArgs.All(arg => arg.Success == Success.SUCCESSFUL) ? Success.ReceivedAndDecoded : Success.Ok;
 
             var message = string.Join("\n", e.ResultEventArgs.Select(arg => arg.Message).Distinct().ToArray());
 

@@ -4,6 +4,7 @@ using DeviceLayerInterface;
 using FeatureDiagnostics;
 using FeatureGenerics;
 using FeatureGenerics.ViewModel;
+using FeaturesHandler.DataHandler.Diagnostics;
 using FeatureMtpIndoor.MtpService.Diagnostics;
 using Languages.Resources;
 using System;
@@ -162,10 +163,11 @@ namespace FeaturesHandler.Export.Diagnostics
                 _viewModel.Devices.Where(x => x.Selected).ToList();
             ReportProgress(filteredList, ExportProcessState.Queued);
             // Nothing is queued when every selected device is already Saved, or when cancellation
-            // was requested before starting.
+            // was requested before starting; the export then ends at once.
             if (!filteredList.Any(x => x.ExportState != ExportProcessState.Saved) ||
                 CancellationToken_IsCancellationRequested(cancellationToken))
             {
+                ReportFinished();
                 return;
             }
 
@@ -175,16 +177,16 @@ namespace FeaturesHandler.Export.Diagnostics
             {
                 Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                 MoveDevicesWithExportableState(filteredList, _devicesToProcess);
-                // This is called while the lock is held. The helpers lock the same list again,
-                // which works because Monitor is re-entrant on the same thread. The states are
-                // reset to NotStarted only after communication for the first device has been
-                // requested.
-                InitializeCommsAndReadDevice();
+                // The states are reset to NotStarted before communication for the first device is
+                // requested, so no result of this run is overwritten.
                 foreach (var device in _devicesToProcess)
                 {
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotStarted;
                 }
+                // This is called while the lock is held. The helpers lock the same list again,
+                // which works because Monitor is re-entrant on the same thread.
+                InitializeCommsAndReadDevice();
             }
             finally
             {
@@ -220,6 +222,9 @@ namespace FeaturesHandler.Export.Diagnostics
             // Each device gets a new list, so items are not carried over from the device before
             // it.
             _serializedFeatureList = new List<SerializedFeatureItemData>();
+            // Hooked before the host is told of the device, so a cancel requested meanwhile unhooks
+            // it and the device is not read.
+            device.Device.CommInitializationDone += ReadDiagnosticsConfigAndData;
             if (_updateDeviceLabel != null)
             {
                 int deviceCount;
@@ -240,7 +245,6 @@ namespace FeaturesHandler.Export.Diagnostics
                 _updateDeviceLabel.Invoke(String.Format(ExportDiagnosticsHandlerStrings.LocalizedString,
                     string.Format("DI {0}, {1} v{2}", device.Device.Node.Address, device.Device.DisplayName, device.Device.Version), deviceCount));
             }
-            device.Device.CommInitializationDone += ReadDiagnosticsConfigAndData;
             device.Device.InitializeCommunication(ReadWriteStatus.Read);
 
         }
@@ -280,15 +284,19 @@ namespace FeaturesHandler.Export.Diagnostics
             var deviceLayer = DeviceLayer.GetInstance;
             deviceLayer.SetSelectedDevice(device.Device.Node);
             var dataHandler = TabbedFeatureFactory.GetDiagnosticsDataHandler(deviceLayer, _communicationLayer, _applicationProfile, _cancellationToken);
-            // With no data handler, nothing further is subscribed. No ReadDone arrives for this
-            // device, so the chain stops here.
+            // With no data handler the device fails, and the export goes on with the next one.
             if(dataHandler == null)
             {
+                device.ExportState = ExportProcessState.Failed;
+                device.ExportData = _serializedFeatureList;
+                lock (_devicesToProcess) { _devicesToProcess.Remove(device); }
+                if (GetFirstDeviceWithExportableState() != null) InitializeCommsAndReadDevice(); else ReportFinished();
                 return;
             }
+            // Set before the read starts, because a read can end (ReadDone) inside ReadConfiguration.
+            _currentDiagnosticsInfo = new KeyValuePair<IExportDevice, IDiagnosticsDataHandler>(device, dataHandler);
             dataHandler.ReadDone += OnDiagnosticsReadDone;
             dataHandler.ReadConfiguration();
-            _currentDiagnosticsInfo = new KeyValuePair<IExportDevice, IDiagnosticsDataHandler>(device, dataHandler);
         }
         
         private void OnDiagnosticsReadDone(object sender, ResultEventArgs e)
@@ -313,7 +321,7 @@ namespace FeaturesHandler.Export.Diagnostics
             }
             var dataHandler = (IDiagnosticsDataHandler)sender;
             bool result = false;
-            if (e.Success == ReadWriteResult.Success)
+            if (e.Success == Success.SUCCESSFUL)
             {
                 device.ExportState = ExportProcessState.Saved;
                 _serializedFeatureList.Add(new SerializedFeatureItemData(MultiOneDiagnosticsStrings.DiagnosticsVersion, dataHandler.ScriptVersion.ToString(CultureInfo.CurrentCulture), "")); 
@@ -397,6 +405,11 @@ namespace FeaturesHandler.Export.Diagnostics
         private void ReportFinished()
         {
             IsExporting = false;
+            // The cancel handler of this run is removed, so a later cancel does nothing.
+            if (_cancellationToken != null)
+            {
+                _cancellationToken.ValueChanged -= OnCancellationRequested;
+            }
             // Listeners are not notified once the export view is closing. IsExporting is still
             // cleared.
             if (_exportIsClosing == false && ActionFinished != null)
