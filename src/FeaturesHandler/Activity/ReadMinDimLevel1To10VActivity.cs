@@ -11,8 +11,6 @@ using FeatureMinDimLevel1To10V;
 using FeatureStartFadeUpTime;
 using FeaturesHandler.DataHandler;
 using FeaturesHandler.FeatureFactories;
-using FeaturesHandler.FeatureFactoryOptions;
-using FeaturesHandler.FeatureInitializers;
 using FeaturesHandler.MasterFeatureHandler;
 using Utility;
 using Feature = FeatureGenerics.Feature;
@@ -83,13 +81,13 @@ namespace FeaturesHandler.Activity
                 _activityContent.FeaturesHandlerInitializers.InitViewModelsAndDataHandlers(_activityContent.ReadDevice,
                     new List<IFeatureInfo> { _minDimLevel1To10VFeatureInfo }, null);
 
+                // Error events are wired before the read starts, and are unhooked again once
+                // ActionDone fires.
+                _masterFeatureHandler.SetDataHandlerFacadeEvents(_minDimLevel1To10VFeatureInfo, null, OnReadError);
+
                 // Starts the read; completion is reported through ActionDone, ViewModelReplaced or
                 // OnReadError.
                 _masterFeatureHandler.HandleFeatureInfos(ReadWriteStatus.Read, true, true, true, true);
-
-                // Error events are wired after the read has started, and are unhooked again once
-                // ActionDone fires.
-                _masterFeatureHandler.SetDataHandlerFacadeEvents(_minDimLevel1To10VFeatureInfo, null, OnReadError);
             }
             else
             {
@@ -143,7 +141,7 @@ namespace FeaturesHandler.Activity
                 // handler.
                 switch (e.ResultEventArgs.First().Success)
                 {
-                    case ReadWriteResult.Success:
+                    case Success.SUCCESSFUL:
                         //Continue
                         break;
                     // Any outcome other than Success ends the activity with exit code 37.
