@@ -206,6 +206,43 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void WriteAndVerify_OnAnUnreachableNode_EndsOnceAsCommunicationError()
+        {
+            IFeatureInfo info = AocInfo(new TestPrivileges());
+            Comm.MissingNodes.Add(Address);
+            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
+
+            info.DataHandlerFacade.WriteAndVerify();
+            Comm.ProcessQueue();
+
+            ResultEventArgs result = Assert.Single(results);
+            Assert.Equal(Success.CommunicationError, result.Success);
+            Assert.Equal(CommunicationAction.WriteAndVerify, result.CommunicationAction);
+        }
+
+        [Fact]
+        public void Reset_WritesTheDefaultsOfAResettableFeature_AndIsRefusedForAnother()
+        {
+            IFeatureInfo plain = AocInfo(new TestPrivileges());
+            IFeatureDataHandler dataHandler = FeaturePluginLoader.FindPlugin(FeatureSet.Aoc.FeatureId).GetDataHandler(plain.ViewModel);
+            var resettable = new FeatureInfo(new ScriptDataHandler(dataHandler, new TestPrivileges(), default(ApplicationProfile), true),
+                FeatureSet.Aoc, plain.ViewModel, plain.FeatureSettings, new TestPrivileges());
+            resettable.ScriptHandler.Script = FeaturePluginLoader.FindPlugin(FeatureSet.Aoc.FeatureId).GetScript(null, Comm);
+            resettable.ScriptHandler.WriteNode = plain.ScriptHandler.WriteNode;
+            Comm.SetBytes(Address, AocBank, 0, 1, 0x02, 0xBC);
+            List<ResultEventArgs> refused = Collect(plain.DataHandlerFacade);
+            List<ResultEventArgs> results = Collect(resettable.DataHandlerFacade);
+
+            plain.DataHandlerFacade.Reset();
+            resettable.DataHandlerFacade.Reset();
+            Comm.ProcessQueue();
+
+            Assert.Equal(Success.CommunicationError, Assert.Single(refused).Success);
+            Assert.Equal(Success.SUCCESSFUL, Assert.Single(results).Success);
+            Assert.Equal(new byte[] { 0, 0, 0 }, Comm.GetBytes(Address, AocBank, 0, 3));
+        }
+
+        [Fact]
         public void SetFeatureData_LoadsValidDataIntoTheModel_AndRefusesInvalidData()
         {
             IFeatureInfo info = AocInfo(new TestPrivileges());
