@@ -361,8 +361,8 @@ namespace FeaturesHandler.Tests
             master.SubscribeEvents();
             tuning.FieldTaskTuningValue.Value = 35;
             Assert.Equal(new byte[] { 0, 33, 100 }, new[] { daylight.BackgroundLightLevel.Value, daylight.EcoLevel.Value, tuning.FieldTaskTuningValue.Value });
-            // The statuses of the validation before the correction stay until the next change re-validates.
-            Assert.False(master.IsValid);
+            // The corrected values are checked again: the statuses of the validation before the correction are gone.
+            Assert.True(master.IsValid);
             daylight.EcoLevel.Value = 34;
             Assert.True(master.IsValid);
         }

@@ -1,6 +1,7 @@
 // Stand-in for the outside FeatureGenerics.ViewModel parameters: one value of a feature view model
 // (Parameter, Parameter<T> with range validation, ContainerParameter<T> holding a list of
-// parameters), its status and its change event.
+// parameters), its status and its change event. A parameter checks its limits itself whenever its
+// value changes (so a stale status of an earlier rule goes with the old value).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -167,6 +168,7 @@ namespace FeatureGenerics.ViewModel
             {
                 if (EqualityComparer<T>.Default.Equals(_value, value)) return;
                 _value = value;
+                Validate();
                 OnParameterChanged(ParameterChangedEventArgs.Value);
             }
         }
