@@ -40,7 +40,6 @@ namespace FeaturesHandler.Tests
         {
             Comm.Clear();
             DeviceLayer.GetInstance.PhysicalDevices.Clear();
-            Directory.CreateDirectory(_folder);
         }
 
         public void Dispose()
