@@ -10,8 +10,6 @@ namespace FeaturesHandler
     /// </summary>
     public interface IFeaturesHandlerInitializers
     {
-        void InitDataHandlerScript(IDevice deviceToInit, IFeatureInfo featureInfo, string script);
-
         void InitViewModelsAndDataHandlers(IDevice deviceToInit, List<IFeatureInfo> featuresInfos, ICloudDatabaseHandler cloudDbHandler = null);
 
         void InitViewModelsAndDataHandlers(IDevice deviceToInit, List<IFeatureInfo> featuresInfos, NetworkNode readNode, NetworkNode writeNode, ICloudDatabaseHandler cloudDbHandler = null);

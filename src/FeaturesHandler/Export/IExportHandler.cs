@@ -1,5 +1,4 @@
 using System;
-using DeviceLayerInterface;
 using CancellationToken = Utility.Types.CancellationToken;
 
 namespace FeaturesHandler.Export
@@ -11,16 +10,6 @@ namespace FeaturesHandler.Export
     {
         event EventHandler ActionFinished;
 
-        bool IsExporting { get; set; }
-
-        int ActionExecutionTryCount { get; set; }
-
-        void AddDevice(IDevice device);
-
-        void ClearDevices();
-
         void Export(UpdateDeviceLabelDelegate updateDeviceLabel, CancellationToken cancellationToken = null);
-
-        void ExportClosing();
     }
 }

@@ -19,22 +19,10 @@ namespace FeaturesHandler.MasterFeatureHandler
 
         void AddFeatureInfo(IFeatureInfo featureInfo);
 
-        IFeatureInfo GetFeatureInfo(string featureId);
-
         void SetDataHandlerFacadeEvents(IFeatureInfo featureInfo, EventHandler<HighLevelLoggingEventArgs> highLevelLoggingHandler = null, EventHandler<ResultEventArgs> errorMessageHandler = null);
 
         void RemoveDataHandlerFacadeEvents(IFeatureInfo featureInfo, EventHandler<HighLevelLoggingEventArgs> highLevelLoggingHandler = null, EventHandler<ResultEventArgs> errorMessageHandler = null);
 
         void HandleFeatureInfos(ReadWriteStatus status, bool recoveryExecuting = false, bool writeAndVerify = false, bool ignoreWrittenFeatures = false, bool ignoreSoftwareOnlyFeatures = false);
-
-        bool CanRead();
-
-        bool CanWrite();
-
-        bool CanReset();
-
-        bool CanLoad();
-
-        bool CanSave();
     }
 }
