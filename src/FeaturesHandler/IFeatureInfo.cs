@@ -15,7 +15,7 @@ namespace FeaturesHandler
     IFeatureSettings FeatureSettings { get; }
     FeatureType FeatureType { get; set; }
     bool IsOemWriteProtectable { get; set; }
-    bool IsWrittenToDevice { get; set; }
+    bool IsWrittenToDevice { get; }
     bool IsSoftwareOnlyFeature { get; }
     bool Selected { get; set; }
   }

@@ -13,7 +13,7 @@ namespace FeaturesHandler.Export
 
         public IDevice Device { get; }
 
-        public bool IsInUpdateMode { get; set; }
+        public bool IsInUpdateMode { get; }
 
         public ExportSupportedState SupportedState { get; set; }
 
