@@ -28,19 +28,6 @@ namespace FeaturesHandler.MasterFeatureHandler {
         }
         
         /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string.
         /// </summary>
         internal static string AloValueLowerThenAloMinValue {
