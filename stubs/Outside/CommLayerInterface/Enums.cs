@@ -30,12 +30,6 @@ namespace CommLayerInterface
         STATUS_SUBNODES_OUT_OF_RANGE,
     }
 
-    public enum ReadWriteResult
-    {
-        Success = 0,
-        Failure,
-    }
-
     public enum Result
     {
         Success = 0,

@@ -37,7 +37,6 @@ namespace DeviceLayerInterface
     public interface IDeviceLayer
     {
         IDevice SelectedDevice { get; }
-        void SetSelectedDevice(NetworkNode node);
         List<IDevice> GetPhysicalDevices();
     }
 }

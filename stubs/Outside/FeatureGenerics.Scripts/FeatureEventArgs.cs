@@ -5,10 +5,6 @@ namespace FeatureGenerics.Scripts
 {
     public class FeatureEventArgs : EventArgs
     {
-        public FeatureEventArgs()
-        {
-        }
-
         public FeatureEventArgs(string featureName, bool result)
         {
             FeatureName = featureName;

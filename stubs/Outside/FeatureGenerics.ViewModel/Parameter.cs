@@ -195,11 +195,6 @@ namespace FeatureGenerics.ViewModel
             set { Value = (T)value; }
         }
 
-        public static explicit operator T(Parameter<T> parameter)
-        {
-            return parameter.Value;
-        }
-
         public override void Validate()
         {
             base.Validate();

@@ -1,5 +1,5 @@
 // Stand-in for the outside FeatureGenerics enums: the outcome of a feature action (Success), the
-// action (CommunicationAction) and a result type. Each name any caller uses is its own value.
+// action (CommunicationAction). Each name any caller uses is its own value.
 namespace FeatureGenerics
 {
     public enum Success
@@ -28,12 +28,5 @@ namespace FeatureGenerics
         Verifying,
         ReadingAfterWriting,
         WriteAndVerify,
-    }
-
-    public enum ResultType
-    {
-        Good = 0,
-        Warning,
-        Fail,
     }
 }

@@ -8,15 +8,6 @@ namespace FeatureGenerics
 {
     public class ResultEventArgs : EventArgs
     {
-        /// <summary>How a communication ended.</summary>
-        public enum CommunicationResult
-        {
-            Ok = 0,
-            Error,
-            Disabled,
-            Timeout,
-        }
-
         public ResultEventArgs()
         {
         }

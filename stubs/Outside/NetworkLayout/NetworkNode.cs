@@ -26,10 +26,6 @@ namespace NetworkLayout
 
     public class NetworkNode
     {
-        public NetworkNode()
-        {
-        }
-
         public NetworkNode(int address, string name = null, NodeType type = NodeType.CoreLighting)
         {
             Address = new NetworkAddress(address);

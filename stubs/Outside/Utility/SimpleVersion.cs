@@ -3,10 +3,6 @@ namespace Utility
 {
     public class SimpleVersion
     {
-        public SimpleVersion()
-        {
-        }
-
         public SimpleVersion(int major, int minor, int micro, int update)
         {
             Major = major;
