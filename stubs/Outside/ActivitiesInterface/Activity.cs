@@ -1,8 +1,8 @@
 // Stand-in for the outside activity engine (ActivitiesInterface.Activity). The host runs an
 // activity with Run: the engine resets and runs it, waits until it is done, and keeps how it
 // finished (done with which purpose, or unsuccessful) and the exit code its content holds then.
-// Log messages are handed on through LoggableEvent; a wait for the user raises
-// UserInteractionRequested and lasts until the host calls CompleteUserInteraction or Terminate.
+// Log messages are handed on through LoggableEvent. No host here answers a wait for the user or
+// asks an activity to terminate: a wait for the user ends at once.
 // While Run waits it handles the stand-in device's replies on its thread, as the host does.
 using System;
 using System.Threading;
@@ -14,8 +14,6 @@ namespace ActivitiesInterface
         private readonly IActivityContent _content;
         private readonly object _lock = new object();
         private readonly ManualResetEventSlim _finished = new ManualResetEventSlim(false);
-        private readonly ManualResetEventSlim _interactionCompleted = new ManualResetEventSlim(false);
-        private volatile bool _terminating;
 
         protected Activity(IActivityContent content, bool waitForUserInput)
         {
@@ -28,17 +26,14 @@ namespace ActivitiesInterface
         /// <summary>True when the activity may stop and wait for the user.</summary>
         public bool WaitForUserInput { get; }
 
-        /// <summary>True once the host has asked the activity to terminate.</summary>
+        /// <summary>True once the host has asked the activity to terminate (no host here asks).</summary>
         public bool Terminating
         {
-            get { return _terminating; }
+            get { return false; }
         }
 
         /// <summary>Every message the activity logs.</summary>
         public event EventHandler<LoggableEventArgs> LoggableEvent;
-
-        /// <summary>Raised when the activity waits for the user.</summary>
-        public event EventHandler UserInteractionRequested;
 
         /// <summary>Raised each time the activity finishes (done or unsuccessful).</summary>
         public event EventHandler Finished;
@@ -81,19 +76,6 @@ namespace ActivitiesInterface
             return CommLayer.CommunicationManager.Instance.ProcessUntil(() => _finished.IsSet, timeoutMilliseconds);
         }
 
-        /// <summary>Ends a wait for the user; the user's answer is set in the content first.</summary>
-        public void CompleteUserInteraction()
-        {
-            _interactionCompleted.Set();
-        }
-
-        /// <summary>Asks the activity to terminate and ends a wait for the user.</summary>
-        public void Terminate()
-        {
-            _terminating = true;
-            _interactionCompleted.Set();
-        }
-
         protected abstract void ResetActivity();
 
         protected abstract void RunActivity();
@@ -118,26 +100,9 @@ namespace ActivitiesInterface
             LoggableEvent?.Invoke(this, new LoggableEventArgs(message, level, type));
         }
 
-        /// <summary>
-        /// Waits until the host completes the interaction or terminates the activity. With no one
-        /// listening for UserInteractionRequested there is no user to wait for.
-        /// </summary>
+        /// <summary>Waits for the user: with no user here, the wait ends at once.</summary>
         protected void WaitForUserToCompleteInteraction()
         {
-            var handler = UserInteractionRequested;
-            if (handler == null)
-            {
-                return;
-            }
-
-            _interactionCompleted.Reset();
-            if (_terminating)
-            {
-                return;
-            }
-
-            handler(this, EventArgs.Empty);
-            _interactionCompleted.Wait();
         }
 
         private void Finish(Purpose purpose, bool unsuccessful)
