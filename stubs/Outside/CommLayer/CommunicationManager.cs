@@ -60,21 +60,19 @@ namespace CommLayer
         public byte[] Parameters { get; }
     }
 
-    /// <summary>A write a node received: its bank, start address and bytes.</summary>
+    /// <summary>A write a node received: its bank and start address.</summary>
     public class MemoryWrittenEventArgs : EventArgs
     {
-        public MemoryWrittenEventArgs(NetworkNode node, ushort memoryBank, byte addr, byte[] data)
+        public MemoryWrittenEventArgs(NetworkNode node, ushort memoryBank, byte addr)
         {
             Node = node;
             MemoryBank = memoryBank;
             Addr = addr;
-            Data = data;
         }
 
         public NetworkNode Node { get; }
         public ushort MemoryBank { get; }
         public byte Addr { get; }
-        public byte[] Data { get; }
     }
 
     public class CommunicationManager : ICommunicationManager, ICommunicationLayer
@@ -187,7 +185,7 @@ namespace CommLayer
 
         public CommunicationMessage ReadMemoryBank(ushort memoryBank, byte addr, byte len, NetworkNode node)
         {
-            var message = new CommunicationMessage { Addr = addr, MemoryBank = memoryBank, Node = node };
+            var message = new CommunicationMessage { Addr = addr, Node = node };
             if (IsMissing(node))
             {
                 message.Success = false;
@@ -202,7 +200,7 @@ namespace CommLayer
         {
             if (IsMissing(node)) return false;
             SetBytes(node.Address.Value, memoryBank, addr, data);
-            MemoryWritten?.Invoke(this, new MemoryWrittenEventArgs(node, memoryBank, addr, data));
+            MemoryWritten?.Invoke(this, new MemoryWrittenEventArgs(node, memoryBank, addr));
             return true;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the outside CommLayerInterface.CommunicationMessage: the reply to a memory-bank
-// request (the bytes, the start address, the bank and the node) and the status event arguments.
+// request (the bytes, the start address and the node) and the status event arguments.
 using System;
 using NetworkLayout;
 
@@ -9,20 +9,17 @@ namespace CommLayerInterface
     {
         public byte[] Data { get; set; }
         public byte Addr { get; set; }
-        public ushort MemoryBank { get; set; }
         public NetworkNode Node { get; set; }
         public bool Success { get; set; } = true;
     }
 
     public class StatusEventArgs : EventArgs
     {
-        public StatusEventArgs(ReadWriteStatus status, string message = null)
+        public StatusEventArgs(ReadWriteStatus status)
         {
             Status = status;
-            Message = message;
         }
 
         public ReadWriteStatus Status { get; }
-        public string Message { get; }
     }
 }

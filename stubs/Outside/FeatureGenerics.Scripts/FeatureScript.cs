@@ -60,7 +60,7 @@ namespace FeatureGenerics.Scripts
         /// <summary>Queues a new step of one action under a name.</summary>
         protected void QueueAction(Action action, string name, ReadWriteStatus status, NetworkNode node)
         {
-            var step = new Step(name, status, node);
+            var step = new Step(name, status);
             step.Actions.Enqueue(action);
             lock (_waitingSteps) _waitingSteps.Add(step);
             CommManager.QueueJob(() => Run(step));
@@ -161,16 +161,14 @@ namespace FeatureGenerics.Scripts
 
         private sealed class Step
         {
-            public Step(string name, ReadWriteStatus status, NetworkNode node)
+            public Step(string name, ReadWriteStatus status)
             {
                 Name = name;
                 Status = status;
-                Node = node;
             }
 
             public string Name { get; }
             public ReadWriteStatus Status { get; }
-            public NetworkNode Node { get; }
             public Queue<Action> Actions { get; } = new Queue<Action>();
             public bool Failed { get; set; }
         }
