@@ -27,12 +27,9 @@ namespace ActivitiesInterface
 
         public Tuple<string, string> StepAndGuiMessage { get; set; }
 
-        /// <summary>The step last set by the activity.</summary>
-        public string CurrentStep { get; private set; }
-
+        /// <summary>The step is not kept: nothing here asks for it.</summary>
         public void SetCurrentStep(string step)
         {
-            CurrentStep = step;
         }
     }
 
