@@ -1,5 +1,5 @@
 // Stand-in for the outside CommLayerInterface.CommunicationMessage: the reply to a memory-bank
-// request (the bytes, the start address and the node) and the status event arguments.
+// request (the bytes, the start address and the node) and the (empty) status event arguments.
 using System;
 using NetworkLayout;
 
@@ -15,11 +15,5 @@ namespace CommLayerInterface
 
     public class StatusEventArgs : EventArgs
     {
-        public StatusEventArgs(ReadWriteStatus status)
-        {
-            Status = status;
-        }
-
-        public ReadWriteStatus Status { get; }
     }
 }

@@ -84,7 +84,7 @@ namespace DevLayer
         /// <summary>The stand-in needs no connection set-up: it reports done at once.</summary>
         public void InitializeCommunication(ReadWriteStatus status)
         {
-            CommInitializationDone?.Invoke(this, new StatusEventArgs(status));
+            CommInitializationDone?.Invoke(this, new StatusEventArgs());
         }
 
         public override string ToString() => DisplayName + " " + Node;
