@@ -60,7 +60,7 @@ namespace FeaturesHandler.Example
                 }
                 else
                 {
-                    Console.WriteLine("Feature file {0} was not opened: {1} ({2})", args[0], content.LastExitCode, content.StepAndGuiMessage?.Item1);
+                    Console.WriteLine("Feature file {0} was not opened: {1} ({2})", args[0], activity.FinishedExitCode, content.StepAndGuiMessage?.Item1);
                     return 1;
                 }
             }

@@ -1,6 +1,6 @@
 // Stand-in for the outside activity engine (ActivitiesInterface.Activity). The host runs an
 // activity with Run: the engine resets and runs it, waits until it is done, and keeps how it
-// finished (done with which purpose, or unsuccessful).
+// finished (done with which purpose, or unsuccessful) and the exit code its content holds then.
 // Log messages are handed on through LoggableEvent. No host here answers a wait for the user or
 // asks an activity to terminate: a wait for the user ends at once.
 // While Run waits it handles the stand-in device's replies on its thread, as the host does.
@@ -11,11 +11,13 @@ namespace ActivitiesInterface
 {
     public abstract class Activity
     {
+        private readonly IActivityContent _content;
         private readonly object _lock = new object();
         private readonly ManualResetEventSlim _finished = new ManualResetEventSlim(false);
 
         protected Activity(IActivityContent content, bool waitForUserInput)
         {
+            _content = content;
             WaitForUserInput = waitForUserInput;
         }
 
@@ -44,6 +46,9 @@ namespace ActivitiesInterface
 
         /// <summary>How many times the activity finished in this run (more than one is a fault).</summary>
         public int FinishCount { get; private set; }
+
+        /// <summary>The content's LastExitCode when the activity first finished in this run.</summary>
+        public ExitCode FinishedExitCode { get; private set; }
 
         /// <summary>
         /// Resets and runs the activity on the calling thread, then waits until it has finished
@@ -107,6 +112,7 @@ namespace ActivitiesInterface
                     IsFinished = true;
                     DonePurpose = purpose;
                     FinishedUnsuccessful = unsuccessful;
+                    FinishedExitCode = _content.LastExitCode;
                 }
             }
 
