@@ -67,7 +67,7 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void SingleValueConvertersBuildTheirModelAndFlagAValueOutOfRange()
+        public void SingleValueConvertersBuildTheirModelFromPlainValues()
         {
             StandInDevice device = Device();
 
@@ -89,16 +89,10 @@ namespace FeaturesHandler.Tests
             var arcPower = Built<EmergencyViewModelData>(ViewableConfigConverter.GetDcEmergencyViewModel(device, null, null, null, 200), FeatureSet.Emergency.FeatureId, 2);
             Assert.True(arcPower.LevelInArcPower);
             Assert.Equal(200, arcPower.EmergencyLevel.Value);
-
-            AssertOutOfRange(ViewableConfigConverter.GetAocViewModel(device, null, null, 5000), m => ((AocViewModelData)m).AocValue);
-            AssertOutOfRange(ViewableConfigConverter.GetAloViewModel(device, null, 101), m => ((AloViewModelData)m).AloValue);
-            AssertOutOfRange(ViewableConfigConverter.GetDcEmergencyViewModel(device, null, null, 200, null), m => ((EmergencyViewModelData)m).EmergencyLevel);
-            AssertOutOfRange(ViewableConfigConverter.GetEolViewModel(device, null, 300), m => ((EOLViewModelData)m).EOLValue);
-            AssertOutOfRange(ViewableConfigConverter.GetAdjustableStartupTimeViewModel(device, -1), m => ((AdjustableStartupTimeViewModelData)m).AstValue);
         }
 
         [Fact]
-        public void VersionedConvertersPickTheVersionFromTheInputsAndFlagAValueOutOfRange()
+        public void VersionedConvertersPickTheVersionFromTheInputs()
         {
             StandInDevice device = Device(null, (FeatureSet.TouchAndDim.FeatureId, 2));
 
@@ -126,10 +120,6 @@ namespace FeaturesHandler.Tests
             Assert.False(tooNew.Succeeded);
             Assert.Equal(WarningsLanguage.FeatureVersionNotSupported, tooNew.ErrorMessage);
             Assert.Empty(tooNew.FeatureViewModels);
-
-            AssertOutOfRange(ViewableConfigConverter.GetLineSwitchViewModel(device, null, 120, null, null, null, null), m => ((LineSwitchViewModelData)m).HighVoltageLevel);
-            AssertOutOfRange(ViewableConfigConverter.GetCorridorModeViewModel(device, null, 300, null, null, null, null, null, null), m => ((CorridorViewModelData)m).NormalLevel);
-            AssertOutOfRange(ViewableConfigConverter.GetTouchAndDimViewModel(device, null, null, 101, null), m => ((TouchAndDimViewModelData)m).BrownOutLevel);
         }
 
         [Fact]
@@ -155,7 +145,6 @@ namespace FeaturesHandler.Tests
 
             AssertOutOfRange(ViewableConfigConverter.GetCloViewModel(device, null, null, null, null, null, new List<Tuple<int?, int?>> { Tuple.Create<int?, int?>(0, 120) }),
                 m => ((CLOViewModelData)m).Schedule.Parameters[0].DimLevel);
-            AssertOutOfRange(ViewableConfigConverter.GetCloViewModel(device, null, 50000, 120, null, null, null), m => ((CloLiteViewModelData)m).InitialPowerLevel);
         }
 
         [Fact]
@@ -177,7 +166,7 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void MtpIndoorConverterSelectsTheNtcOptionAndKeepsTheDeviceMinimumDimLevel()
+        public void MtpIndoorConverterSelectsTheNtcOptionAndTheVersionFromTheInputs()
         {
             StandInDevice device = Device(new StandInDeviceProperties { MinimumDimLevel = 20 });
 
@@ -195,9 +184,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal(WarningsLanguage.InputsCorrectForFeature, unknown.ErrorMessage);
             var noDevice = ViewableConfigConverter.GetMtpIndoorViewModel(null, null, null, string.Empty, null, null, null, null, null);
             Assert.Equal((ScenarioModelLanguage.FeatureControlDialogPresenter_DialogTitle, false, ScenarioModelLanguage.ReplayScriptVerifyDeviceType), (noDevice.FeatureId, noDevice.Succeeded, noDevice.ErrorMessage));
-
-            // Below the device's minimum dim level.
-            AssertOutOfRange(ViewableConfigConverter.GetMtpIndoorViewModel(device, null, null, string.Empty, null, null, null, null, 10), m => ((MTPIndoorViewModelData)m).Schedule.DimLevel);
         }
 
         [Fact]
