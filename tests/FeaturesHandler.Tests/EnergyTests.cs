@@ -160,13 +160,15 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Resettable, handler.EnergyMeterViewModel.ActiveEnergyResettableConsumption.Value);
         }
 
-        /// <summary>Each script id the factory knows reads its own part of the meter's layout.</summary>
+        /// <summary>
+        /// Each script id the factory knows reads its own part of the meter's layout (the unit
+        /// script's id is read above, the values script's below).
+        /// </summary>
         [Theory]
-        [InlineData(30258, 1, false, false)]
-        [InlineData(30275, 2, true, false)]
-        [InlineData(30288, 2, true, false)]
-        [InlineData(30305, 3, true, true)]
-        public void TheScriptOfEachScriptIdReadsItsLayout(int scriptId, int version, bool power, bool units)
+        [InlineData(30258, 1, false)]
+        [InlineData(30275, 2, true)]
+        [InlineData(30288, 2, true)]
+        public void TheScriptOfEachScriptIdReadsItsLayout(int scriptId, int version, bool power)
         {
             IEnergyMeterDataHandler handler = BehindTheLicence(MeterDevice(version, StringLookup.Get(scriptId)));
 
@@ -176,7 +178,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Resettable, model.Energy.Value);
             Assert.Equal((ulong)Total, model.EnergyTotal.Value);
             Assert.Equal(power ? 300UL : 0UL, model.ActualPowerConsumption.Value);
-            Assert.Equal(units ? Strings.EMVD_KWH : StringsViewModel.LocalizedText37, model.Energy.Unit);
+            Assert.Equal(StringsViewModel.LocalizedText37, model.Energy.Unit);
         }
 
         [Fact]
