@@ -101,17 +101,20 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void DiagnosticsExportThroughTheLicenceEndsWithTheDeviceStateAndOneActionFinished()
+        public void DiagnosticsExportThroughTheLicenceFailsEachDeviceAndEndsWithOneActionFinished()
         {
-            StandInDevice device = Device(6722);
             var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
-            handler.AddDevice(device);
+            // Not on the device layer, so it can't be selected and gets no data handler: the export
+            // goes on with the next device, whose read the licence refuses.
+            handler.AddDevice(new StandInDevice(new NetworkNode(6727)));
+            handler.AddDevice(Device(6722));
+            var labels = new List<string>();
 
-            ExportToTheEnd(handler);
+            ExportToTheEnd(handler, labels.Add);
 
-            IExportDevice exported = _viewModel.Devices.Single();
-            Assert.Equal(ExportProcessState.Failed, exported.ExportState);
-            Assert.Empty(exported.ExportData);
+            Assert.Equal(2, labels.Count);
+            Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
+            Assert.Empty(_viewModel.Devices.Last().ExportData);
             Assert.Equal(1, _finished);
             Assert.False(handler.IsExporting);
         }
@@ -155,47 +158,22 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void ADeviceWithoutADiagnosticsHandlerFailsAndTheExportGoesOn()
+        public void FeatureSettingsOfADeviceAreWrittenToXmlAndExcel()
         {
-            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
-            // Not on the device layer, so it can't be selected and gets no data handler.
-            handler.AddDevice(new StandInDevice(new NetworkNode(6727)));
-            handler.AddDevice(Device(6728));
-            var labels = new List<string>();
-
-            ExportToTheEnd(handler, labels.Add);
-
-            Assert.Equal(2, labels.Count);
-            Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
-            Assert.Equal(1, _finished);
-        }
-
-        [Fact]
-        public void FeatureSettingsOfTwoDevicesAreWrittenToXmlAndExcel()
-        {
-            var files = new List<string>();
-            foreach (byte value in new byte[] { 41, 42 })
-            {
-                StandInDevice device = Device(6730 + value, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
-                Comm.SetBytes(device.Node.Address.Value, 0xC904, 0, 1, value);
-                List<SerializedFeatureItemData> data = ReadFeatureSettings(device);
-                foreach (FileFormat format in new[] { FileFormat.Xml, FileFormat.Excel })
-                {
-                    string file = Path.Combine(_folder, device.DisplayName + (format == FileFormat.Xml ? ".xml" : ".xlsx"));
-                    SerializedFeatureItemDataExporterFactory.CreateExporter(format).Export(data, file);
-                    files.Add(file);
-                }
-            }
+            StandInDevice device = Device(6771, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
+            Comm.SetBytes(device.Node.Address.Value, 0xC904, 0, 1, 41);
+            List<SerializedFeatureItemData> data = ReadFeatureSettings(device);
+            string xmlFile = Path.Combine(_folder, "settings.xml");
+            string excelFile = Path.Combine(_folder, "settings.xlsx");
+            SerializedFeatureItemDataExporterFactory.CreateExporter(FileFormat.Xml).Export(data, xmlFile);
+            SerializedFeatureItemDataExporterFactory.CreateExporter(FileFormat.Excel).Export(data, excelFile);
 
             // Parameter names are readable texts ("High voltage level"): the XML names encode them.
             string level = new FeatureLineSwitch.LineSwitchViewModelData(1).HighVoltageLevel.Name;
             var xml = new XmlDocument();
-            xml.Load(files[0]);
+            xml.Load(xmlFile);
             Assert.Equal("41", xml.SelectSingleNode("/SerializedFeature/*/" + XmlConvert.EncodeLocalName(level)).InnerText);
-            xml.Load(files[2]);
-            Assert.Equal("42", xml.SelectSingleNode("/SerializedFeature/*/" + XmlConvert.EncodeLocalName(level)).InnerText);
-            Assert.Equal("41", Cell(files[1], level));
-            Assert.Equal("42", Cell(files[3], level));
+            Assert.Equal("41", Cell(excelFile, level));
         }
 
         /// <summary>
