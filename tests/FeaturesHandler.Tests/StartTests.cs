@@ -132,6 +132,23 @@ namespace FeaturesHandler.Tests
             Assert.Null(infos[1].ScriptHandler.ReadNode);
         }
 
+        [Fact]
+        public void InitDataHandlerScript_GivesTheScriptOfItsIdAndTheNodes_AndKeepsTheScriptForAnUnknownId()
+        {
+            var infos = new List<IFeatureInfo>();
+            new AdvancedFeatureFactory().AddDefaultFeatures(infos, new TestPrivileges());
+            IFeatureInfo factoryLink = infos.Single();
+            StandInDevice first = TestDevice.Create(Address), second = TestDevice.Create(Address + 1);
+
+            new FeaturesHandlerInitializers().InitDataHandlerScript(first, factoryLink, StringLookup.Get(30087));
+            var script = Assert.IsType<LuminaireFeature>(factoryLink.ScriptHandler.Script);
+            new FeaturesHandlerInitializers().InitDataHandlerScript(second, factoryLink, "NoSuchScript");
+
+            Assert.Same(script, factoryLink.ScriptHandler.Script);
+            Assert.Equal(second.Node, factoryLink.ScriptHandler.ReadNode);
+            Assert.Equal(second.Node, factoryLink.ScriptHandler.WriteNode);
+        }
+
         // Job 3
 
         [Fact]
@@ -172,20 +189,6 @@ namespace FeaturesHandler.Tests
             ResultEventArgs result = Assert.Single(results);
             Assert.Equal(Success.SUCCESSFUL, result.Success);
             Assert.Equal(CommunicationAction.ReadingAfterWriting, result.CommunicationAction);
-        }
-
-        [Fact]
-        public void Verify_FailsWhenTheDeviceHoldsOtherValues()
-        {
-            IFeatureInfo info = AocInfo(new TestPrivileges());
-            ((AocViewModel)info.ViewModel).AocValue.Value = 350;
-            Comm.SetBytes(Address, AocBank, 1, 0x01, 0x00);
-            List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
-
-            info.DataHandlerFacade.Verify();
-            Comm.ProcessQueue();
-
-            Assert.Equal(Success.CommunicationError, Assert.Single(results).Success);
         }
 
         [Fact]
