@@ -53,7 +53,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void BulkReadFillsTheViewModelsFromTheDeviceAndEndsSuccess()
         {
-            StandInDevice device = Device(11, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(11, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
             _comm.SetBytes(11, AloBank, 0, 1, 60);
             _comm.SetBytes(11, AloMinBank, 0, 1, 20);
             _comm.SetBytes(11, MinDimBank, 0, 1, 15, 1);
@@ -76,7 +76,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void BulkReadWithoutHandlersFailsAndAnUnansweredReadEndsAsReadError()
         {
-            StandInDevice device = Device(12, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(12, FeatureSet.MinDimLevelOneToTenVolt);
             WorkflowContent empty = Content(device, new LinkedList<IMasterFeatureHandler>());
 
             ReadFeatureDataActivity read = new ReadFeatureDataActivity(empty, false);
@@ -102,7 +102,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void WriteSendsTheSelectedFeaturesAndListsThemAsWritten()
         {
-            StandInDevice device = Device(13, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(13, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
             _comm.SetBytes(13, AloMinBank, 0, 1, 20);
             WorkflowContent content = Content(device, Handlers(device));
             AloViewModel alo = Model<AloViewModel>(content, FeatureSet.Alo);
@@ -128,7 +128,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void WriteAndVerifyReportsAValueTheDeviceDidNotKeep()
         {
-            StandInDevice device = Device(14, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(14, FeatureSet.MinDimLevelOneToTenVolt);
             WorkflowContent content = Content(device, Handlers(device));
             content.WriteAndVerify = true;
             Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
@@ -151,7 +151,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void VerifyEndsSuccessOnTheWrittenValuesAndErrorWhenAByteDiffers()
         {
-            StandInDevice device = Device(15, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(15, FeatureSet.MinDimLevelOneToTenVolt);
             WorkflowContent content = Content(device, Handlers(device));
             Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt).LightLevel.Value = 30;
             Run(new WriteFeatureDataActivity(content, false));
@@ -175,7 +175,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void WriteFlagsPassTheBanksOfTheUnselectedFeaturesToTheDirtyBytesProxy()
         {
-            StandInDevice device = Device(16, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice device = TestDevice.Create(16, FeatureSet.Alo, FeatureSet.AloMin, FeatureSet.MinDimLevelOneToTenVolt);
             WorkflowContent content = Content(device, Handlers(device));
             Info(content, FeatureSet.MinDimLevelOneToTenVolt).Selected = false;
 
@@ -197,8 +197,8 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void FeaturesToWriteAreRefusedByTheLicenceOrNotSupportedWithoutValues()
         {
-            StandInDevice readDevice = Device(17, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
-            StandInDevice writeDevice = Device(18, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice readDevice = TestDevice.Create(17, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice writeDevice = TestDevice.Create(18, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
             WorkflowContent content = Content(readDevice, null);
             content.WriteDevice = writeDevice;
             content.AocValueToWrite = 50;
@@ -224,8 +224,8 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void HandlersBehindTheLicenceWriteAocAndLevelToTheWriteDevice()
         {
-            StandInDevice readDevice = Device(19, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
-            StandInDevice writeDevice = Device(20, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice readDevice = TestDevice.Create(19, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
+            StandInDevice writeDevice = TestDevice.Create(20, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
             List<IFeatureInfo> infos = TestDevice.BuildInfos(readDevice, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt);
             // As InitializeFeaturesToWriteActivity does: read on the read device, write to the write device.
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(readDevice, infos, readDevice.Node, writeDevice.Node);
@@ -258,7 +258,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void AloBelowAloMinIsRefusedWithItsMessageAndWritesNothing()
         {
-            StandInDevice device = Device(21, FeatureSet.Alo, FeatureSet.AloMin);
+            StandInDevice device = TestDevice.Create(21, FeatureSet.Alo, FeatureSet.AloMin);
             _comm.SetBytes(21, AloBank, 0, 1, 60);
             _comm.SetBytes(21, AloMinBank, 0, 1, 50);
             WorkflowContent content = Content(device, Handlers(device));
@@ -284,11 +284,6 @@ namespace FeaturesHandler.Tests
             _comm.ProcessQueue();
             Assert.True(activity.IsFinished);
             Assert.Equal(1, activity.FinishCount);
-        }
-
-        private static StandInDevice Device(int address, params IFeatures[] features)
-        {
-            return TestDevice.Create(address, features);
         }
 
         /// <summary>One master feature handler per feature, as the host's workflow builds them.</summary>
