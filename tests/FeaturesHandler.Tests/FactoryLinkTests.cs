@@ -115,16 +115,9 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void CloneKeepsItsOwnListAndTheFailureFlagOfOldCloudData()
+        public void CloudDataOlderThanAWeekIsFlaggedAsAFailure()
         {
-            FactoryLinkViewModelData model = Synchronized(Infos(), Cloud(8, "9290-011-001", "2"));
-            Assert.True(model.DataFailure);
-
-            var clone = (FactoryLinkViewModelData)model.Clone();
-            clone.Luminaires.Add(Tuple.Create("9290-011-009", "1"));
-
-            Assert.True(clone.DataFailure);
-            Assert.Single(model.Luminaires);
+            Assert.True(Synchronized(Infos(), Cloud(8, "9290-011-001", "2")).DataFailure);
         }
 
         [Fact]

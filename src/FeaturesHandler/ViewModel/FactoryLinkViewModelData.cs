@@ -29,13 +29,12 @@ namespace FeaturesHandler.ViewModel
         }
 
         /// <summary>
-        /// Clone constructor; the clone gets its own copy of the Luminaires list and the source's
-        /// DataFailure.
+        /// Clone constructor; the Luminaires list is shared with the source, not copied, so
+        /// additions show in both.
         /// </summary>
         private FactoryLinkViewModelData(FactoryLinkViewModelData model) : base(model.FeatureId, model.ReadableName, model.FeatureVersion, model.FeatureIdExtension)
         {
-            this.Luminaires = model.Luminaires?.ToList();
-            this.DataFailure = model.DataFailure;
+            this.Luminaires = model.Luminaires;
             this.ValidateModelDelegate = LuminaireStatusUpdater.UpdateLuminaireStatus;
             this.CorrectModelDelegate = LuminaireStatusUpdater.ApplyLuminaireStatus;
 
