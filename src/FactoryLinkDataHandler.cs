@@ -112,9 +112,17 @@ internal class FactoryLinkDataHandler :
         }
     }
 
-    public override void ReadConfiguration() { }
+    public override void ReadConfiguration()
+    {
+        LuminaireFeatureBase script = (LuminaireFeatureBase)Script;
+        ExecuteReadWriteFunction(() => script.ResetLuminaireTable(ReadNode), Utility.FeatureSet.EcoFactoryLink.Luminaire);
+    }
 
-    public override void WriteConfiguration() { }
+    public override void WriteConfiguration()
+    {
+        LuminaireFeatureBase script = (LuminaireFeatureBase)Script;
+        ExecuteReadWriteFunction(() => script.SetLuminaire(ViewModel.Luminaire.Value, WriteNode), Utility.FeatureSet.EcoFactoryLink.Luminaire);
+    }
 
     /// <summary>
     /// Names other than the two factory-link items are ignored, and so is a table without a row
@@ -123,7 +131,7 @@ internal class FactoryLinkDataHandler :
     public override void HandleFeatureDataReceived(string featureName)
     {
         DataTable featureData = Script.GetData(featureName);
-        if (featureData == null || featureData.Rows.Count == 0) return;
+        if (featureData.Rows.Count == 0) return;
 
         if (featureName == Utility.FeatureSet.EcoFactoryLink.Luminaire)
         {

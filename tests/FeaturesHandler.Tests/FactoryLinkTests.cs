@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text;
 using CommLayer;
 using DatabaseHandler.EcoFactoryLink;
 using DevLayer;
+using FeatureGenerics;
 using FeatureGenerics.DataHandler;
 using FeatureGenerics.ViewModel;
 using FeaturesHandler.FeatureFactories;
@@ -16,9 +18,9 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Factory link (job 26): the default feature of the factory, initialised as the host does it
-    /// (FeaturesHandlerInitializers, which synchronises it with the cloud stand-in when the device
-    /// does not report the feature itself).
+    /// Factory link (job 26) and the luminaire name it reads and writes (job 25): the default
+    /// feature of the factory, initialised as the host does it (FeaturesHandlerInitializers, which
+    /// synchronises it with the cloud stand-in when the device does not report the feature itself).
     /// </summary>
     [Collection("CommunicationStandIn")]
     public class FactoryLinkTests
@@ -52,6 +54,14 @@ namespace FeaturesHandler.Tests
         {
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(_device, infos, cloud);
             return (FactoryLinkViewModelData)Assert.Single(infos).ViewModel;
+        }
+
+        private static List<Success> Results(IFeatureDataHandlerFacade facade)
+        {
+            var results = new List<Success>();
+            facade.WriteDone += (s, e) => results.Add(e.Success);
+            facade.ReadDone += (s, e) => results.Add(e.Success);
+            return results;
         }
 
         private static FeatureItemData Item(string name, string value)
@@ -138,21 +148,50 @@ namespace FeaturesHandler.Tests
             Assert.True(model.IsValid);
         }
 
+        // Job 25: the luminaire name, through the factory link's facade.
+
         [Fact]
-        public void LuminaireReadWithoutARowLeavesTheModelAlone()
+        public void LuminaireNameWrittenThroughTheFacadeLandsInItsFieldAndReadsBack()
+        {
+            const string longName = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ", shortName = "LUM-12NC 9290 011 234";
+            List<IFeatureInfo> infos = Infos();
+            FactoryLinkViewModelData model = Synchronized(infos, Cloud(1, longName, "1", shortName, "1"));
+            new FeaturesHandlerInitializers().InitDataHandlerScript(_device, infos[0], StringLookup.Get(30087));
+            List<Success> results = Results(infos[0].DataHandlerFacade);
+
+            foreach ((string name, string field) in new[] { (longName, "0123456789ABCDEFGHIJKLMNOPQRSTUV"), (shortName, shortName) })
+            {
+                model.Luminaire.Value = name;
+                model.Validate();
+                infos[0].DataHandlerFacade.Write();
+                CommunicationManager.Instance.ProcessQueue();
+                Assert.Equal(Encoding.ASCII.GetBytes(field.PadRight(33, '\0')), CommunicationManager.Instance.GetBytes(8903, 0xCF82, 3, 33));
+
+                model.Luminaire.Value = string.Empty;
+                infos[0].DataHandlerFacade.Read();
+                CommunicationManager.Instance.ProcessQueue();
+                Assert.Equal(field, model.Luminaire.Value);
+            }
+            Assert.Equal(Enumerable.Repeat(Success.SUCCESSFUL, 4), results);
+        }
+
+        [Fact]
+        public void LuminaireReadWithoutARowKeepsTheNameReadBefore()
         {
             StandInDevice device = TestDevice.Create(8904, FeatureSet.EcoFactoryLink).WithScriptId(FeatureSet.EcoFactoryLink.FeatureId, StringLookup.Get(30087));
             List<IFeatureInfo> infos = Infos();
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos);
-            var script = Assert.IsAssignableFrom<LuminaireFeatureBase>(infos[0].ScriptHandler.Script);
+            CommunicationManager.Instance.SetBytes(8904, 0xCF82, 3, Encoding.ASCII.GetBytes("LUM-12NC 9290 011 234"));
+            List<Success> results = Results(infos[0].DataHandlerFacade);
+
+            infos[0].DataHandlerFacade.Read();
+            CommunicationManager.Instance.ProcessQueue();
+            CommunicationManager.Instance.MissingNodes.Add(8904);
             infos[0].DataHandlerFacade.Read();
             CommunicationManager.Instance.ProcessQueue();
 
-            CommunicationManager.Instance.MissingNodes.Add(8904);
-            script.ResetLuminaireTable(device.Node);
-            CommunicationManager.Instance.ProcessQueue();
-
-            Assert.Equal(string.Empty, ((FactoryLinkViewModelData)infos[0].ViewModel).Luminaire.Value);
+            Assert.Equal(new[] { Success.SUCCESSFUL, Success.NOT_SUCCESSFUL }, results);
+            Assert.Equal("LUM-12NC 9290 011 234", ((FactoryLinkViewModelData)infos[0].ViewModel).Luminaire.Value);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using CommLayer;
 using NetworkLayout;
@@ -10,7 +9,7 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Traceability (job 24) and the luminaire name (job 25) on the communication stand-in. The
+    /// Traceability (job 24) on the communication stand-in. The
     /// test's device acts on the session write as a device would: when a part's checksum lands in
     /// the control bank it checks it, and after part 2 it stores the session as the next log record.
     /// </summary>
@@ -194,27 +193,6 @@ namespace FeaturesHandler.Tests
             _comm.ProcessQueue();
 
             Assert.Null(reader.DeterminedRecordIndex);
-        }
-
-        [Theory]
-        [InlineData("LUM-12NC 9290 011 234", "LUM-12NC 9290 011 234")]
-        [InlineData("0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ", "0123456789ABCDEFGHIJKLMNOPQRSTUV")]
-        public void LuminaireNameWrittenReadsBackCutToItsField(string written, string readBack)
-        {
-            LuminaireFeatureBase script = ScriptFactory.CreateDefaultScript(StringLookup.Get(30087), _comm);
-            var steps = new List<string>();
-            script.FeatureWritten += (s, e) => steps.Add("written " + e.Result);
-            script.FeatureReceived += (s, e) => steps.Add("read " + e.Result);
-
-            script.SetLuminaire(written, _node);
-            _comm.ProcessQueue();
-            script.ResetLuminaireTable(_node);
-            _comm.ProcessQueue();
-
-            Assert.Equal(new[] { "written True", "read True" }, steps);
-            DataTable table = script.GetData(FeatureSet.EcoFactoryLink.Luminaire);
-            Assert.Equal(readBack, Assert.Single(table.Rows.Cast<DataRow>()).Field<string>(0));
-            Assert.Equal(0, _comm.GetBytes(Address, 0xCF82, 3 + 32, 1)[0]);
         }
     }
 }
