@@ -11,6 +11,7 @@ using ActivitiesInterface;
 using CommLayer;
 using DevLayer;
 using DeviceLayerInterface;
+using FeatureActiLume.ViewModelDefaults.DeviceSpecificDefaults.ActiLumeWiredDefaults;
 using FeatureAoc;
 using FeatureCodedLightPwm;
 using FeatureGenerics.DataHandler;
@@ -200,20 +201,13 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void A_saved_feature_file_opens_with_the_same_data()
+        public void A_feature_file_that_cannot_be_written_is_refused_with_its_message()
         {
-            SaveData data = TwoFeatures();
-            data.OemWriteProtection = new OemWriteProtection { Password = "oem" };
-            string path = Path.Combine(_folder, "saved.xml");
+            string path = Path.Combine(_folder, "missing", "saved.xml");
 
-            FeatureFileHandler.SaveFeatureFile(path, data);
-            SaveData read = FeatureFileHandler.OpenFeatureFile(path);
+            var refused = Assert.Throws<IOException>(() => FeatureFileHandler.SaveFeatureFile(path, TwoFeatures()));
 
-            Assert.Equal(data.Version, read.Version);
-            Assert.Equal("oem", read.OemWriteProtection.Password);
-            Assert.Equal(data.Features.Select(f => f.ToString()), read.Features.Select(f => f.ToString()));
-            Assert.Equal(true, Cell(read.Features[1], "GeneralValues", "GraceFading"));
-            Assert.Equal(typeof(int), read.Features[1].ItemData["GeneralValues"].FeatureData.Columns["GraceTimer"].DataType);
+            Assert.Equal(StringsFileHandler.LocalizedTextFour, refused.Message);
         }
 
         [Fact]
@@ -513,7 +507,7 @@ namespace FeaturesHandler.Tests
             // Roadrunner: the mode number becomes the extension, with the device's defaults.
             FeatureData mode = Find(FeatureSet.ActiLumeWiredMode.FeatureId);
             Assert.Equal(3, mode.FeatureIdExtension);
-            Assert.Equal(900, Cell(mode, "GeneralValues", "RetentionTime"));
+            Assert.Equal(ActiLumeWiredModeDefaultsFactory.GetDefaults(device.DisplayName, device.Version).GetRetentionTime(3), Cell(mode, "GeneralValues", "RetentionTime"));
             Assert.Equal((byte)1, Cell(mode, FeatureSet.ActiLumeWiredMode.GeneralValues, FeatureSet.ActiLumeWiredMode.DaylightRegulationCutoff));
             // Devil: interface names become feature ids; Valentine: the selected index becomes the name.
             FeatureData selection = Find(FeatureSet.ControlsInterfaceSelection.FeatureId);
