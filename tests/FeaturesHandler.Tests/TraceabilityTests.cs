@@ -96,16 +96,16 @@ namespace FeaturesHandler.Tests
         }
 
         [Theory]
-        [InlineData(8, 0, 0L, 0, 0)]
-        [InlineData(0, 0, 0x10000000000L, 0, 0)]
-        [InlineData(0, 0, 0L, 0, 0x1000000)]
-        public void OutOfRangeSessionIsRefusedWithItsMessageAndWritesNothing(int programmer, int interfaceType, long userId, int minor, int timeStamp)
+        [InlineData(8, 0L, 0)]
+        [InlineData(0, 0x10000000000L, 0)]
+        [InlineData(0, 0L, 0x1000000)]
+        public void OutOfRangeSessionIsRefusedWithItsMessageAndWritesNothing(int programmer, long userId, int timeStamp)
         {
             var facade = new TraceabilityFacade(_comm);
             int started = 0;
             facade.SessionStarted += (s, e) => started++;
 
-            var ex = Assert.Throws<ArgumentException>(() => facade.StartSession(programmer, interfaceType, userId, new SimpleVersion(1, minor, 1, 1), timeStamp, _node));
+            var ex = Assert.Throws<ArgumentException>(() => facade.StartSession(programmer, 0, userId, new SimpleVersion(1, 0, 1, 1), timeStamp, _node));
             _comm.ProcessQueue();
 
             // The message text is a hidden resource: under the stand-in it is its own key, without the range.
