@@ -102,19 +102,20 @@ namespace FeaturesHandler.Tests
         // Job 2
 
         [Fact]
-        public void InitViewModelsAndDataHandlers_GivesEachInfoItsScriptAndNodes()
+        public void InitViewModelsAndDataHandlers_GivesEachInfoItsScriptAndNodes_AndSetsTheDevicesInterfaceFlags()
         {
-            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+            StandInDevice device = TestDevice.Create(Address, FeatureSet.Aoc, FeatureSet.OccupancyDaylight, FeatureSet.MinDimLevelOneToTenVolt);
 
-            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.OccupancyDaylight);
+            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.Aoc, FeatureSet.OccupancyDaylight, FeatureSet.MinDimLevelOneToTenVolt);
 
-            Assert.Equal(2, infos.Count);
+            Assert.Equal(3, infos.Count);
             Assert.All(infos, info =>
             {
                 Assert.NotNull(info.ScriptHandler.Script);
                 Assert.Equal(device.Node, info.ScriptHandler.ReadNode);
                 Assert.Equal(device.Node, info.ScriptHandler.WriteNode);
             });
+            Assert.Equal(ResourceAccess.IntAt(4) != 0, device.Properties.SupportsMinDimLevel);
         }
 
         [Fact]
