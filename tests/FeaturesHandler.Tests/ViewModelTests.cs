@@ -212,7 +212,7 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void DynadimmerConverterTakesTheMidnightShiftFromTheLocationAndRefusesIncompleteScenes()
+        public void DynadimmerConverterTakesScenesAndTheMidnightShiftFromTheLocationAndRefusesIncompleteScenes()
         {
             StandInDevice device = Device(null, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1));
 
@@ -233,6 +233,13 @@ namespace FeaturesHandler.Tests
             var incomplete = ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, 0, new List<Tuple<string, int?, int?>> { Tuple.Create<string, int?, int?>("22:00", 50, null) },
                 null, null, null, null, null, null, null, null, null, null, null, null);
             Assert.Equal((false, WarningsLanguage.Dynadimmer_SceneIncomplete), (incomplete.Succeeded, incomplete.ErrorMessage));
+
+            // An evening scene goes on 1 Jan, one after midnight on 2 Jan.
+            var scenes = new List<Tuple<string, int?, int?>> { Tuple.Create<string, int?, int?>("22:00", 50, 10), Tuple.Create<string, int?, int?>("02:30", 30, 5) };
+            var timed = Built<DynadimmerViewModelData>(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, false, 0, scenes, null, null, null, null, null, null, null, null, null, null, null, null),
+                FeatureSet.Dynadim.FeatureId, 4);
+            Assert.Equal(new[] { (new DateTime(1982, 1, 1, 22, 0, 0), 50, 10), (new DateTime(1982, 1, 2, 2, 30, 0), 30, 5) },
+                timed.Schedule.Parameters.Select(s => (s.Time.Value, s.DimLevel.Value, s.FadeTime.Value)));
 
             AssertOutOfRange(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, 900, null, null, null, null, null, null, null, null, null, null, null, null, null),
                 m => ((DynadimmerViewModelData)m).MidnightOffset);
