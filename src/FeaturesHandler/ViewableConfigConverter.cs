@@ -262,7 +262,7 @@ namespace FeaturesHandler
 
             // The check is on the input model's type, but the error is reported under the CLO-Lite
             // feature id, because CLO-Lite is the result being requested.
-            var convertCLOConfig = cloViewModel as CLOViewModelData;
+            var convertCLOConfig = cloViewModel as CLOViewModel;
 
             if (convertCLOConfig == null)
             {

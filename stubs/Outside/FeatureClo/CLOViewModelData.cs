@@ -1,6 +1,7 @@
-// Stand-in for the outside FeatureClo view models (constant light output): the CLO model with its
-// schedule of scenes (working hours -> dim level) and the CLO-Lite model (maximum working hours and
-// initial power level), which takes its values from a CLO schedule.
+// Stand-in for the outside FeatureClo view models (constant light output): the CLO model
+// (CLOViewModel and its data class) with its schedule of scenes (working hours -> dim level) and the
+// CLO-Lite model (maximum working hours and initial power level), which takes its values from a CLO
+// schedule.
 using System.Globalization;
 using System.Linq;
 using FeatureGenerics.ViewModel;
@@ -56,6 +57,14 @@ namespace FeatureClo
         public override void InitializeParameterDictionary()
         {
             Parameters["Schedule"] = new ContainerParameter<CLOScene>("Schedule", "Schedule");
+        }
+    }
+
+    public class CLOViewModel : CLOViewModelData
+    {
+        public CLOViewModel(int featureVersion)
+            : base(featureVersion)
+        {
         }
     }
 

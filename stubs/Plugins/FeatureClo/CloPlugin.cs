@@ -12,7 +12,7 @@ namespace FeaturePlugins
 
         public override FeatureViewModel GetViewModel(int featureVersion, string featureId = null, string readableName = null, object additionalData = null)
         {
-            return new CLOViewModelData(featureVersion);
+            return new CLOViewModel(featureVersion);
         }
 
         protected override MemoryBankLayout GetLayout(int featureVersion)
