@@ -865,24 +865,24 @@ namespace FeaturesHandler
 
             // Only an exactly empty string skips this. The first option whose text is contained in
             // the input wins, so the order of these checks decides which option an input that
-            // mentions several of them maps to.
+            // mentions several of them maps to. Only the first resistance entry is renamed.
             if (ntc != string.Empty)
             {
                 if (ntc.Contains(ScenarioModelLanguage.MtpIndoorNtc))
                 {
-                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.Ntc100K;
+                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.Ntc100K;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MTPIndoorResistorMode100R))
                 {
-                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.R100;
+                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.R100;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MtpIndoorRResistorMode))
                 {
-                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.RResistorMode;
+                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.RResistorMode;
                 }
                 else if (ntc.Contains(ScenarioModelLanguage.MtpIndoorResistorMode))
                 {
-                    concreteModel.SelectedResistance.Value = MTPIndoorViewModelData.NtcOptions.ResistorMode;
+                    concreteModel.AvailableResistances[0].Name = MTPIndoorViewModelData.NtcOptions.ResistorMode;
                 }
                 else
                 {

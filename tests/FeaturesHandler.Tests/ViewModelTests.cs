@@ -173,9 +173,7 @@ namespace FeaturesHandler.Tests
             var mtp = Built<MTPIndoorViewModelData>(
                 ViewableConfigConverter.GetMtpIndoorViewModel(device, true, null, "with " + ScenarioModelLanguage.MtpIndoorRResistorMode, 4000, 10000, 9000, 12000, 40),
                 FeatureSet.MtpIndoor.FeatureId, 3);
-            Assert.Equal(MTPIndoorViewModelData.NtcOptions.RResistorMode, mtp.SelectedResistance.Value);
-            Assert.Equal(new[] { MTPIndoorViewModelData.NtcOptions.Ntc100K, MTPIndoorViewModelData.NtcOptions.R100, MTPIndoorViewModelData.NtcOptions.RResistorMode, MTPIndoorViewModelData.NtcOptions.ResistorMode },
-                mtp.AvailableResistances.Select(o => o.Name));
+            Assert.Equal(MTPIndoorViewModelData.NtcOptions.RResistorMode, mtp.AvailableResistances[0].Name);
             Assert.Equal(new[] { 4000, 10000, 9000, 12000, 40 }, new[] { mtp.BetaValue.Value, mtp.ResistanceValue.Value, mtp.Schedule.RStartDim.Value, mtp.Schedule.RStopDim.Value, mtp.Schedule.DimLevel.Value });
             Assert.True(Built<MTPIndoorViewModelData>(ViewableConfigConverter.GetMtpIndoorViewModel(device, true, true, string.Empty, null, null, null, null, null), FeatureSet.MtpIndoor.FeatureId, 4).LightEnginesEnabled.Value);
 

@@ -1,9 +1,9 @@
 // Stand-in for the outside FeatureMtpIndoor view model (module temperature protection, indoor): the
-// sensor choice among the available resistance options, the NTC beta and resistance values, the
-// light-engine switch and the derating schedule (resistance at start and stop of dimming, and the
-// dim level at stop, which the device properties may limit from below).
+// available resistance options (the configured-view-model converter names the first one after the
+// chosen sensor), the NTC beta and resistance values, the light-engine switch and the derating
+// schedule (resistance at start and stop of dimming, and the dim level at stop, which the device
+// properties may limit from below).
 using System.Collections.Generic;
-using System.Linq;
 using FeatureGenerics.ViewModel;
 using Utility;
 
@@ -15,7 +15,6 @@ namespace FeatureMtpIndoor
             : base(FeatureSet.MtpIndoor.FeatureId, FeatureSet.MtpIndoor.LongName, featureVersion)
         {
             InitializeParameterDictionary();
-            ValidateModelDelegate = ValidateSelectedResistance;
         }
 
         /// <summary>The names of the sensor options.</summary>
@@ -30,9 +29,6 @@ namespace FeatureMtpIndoor
         /// <summary>The sensor options offered; each option's Name is one of NtcOptions.</summary>
         public List<Parameter<string>> AvailableResistances => ((ContainerParameter<Parameter<string>>)Parameters["AvailableResistances"]).Parameters;
 
-        /// <summary>The name of the option chosen from AvailableResistances.</summary>
-        public Parameter<string> SelectedResistance => (Parameter<string>)Parameters["SelectedResistance"];
-
         public Parameter<bool> LightEnginesEnabled => (Parameter<bool>)Parameters["LightEnginesEnabled"];
         public Parameter<int> BetaValue => (Parameter<int>)Parameters["BetaValue"];
         public Parameter<int> ResistanceValue => (Parameter<int>)Parameters["ResistanceValue"];
@@ -45,23 +41,12 @@ namespace FeatureMtpIndoor
             foreach (string option in new[] { NtcOptions.Ntc100K, NtcOptions.R100, NtcOptions.RResistorMode, NtcOptions.ResistorMode })
                 options.Parameters.Add(new Parameter<string>(option, option, option));
             Parameters["AvailableResistances"] = options;
-            Parameters["SelectedResistance"] = new Parameter<string>("SelectedResistance", "Sensor", NtcOptions.Ntc100K);
             Parameters["LightEnginesEnabled"] = new Parameter<bool>("LightEnginesEnabled", "Light engines");
             Parameters["BetaValue"] = new Parameter<int>("BetaValue", "NTC beta", 4000) { Min = 1000, Max = 10000, Unit = "K" };
             Parameters["ResistanceValue"] = new Parameter<int>("ResistanceValue", "NTC resistance", 100000) { Min = 100, Max = 1000000, Unit = "Ohm" };
             Parameters["RStartDim"] = new Parameter<int>("RStartDim", "Resistance at start of dimming") { Min = 0, Max = 1000000, Unit = "Ohm" };
             Parameters["RStopDim"] = new Parameter<int>("RStopDim", "Resistance at stop of dimming") { Min = 0, Max = 1000000, Unit = "Ohm" };
             Parameters["DimLevel"] = new Parameter<int>("DimLevel", "Dim level") { Min = 0, Max = 100, Unit = "%" };
-        }
-
-        private static void ValidateSelectedResistance(FeatureViewModel viewModel)
-        {
-            var model = (MTPIndoorViewModelData)viewModel;
-            if (!model.AvailableResistances.Any(option => option.Name == model.SelectedResistance.Value))
-            {
-                model.SelectedResistance.Status = ParameterStatus.Error;
-                model.SelectedResistance.StatusMessage = "Not an available option";
-            }
         }
     }
 

@@ -34,7 +34,6 @@ namespace FeaturePlugins
         {
             return new MemoryBankLayout()
                 .EnabledAt(0xC908, 0)
-                .Field("SelectedResistance", 0xC908, 1, 16)
                 .Field("LightEnginesEnabled", 0xC908, 17, 1)
                 .Field("BetaValue", 0xC908, 18, 2)
                 .Field("ResistanceValue", 0xC908, 20, 4)
