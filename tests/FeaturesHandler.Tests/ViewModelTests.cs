@@ -249,6 +249,9 @@ namespace FeaturesHandler.Tests
             var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "OneToTenVolt", Utility.ControlsInterfaceSelection.DaliInterface } };
             StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1), (FeatureSet.LineSwitch.FeatureId, 1));
             List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.ControlsInterfaceSelection, FeatureSet.LineSwitch);
+            // Building the infos has locked LineSwitch already; unlocked, the validation must lock it again.
+            FeatureViewModel lineSwitch = infos.Single(i => i.Feature.FeatureId == FeatureSet.LineSwitch.FeatureId).ViewModel;
+            lineSwitch.HasEnabled = true;
 
             Assert.True(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, "OneToTenVolt", out string id, out string message));
             Assert.Equal((string.Empty, string.Empty), (id, message));
@@ -258,7 +261,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "AmpDimdoes not matches configured interface"), (id, message));
             Assert.False(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, Utility.ControlsInterfaceSelection.DalkInterface, out id, out message));
             Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "Configured interface is not available on this device."), (id, message));
-            Assert.False(infos.Single(i => i.Feature.FeatureId == FeatureSet.LineSwitch.FeatureId).ViewModel.HasEnabled);
+            Assert.False(lineSwitch.HasEnabled);
         }
 
         [Fact]
