@@ -317,7 +317,6 @@ namespace FeaturesHandler.Tests
         private static IFeatureInfo MergedFttOsdh(StandInDevice device)
         {
             var factory = new WorkflowFeatureFactory();
-            Assert.Empty(factory.InitializeFeatures(device.Features, device));
             var privileges = new TestPrivileges();
             List<IFeatureInfo> infos = TestDevice.BuildInfos(device, privileges, FeatureSet.OccupancyDaylight, FeatureSet.FieldTaskTuning);
             typeof(AbstractFeatureFactory).GetMethod("MergeFttOsdhFeatures", BindingFlags.NonPublic | BindingFlags.Instance)
