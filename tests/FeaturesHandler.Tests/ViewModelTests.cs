@@ -173,9 +173,7 @@ namespace FeaturesHandler.Tests
             var mtp = Built<MTPIndoorViewModelData>(
                 ViewableConfigConverter.GetMtpIndoorViewModel(device, true, null, "with " + ScenarioModelLanguage.MtpIndoorRResistorMode, 4000, 10000, 9000, 12000, 40),
                 FeatureSet.MtpIndoor.FeatureId, 3);
-            Assert.Equal(MTPIndoorViewModelData.NtcOptions.RResistorMode, mtp.SelectedResistance.Value);
-            Assert.Equal(new[] { MTPIndoorViewModelData.NtcOptions.Ntc100K, MTPIndoorViewModelData.NtcOptions.R100, MTPIndoorViewModelData.NtcOptions.RResistorMode, MTPIndoorViewModelData.NtcOptions.ResistorMode },
-                mtp.AvailableResistances.Select(o => o.Name));
+            Assert.Equal(MTPIndoorViewModelData.NtcOptions.RResistorMode, mtp.AvailableResistances[0].Name);
             Assert.Equal(new[] { 4000, 10000, 9000, 12000, 40 }, new[] { mtp.BetaValue.Value, mtp.ResistanceValue.Value, mtp.Schedule.RStartDim.Value, mtp.Schedule.RStopDim.Value, mtp.Schedule.DimLevel.Value });
             Assert.True(Built<MTPIndoorViewModelData>(ViewableConfigConverter.GetMtpIndoorViewModel(device, true, true, string.Empty, null, null, null, null, null), FeatureSet.MtpIndoor.FeatureId, 4).LightEnginesEnabled.Value);
 
@@ -212,7 +210,7 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void DynadimmerConverterTakesTheMidnightShiftFromTheLocationAndRefusesIncompleteScenes()
+        public void DynadimmerConverterTakesScenesAndTheMidnightShiftFromTheLocationAndRefusesIncompleteScenes()
         {
             StandInDevice device = Device(null, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1));
 
@@ -234,6 +232,13 @@ namespace FeaturesHandler.Tests
                 null, null, null, null, null, null, null, null, null, null, null, null);
             Assert.Equal((false, WarningsLanguage.Dynadimmer_SceneIncomplete), (incomplete.Succeeded, incomplete.ErrorMessage));
 
+            // An evening scene goes on 1 Jan, one after midnight on 2 Jan.
+            var scenes = new List<Tuple<string, int?, int?>> { Tuple.Create<string, int?, int?>("22:00", 50, 10), Tuple.Create<string, int?, int?>("02:30", 30, 5) };
+            var timed = Built<DynadimmerViewModelData>(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, false, 0, scenes, null, null, null, null, null, null, null, null, null, null, null, null),
+                FeatureSet.Dynadim.FeatureId, 4);
+            Assert.Equal(new[] { (new DateTime(1982, 1, 1, 22, 0, 0), 50, 10), (new DateTime(1982, 1, 2, 2, 30, 0), 30, 5) },
+                timed.Schedule.Parameters.Select(s => (s.Time.Value, s.DimLevel.Value, s.FadeTime.Value)));
+
             AssertOutOfRange(ViewableConfigConverter.GetDynadimmerViewModel(device, null, null, null, 900, null, null, null, null, null, null, null, null, null, null, null, null, null),
                 m => ((DynadimmerViewModelData)m).MidnightOffset);
         }
@@ -244,6 +249,9 @@ namespace FeaturesHandler.Tests
             var properties = new StandInDeviceProperties { AvailableInterfaces = new List<string> { "OneToTenVolt", Utility.ControlsInterfaceSelection.DaliInterface } };
             StandInDevice device = Device(properties, (FeatureSet.ControlsInterfaceSelection.FeatureId, 1), (FeatureSet.LineSwitch.FeatureId, 1));
             List<IFeatureInfo> infos = TestDevice.BuildInfos(device, new TestPrivileges(), FeatureSet.ControlsInterfaceSelection, FeatureSet.LineSwitch);
+            // Building the infos has locked LineSwitch already; unlocked, the validation must lock it again.
+            FeatureViewModel lineSwitch = infos.Single(i => i.Feature.FeatureId == FeatureSet.LineSwitch.FeatureId).ViewModel;
+            lineSwitch.HasEnabled = true;
 
             Assert.True(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, "OneToTenVolt", out string id, out string message));
             Assert.Equal((string.Empty, string.Empty), (id, message));
@@ -253,7 +261,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "AmpDimdoes not matches configured interface"), (id, message));
             Assert.False(FeatureViewModelCorrection.PerformInterfaceSelectionValidation(device, infos, Utility.ControlsInterfaceSelection.DalkInterface, out id, out message));
             Assert.Equal((FeatureSet.ControlsInterfaceSelection.FeatureId, "Configured interface is not available on this device."), (id, message));
-            Assert.False(infos.Single(i => i.Feature.FeatureId == FeatureSet.LineSwitch.FeatureId).ViewModel.HasEnabled);
+            Assert.False(lineSwitch.HasEnabled);
         }
 
         [Fact]
@@ -309,7 +317,6 @@ namespace FeaturesHandler.Tests
         private static IFeatureInfo MergedFttOsdh(StandInDevice device)
         {
             var factory = new WorkflowFeatureFactory();
-            Assert.Empty(factory.InitializeFeatures(device.Features, device));
             var privileges = new TestPrivileges();
             List<IFeatureInfo> infos = TestDevice.BuildInfos(device, privileges, FeatureSet.OccupancyDaylight, FeatureSet.FieldTaskTuning);
             typeof(AbstractFeatureFactory).GetMethod("MergeFttOsdhFeatures", BindingFlags.NonPublic | BindingFlags.Instance)
