@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CommLayer;
+using CommLayerInterface;
 using DevLayer;
 using FeatureAlo;
 using FeatureAloMin;
@@ -21,6 +22,7 @@ using FeatureMinDimLevel1To10V;
 using FeatureMtpIndoor;
 using FeatureOccupancyDaylight;
 using FeaturesHandler.FeatureFactories;
+using FeaturesHandler.MasterFeatureHandler;
 using FeaturesHandler.ViewModel;
 using FeatureStartFadeUpTime;
 using FeatureTouchAndDim;
@@ -305,15 +307,20 @@ namespace FeaturesHandler.Tests
             Assert.Equal(new[] { false, false, true, true }, infos.Select(i => i.ViewModel.HasEnabled));
         }
 
-        /// <summary>The factory's OccupancyDaylight (version 2) + FTT merge, behind the licence's show filter.</summary>
+        /// <summary>
+        /// The factory's OccupancyDaylight (version 2) + FTT merge behind the licence's show filter, joined as
+        /// the factory and the host join it: BuildFeatureGroup, the merge, then InitViewModelsAndDataHandlers.
+        /// </summary>
         private static IFeatureInfo MergedFttOsdh(StandInDevice device)
         {
             var factory = new WorkflowFeatureFactory();
             Assert.Empty(factory.InitializeFeatures(device.Features, device));
             var privileges = new TestPrivileges();
-            List<IFeatureInfo> infos = TestDevice.BuildInfos(device, privileges, FeatureSet.OccupancyDaylight, FeatureSet.FieldTaskTuning);
+            var infos = new List<IFeatureInfo>();
+            factory.BuildFeatureGroup(new List<IFeatures> { FeatureSet.OccupancyDaylight, FeatureSet.FieldTaskTuning }, ref infos, device.Features, privileges);
             typeof(AbstractFeatureFactory).GetMethod("MergeFttOsdhFeatures", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(factory, new object[] { infos, device.Features, privileges });
+            new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos);
             return Assert.Single(infos);
         }
 
@@ -353,6 +360,15 @@ namespace FeaturesHandler.Tests
             Assert.True(master.IsValid);
         }
 
+        /// <summary>The merged info's handler, as the activities get it from MasterFeatureHandlerFactory, with its results.</summary>
+        private static IMasterFeatureHandler Handler(IFeatureInfo info, List<ResultEventArgs> results)
+        {
+            IMasterFeatureHandler handler = MasterFeatureHandlerFactory.CreateMasterFeatureHandler(new List<IFeatureInfo> { info }, new List<IFeatureInfo> { info });
+            handler.SetDataHandlerFacadeEvents(info);
+            handler.ActionDone += (s, e) => results.AddRange(e.ResultEventArgs);
+            return handler;
+        }
+
         [Fact]
         public void MasterViewModelReadsAndWritesThroughBothHandlers()
         {
@@ -363,26 +379,32 @@ namespace FeaturesHandler.Tests
             var daylight = (OccupancyDaylightViewModel)master.ViewModels[0];
             var tuning = (FieldTaskTuningViewModel)master.ViewModels[1];
             var results = new List<ResultEventArgs>();
-            info.DataHandlerFacade.WriteDone += (s, e) => results.Add(e);
-            info.DataHandlerFacade.ReadDone += (s, e) => results.Add(e);
+            IMasterFeatureHandler handler = Handler(info, results);
+            Func<byte[]> values = () => new[] { daylight.BackgroundLightLevel.Value, daylight.EcoLevel.Value, tuning.FieldTaskTuningValue.Value };
 
-            master.UnsubscribeEvents();
+            // Written as the write activity runs the handler.
             daylight.FeatureEnabled = true;
-            daylight.BackgroundLightLevel.Value = 10;
-            daylight.EcoLevel.Value = 20;
-            tuning.FieldTaskTuningValue.Value = 90;
-            info.DataHandlerFacade.Write();
+            tuning.FieldTaskTuningValue.Value = 80;
+            daylight.EcoLevel.Value = 25;
+            daylight.BackgroundLightLevel.Value = 15;
+            handler.HandleFeatureInfos(ReadWriteStatus.Write, false, false, false, true);
             Comm.ProcessQueue();
-            Assert.Equal(new byte[] { 1, 10, 20 }, Comm.GetBytes(5, 0xC921, 0, 3));
-            Assert.Equal(90, Comm.GetBytes(5, 0xC922, 1, 1)[0]);
+            Assert.Equal(new byte[] { 1, 15, 25 }, Comm.GetBytes(5, 0xC921, 0, 3));
+            Assert.Equal(80, Comm.GetBytes(5, 0xC922, 1, 1)[0]);
 
-            Comm.SetBytes(5, 0xC921, 1, 15, 25);
-            Comm.SetBytes(5, 0xC922, 1, 80);
+            // A read gives the device's values, through the facade and through the handler as the read activity
+            // runs it: the rules never correct a model that holds new daylight levels with the old tuning.
+            Comm.SetBytes(5, 0xC921, 1, 30, 45);
+            Comm.SetBytes(5, 0xC922, 1, 75);
             info.DataHandlerFacade.Read();
             Comm.ProcessQueue();
-            Assert.Equal(new byte[] { 15, 25, 80 }, new[] { daylight.BackgroundLightLevel.Value, daylight.EcoLevel.Value, tuning.FieldTaskTuningValue.Value });
-            Assert.All(results, r => Assert.Equal(Success.SUCCESSFUL, r.Success));
-            Assert.NotEmpty(results);
+            Assert.Equal(new byte[] { 30, 45, 75 }, values());
+            Comm.SetBytes(5, 0xC921, 1, 65, 80);
+            Comm.SetBytes(5, 0xC922, 1, 95);
+            handler.HandleFeatureInfos(ReadWriteStatus.Read, false, false);
+            Comm.ProcessQueue();
+            Assert.Equal(new byte[] { 65, 80, 95 }, values());
+            Assert.Equal(new[] { Success.SUCCESSFUL, Success.SUCCESSFUL }, results.Select(r => r.Success));
         }
     }
 }

@@ -1,8 +1,10 @@
 // Stand-in for the outside FeatureGenerics.ViewModel.FeatureViewModel: the base of every feature
 // view model. It holds the feature's id, name, version, extension, enabled state and parameters;
 // validates them (parameter limits, then the model's own rule delegate), clones (deep), copies
-// from another model, compares, serialises for export and raises change events. Suspended events
-// are held back and raised once on ResumeEvents. Events are raised synchronously.
+// from another model, compares, serialises for export and raises change events. A copy takes over
+// every value before its parameters report their changes, so a listener never sees a half-copied
+// model. Suspended events, and the parameter changes a suspended model listens to, are held back
+// and raised once on ResumeEvents. Events are raised synchronously.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +17,7 @@ namespace FeatureGenerics.ViewModel
         private bool _changedWhileSuspended;
         private bool _replacedWhileSuspended;
         private bool _subscribed;
+        private Dictionary<EventHandler<ParameterChangedEventArgs>, KeyValuePair<Parameter, ParameterChangedEventArgs>> _heldParameterChanges;
 
         public FeatureViewModel(string featureId, string readableName, int featureVersion = 1, int? featureIdExtension = null)
         {
@@ -78,6 +81,7 @@ namespace FeatureGenerics.ViewModel
             clone._suspendCount = 0;
             clone._changedWhileSuspended = false;
             clone._replacedWhileSuspended = false;
+            clone._heldParameterChanges = null;
             clone.Parameters = Parameters.ToDictionary(p => p.Key, p => p.Value.Clone());
             return clone;
         }
@@ -88,13 +92,19 @@ namespace FeatureGenerics.ViewModel
             if (model == null) throw new ArgumentNullException(nameof(model));
             HasEnabled = model.HasEnabled;
             FeatureEnabled = model.FeatureEnabled;
+            var copied = new List<Parameter>();
             foreach (KeyValuePair<string, Parameter> parameter in model.Parameters)
             {
                 if (Parameters.TryGetValue(parameter.Key, out Parameter own))
+                {
+                    own.HoldChanges();
                     own.CopyFrom(parameter.Value);
+                    copied.Add(own);
+                }
                 else
                     Parameters[parameter.Key] = parameter.Value.Clone();
             }
+            foreach (Parameter parameter in copied) parameter.ReleaseChanges();
             Raise(ref _replacedWhileSuspended, ViewModelReplaced);
         }
 
@@ -138,12 +148,21 @@ namespace FeatureGenerics.ViewModel
             _suspendCount++;
         }
 
-        /// <summary>Ends a SuspendEvents; the last one raises the events held back, once each.</summary>
+        /// <summary>
+        /// Ends a SuspendEvents; the last one hands on the parameter changes held back (one per
+        /// listener), then raises the events held back, once each.
+        /// </summary>
         public void ResumeEvents()
         {
             if (_suspendCount == 0) return;
             _suspendCount--;
             if (_suspendCount > 0) return;
+            if (_heldParameterChanges != null)
+            {
+                var heldParameterChanges = _heldParameterChanges;
+                _heldParameterChanges = null;
+                foreach (var change in heldParameterChanges) change.Key(change.Value.Key, change.Value.Value);
+            }
             if (_replacedWhileSuspended)
             {
                 _replacedWhileSuspended = false;
@@ -180,6 +199,20 @@ namespace FeatureGenerics.ViewModel
             ValidateAndCorrect();
             if (subscribed) SubscribeEvents();
             InvokeViewModelChanged(false);
+        }
+
+        /// <summary>
+        /// While events are suspended, holds back a parameter change for a listener of this model
+        /// (a value change is kept over a status or visibility change); false when not suspended.
+        /// </summary>
+        internal bool HoldBackParameterChange(EventHandler<ParameterChangedEventArgs> handler, Parameter parameter, ParameterChangedEventArgs eventArgs)
+        {
+            if (_suspendCount == 0) return false;
+            if (_heldParameterChanges == null)
+                _heldParameterChanges = new Dictionary<EventHandler<ParameterChangedEventArgs>, KeyValuePair<Parameter, ParameterChangedEventArgs>>();
+            if (!_heldParameterChanges.TryGetValue(handler, out var held) || held.Value.PropertyThatChanged != ParameterChangedEventArgs.Value)
+                _heldParameterChanges[handler] = new KeyValuePair<Parameter, ParameterChangedEventArgs>(parameter, eventArgs);
+            return true;
         }
 
         private void Raise(ref bool heldBack, EventHandler handler)

@@ -1,7 +1,9 @@
 // Stand-in for the outside FeatureGenerics.ViewModel parameters: one value of a feature view model
 // (Parameter, Parameter<T> with range validation, ContainerParameter<T> holding a list of
 // parameters), its status and its change event. A parameter checks its limits itself whenever its
-// value changes (so a stale status of an earlier rule goes with the old value).
+// value changes (so a stale status of an earlier rule goes with the old value). Its changes can be
+// held back while a view model copies into it (raised once each when the copy is done), and a
+// listening view model whose events are suspended takes them on its ResumeEvents.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,6 +44,7 @@ namespace FeatureGenerics.ViewModel
         private ParameterStatus _status;
         private string _statusMessage = string.Empty;
         private bool _visible = true;
+        private List<string> _heldChanges;
 
         protected Parameter(string key, string name)
         {
@@ -128,6 +131,7 @@ namespace FeatureGenerics.ViewModel
         {
             Parameter clone = (Parameter)MemberwiseClone();
             clone.ParameterChanged = null;
+            clone._heldChanges = null;
             return clone;
         }
 
@@ -136,9 +140,35 @@ namespace FeatureGenerics.ViewModel
             return new SerializedFeatureItemData(Name, ValueText, Unit);
         }
 
+        /// <summary>Holds the change events back until ReleaseChanges (while a view model copies into this parameter).</summary>
+        internal void HoldChanges()
+        {
+            if (_heldChanges == null) _heldChanges = new List<string>();
+        }
+
+        /// <summary>Raises the changes held back since HoldChanges, once each.</summary>
+        internal void ReleaseChanges()
+        {
+            List<string> heldChanges = _heldChanges;
+            _heldChanges = null;
+            if (heldChanges == null) return;
+            foreach (string propertyThatChanged in heldChanges) OnParameterChanged(propertyThatChanged);
+        }
+
         protected void OnParameterChanged(string propertyThatChanged)
         {
-            ParameterChanged?.Invoke(this, new ParameterChangedEventArgs(propertyThatChanged));
+            if (_heldChanges != null)
+            {
+                if (!_heldChanges.Contains(propertyThatChanged)) _heldChanges.Add(propertyThatChanged);
+                return;
+            }
+            var eventArgs = new ParameterChangedEventArgs(propertyThatChanged);
+            foreach (EventHandler<ParameterChangedEventArgs> handler in ParameterChanged?.GetInvocationList() ?? new Delegate[0])
+            {
+                // A view model whose events are suspended takes the change on its ResumeEvents.
+                if (handler.Target is FeatureViewModel model && model.HoldBackParameterChange(handler, this, eventArgs)) continue;
+                handler(this, eventArgs);
+            }
         }
     }
 
