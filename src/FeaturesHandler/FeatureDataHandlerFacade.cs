@@ -399,8 +399,9 @@ namespace FeaturesHandler
         }
 
         /// <summary>
-        /// Only in WritingBeforeVerify is a write result intercepted. Success moves on to the
-        /// read-back, and failure is re-raised as WriteAndVerify with a replaced message.
+        /// Only in WritingBeforeVerify is a write result intercepted. Success of the last handler's
+        /// write moves on to the read-back, and failure is re-raised as WriteAndVerify with a
+        /// replaced message.
         /// </summary>
         private void HandleWriteDone(object sender, ResultEventArgs resultEventArgs)
         {
@@ -415,6 +416,9 @@ namespace FeaturesHandler
             if (resultEventArgs.Success == Success.SUCCESSFUL
                 || resultEventArgs.Success == Success.Warning)
             {
+                if (sender != _scriptHandlers.Last())
+                    return;
+
                 HandleWriteSucceededBeforeVerify(resultEventArgs);
                 return;
             }

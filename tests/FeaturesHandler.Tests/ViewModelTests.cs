@@ -21,6 +21,7 @@ using FeatureLineSwitch;
 using FeatureMinDimLevel1To10V;
 using FeatureMtpIndoor;
 using FeatureOccupancyDaylight;
+using FeaturesHandler.DataHandler;
 using FeaturesHandler.FeatureFactories;
 using FeaturesHandler.MasterFeatureHandler;
 using FeaturesHandler.ViewModel;
@@ -405,6 +406,47 @@ namespace FeaturesHandler.Tests
             Comm.ProcessQueue();
             Assert.Equal(new byte[] { 65, 80, 95 }, values());
             Assert.Equal(new[] { Success.SUCCESSFUL, Success.SUCCESSFUL }, results.Select(r => r.Success));
+        }
+
+        [Fact]
+        public void MasterViewModelWriteAndVerifyReportsATuningTheDeviceDidNotKeep()
+        {
+            Comm.Clear();
+            StandInDevice device = Device(null, (FeatureSet.OccupancyDaylight.FeatureId, 2), (FeatureSet.FieldTaskTuning.FeatureId, 1));
+            IFeatureInfo info = MergedFttOsdh(device);
+            var tuning = (FieldTaskTuningViewModel)((MasterViewModel)info.ViewModel).ViewModels[1];
+            var facadeResults = new List<ResultEventArgs>();
+            info.DataHandlerFacade.WriteDone += (s, e) => facadeResults.Add(e);
+            info.DataHandlerFacade.ReadDone += (s, e) => facadeResults.Add(e);
+            var results = new List<ResultEventArgs>();
+            IMasterFeatureHandler handler = Handler(info, results);
+            // A device that keeps a tuning of 90 whatever is written.
+            EventHandler<MemoryWrittenEventArgs> keeps90 = (s, e) =>
+            {
+                if (e.MemoryBank == 0xC922 && e.Addr == 1) Comm.SetBytes(5, 0xC922, 1, 90);
+            };
+            Comm.MemoryWritten += keeps90;
+            try
+            {
+                tuning.FieldTaskTuningValue.Value = 95;
+                info.DataHandlerFacade.WriteAndVerify();
+                Comm.ProcessQueue();
+
+                // One result, after both handlers' writes and the read-back.
+                ResultEventArgs verified = Assert.Single(facadeResults);
+                Assert.Equal((Success.CommunicationError, CommunicationAction.ReadingAfterWriting, DataHandlerStrings.ResourceText05),
+                    (verified.Success, verified.CommunicationAction, verified.Message));
+
+                // The same through the handler, as the write activity runs it with verify.
+                tuning.FieldTaskTuningValue.Value = 95;
+                handler.HandleFeatureInfos(ReadWriteStatus.Write, false, true, false, true);
+                Comm.ProcessQueue();
+                Assert.Equal(Success.CommunicationError, Assert.Single(results).Success);
+            }
+            finally
+            {
+                Comm.MemoryWritten -= keeps90;
+            }
         }
     }
 }

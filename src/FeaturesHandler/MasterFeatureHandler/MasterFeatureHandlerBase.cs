@@ -354,6 +354,15 @@ namespace FeaturesHandler.MasterFeatureHandler
                 return;
             }
 
+            // A write the facade verifies goes on to its read-back, whose last read carries the
+            // result of the comparison.
+            if (e.CommunicationAction == CommunicationAction.WriteAndVerify
+                && (e.Success == Success.SUCCESSFUL || e.Success == Success.Warning))
+            {
+                _combinedFeaturesCounter = ((MasterViewModel)FeatureInfosToHandle.First.Value.ViewModel).ViewModels.Count;
+                return;
+            }
+
             if (FeatureInfos.Count > 0)
             {
                 // The combined write result is reported under the first registered feature's
