@@ -357,7 +357,8 @@ namespace FeaturesHandler.MasterFeatureHandler
             // A write the facade verifies goes on to its read-back, whose last read carries the
             // result of the comparison.
             if (e.CommunicationAction == CommunicationAction.WriteAndVerify
-                && (e.Success == Success.SUCCESSFUL || e.Success == Success.Warning))
+                && (e.Success == Success.SUCCESSFUL || e.Success == Success.Warning)
+                && CurrentFeatureInfoHandled.DataHandlerFacade.CanRead)
             {
                 _combinedFeaturesCounter = ((MasterViewModel)FeatureInfosToHandle.First.Value.ViewModel).ViewModels.Count;
                 return;
