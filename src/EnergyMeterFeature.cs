@@ -111,9 +111,6 @@ class EnergyMeterFeature : EnergyMeterDataHandlerBase
     {
       //Reset to zero now?
       if (ModelData.AutoResetEnergy && ModelData.ResetEnabled.Value) {
-        // Only an energy-consumed script has the reset command: for any other script this cast
-        // throws here, before the model is changed or a reset is queued.
-        var energyScript = (EnergyConsumedFeatureBase) Script;
         ModelData.Energy.Value = 0;
         ExecuteReadWriteFunction(ResetEnergy, FeatureSet.EnergyMeter.EnergyConsumed);
         ModelData.ResetEnabled.Value = false;

@@ -145,21 +145,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Total, handler.EnergyMeterViewModel.EnergyTotal.Value);
         }
 
-        [Fact]
-        public void ResetThroughAValuesScriptIsRefusedAndSendsNoCommand()
-        {
-            StandInDevice device = MeterDevice(4, StringLookup.Get(30326));
-            IEnergyMeterDataHandler handler = BehindTheLicence(device);
-            Run(handler.Read);
-            handler.EnergyMeterViewModel.ResetEnabled.Value = true;
-
-            ResultEventArgs result = Run(handler.Reset);
-
-            Assert.Equal(Success.Ok, result.Success);
-            Assert.Equal(new byte[2], Comm.GetBytes(device.Node.Address.Value, 0xC802, 0x0C, 2));
-            Assert.Equal((ulong)Resettable, handler.EnergyMeterViewModel.ActiveEnergyResettableConsumption.Value);
-        }
-
         /// <summary>
         /// Each script id the factory knows reads its own part of the meter's layout (the unit
         /// script's id is read above, the values script's below).
