@@ -32,9 +32,9 @@ namespace FeaturesHandler
             IScriptDataHandler[] scriptHandlerArray = scriptHandlers as IScriptDataHandler[]
                                                       ?? scriptHandlers.ToArray();
 
-            _scriptHandlers.AddRange(scriptHandlerArray.Where(h => h != null));
+            _scriptHandlers.AddRange(scriptHandlerArray);
 
-            _fileHandlers.AddRange(fileHandlers.Where(f => f != null));
+            _fileHandlers.AddRange(fileHandlers);
 
             _privileges = privileges;
 

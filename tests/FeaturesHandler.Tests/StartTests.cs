@@ -262,15 +262,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal(900, model.AocValue.Value);
         }
 
-        [Fact]
-        public void FeatureInfo_WithoutScriptOrFileHandler_BuildsAFacadeThatRefusesReading()
-        {
-            var info = new FeatureInfo(null, FeatureSet.Aoc, new AocViewModel(1), new FeatureSettings(FeatureSet.Aoc.FeatureId, 1), new TestPrivileges());
-
-            Assert.False(info.DataHandlerFacade.CanRead);
-            Assert.True(((FeatureDataHandlerFacade)info.DataHandlerFacade).IsDataValidForSaving());
-        }
-
         // Job 20
 
         [Fact]
