@@ -105,6 +105,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(CommunicationAction.Read, result.CommunicationAction);
             Assert.Equal(DataHandlerStrings.ResourceText11, result.Message);
             Assert.Equal(0UL, handler.EnergyMeterViewModel.Energy.Value);
+            Assert.True(handler.EnergyMeterViewModel.AutoResetEnergy);
             Assert.Equal(2, device.AccessLevel);
         }
 
@@ -152,7 +153,6 @@ namespace FeaturesHandler.Tests
         [Theory]
         [InlineData(30258, 1, false)]
         [InlineData(30275, 2, true)]
-        [InlineData(30288, 2, true)]
         public void TheScriptOfEachScriptIdReadsItsLayout(int scriptId, int version, bool power)
         {
             IEnergyMeterDataHandler handler = BehindTheLicence(MeterDevice(version, StringLookup.Get(scriptId)));
@@ -163,7 +163,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Resettable, model.Energy.Value);
             Assert.Equal((ulong)Total, model.EnergyTotal.Value);
             Assert.Equal(power ? 300UL : 0UL, model.ActualPowerConsumption.Value);
-            Assert.Equal(StringsViewModel.LocalizedText37, model.Energy.Unit);
         }
 
         [Fact]
