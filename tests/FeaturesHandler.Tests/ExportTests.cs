@@ -64,13 +64,18 @@ namespace FeaturesHandler.Tests
             return device;
         }
 
-        /// <summary>Runs an export on its thread to its end (ActionFinished counted).</summary>
-        private void ExportToTheEnd(IExportHandler handler, UpdateDeviceLabelDelegate label = null, CancellationToken token = null)
+        /// <summary>
+        /// Runs an export as the host does: its thread starts it, the devices answer from the queue
+        /// (processed once the thread has ended, or after the host's act between the two).
+        /// </summary>
+        private void ExportToTheEnd(IExportHandler handler, UpdateDeviceLabelDelegate label = null, CancellationToken token = null, Action meanwhile = null)
         {
             handler.ActionFinished += (s, e) => Interlocked.Increment(ref _finished);
             handler.Export(label, token);
             var thread = (Thread)handler.GetType().GetField("_exportThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
             Assert.True(thread.Join(10000));
+            meanwhile?.Invoke();
+            Comm.ProcessQueue();
         }
 
         private static object Field(object owner, string name, object value = null)
@@ -127,9 +132,10 @@ namespace FeaturesHandler.Tests
             var token = new CancellationToken();
             var labels = new List<string>();
 
-            ExportToTheEnd(handler, text => { labels.Add(text); if (labels.Count == 2) token.Cancel(); }, token);
+            // The host cancels while the first device's communication is being set up.
+            ExportToTheEnd(handler, labels.Add, token, token.Cancel);
 
-            Assert.Equal(2, labels.Count);
+            Assert.Single(labels);
             Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
             Assert.Null(_viewModel.Devices.Last().ExportData);
             Assert.Equal(1, _finished);

@@ -1,7 +1,8 @@
 // Stand-in device the host builds: a node, its feature settings, its properties and the script id
 // of each feature (and the parameters of each feature). Its properties object implements every
 // FeatureProperties interface with settable members. A device is not rebuilt: reads and writes go
-// to the communication stand-in's memory banks of its node.
+// to the communication stand-in's memory banks of its node, and its communication set-up reports
+// done from the communication stand-in's queue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,10 +82,13 @@ namespace DevLayer
             LoadDeviceValuesCount++;
         }
 
-        /// <summary>The stand-in needs no connection set-up: it reports done at once.</summary>
+        /// <summary>
+        /// Reports done from the communication stand-in's queue, as a device answers later: the
+        /// listeners hooked when the queue is processed get it.
+        /// </summary>
         public void InitializeCommunication(ReadWriteStatus status)
         {
-            CommInitializationDone?.Invoke(this, new StatusEventArgs());
+            CommLayer.CommunicationManager.Instance.QueueJob(() => CommInitializationDone?.Invoke(this, new StatusEventArgs()));
         }
 
         public override string ToString() => DisplayName + " " + Node;

@@ -177,16 +177,16 @@ namespace FeaturesHandler.Export.Diagnostics
             {
                 Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                 MoveDevicesWithExportableState(filteredList, _devicesToProcess);
-                // The states are reset to NotStarted before communication for the first device is
-                // requested, so no result of this run is overwritten.
+                // This is called while the lock is held. The helpers lock the same list again,
+                // which works because Monitor is re-entrant on the same thread. The states are
+                // reset to NotStarted only after communication for the first device has been
+                // requested.
+                InitializeCommsAndReadDevice();
                 foreach (var device in _devicesToProcess)
                 {
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotStarted;
                 }
-                // This is called while the lock is held. The helpers lock the same list again,
-                // which works because Monitor is re-entrant on the same thread.
-                InitializeCommsAndReadDevice();
             }
             finally
             {
@@ -222,9 +222,6 @@ namespace FeaturesHandler.Export.Diagnostics
             // Each device gets a new list, so items are not carried over from the device before
             // it.
             _serializedFeatureList = new List<SerializedFeatureItemData>();
-            // Hooked before the host is told of the device, so a cancel requested meanwhile unhooks
-            // it and the device is not read.
-            device.Device.CommInitializationDone += ReadDiagnosticsConfigAndData;
             if (_updateDeviceLabel != null)
             {
                 int deviceCount;
@@ -245,6 +242,7 @@ namespace FeaturesHandler.Export.Diagnostics
                 _updateDeviceLabel.Invoke(String.Format(ExportDiagnosticsHandlerStrings.LocalizedString,
                     string.Format("DI {0}, {1} v{2}", device.Device.Node.Address, device.Device.DisplayName, device.Device.Version), deviceCount));
             }
+            device.Device.CommInitializationDone += ReadDiagnosticsConfigAndData;
             device.Device.InitializeCommunication(ReadWriteStatus.Read);
 
         }

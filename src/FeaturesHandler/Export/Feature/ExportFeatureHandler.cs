@@ -158,18 +158,19 @@ namespace FeaturesHandler.Export.Feature
                 // means every selected device is processed again.
                 _devicesToProcess = selectedDevices.Where(x => x.ExportState != ExportProcessState.Successful).ToList();
 
-                // Every device in the list is reset to NotRelevant and DeviceFailed is cleared
-                // before the first device starts, so no result of this run is overwritten.
+                // Each device in the list is handled one after another. The next one starts only
+                // when HandleResult removes the finished device, so this call returns before the
+                // export has ended.
+                this.ExportDeviceAndFeatureData();
+
+                // This runs as soon as the first device has been started, not after the export has
+                // ended. It resets every device still in the list to NotRelevant and clears
+                // DeviceFailed.
                 foreach (IExportDevice device in this._devicesToProcess)
                 {
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotRelevant;
                 }
-
-                // Each device in the list is handled one after another. The next one starts only
-                // when HandleResult removes the finished device, so this call returns before the
-                // export has ended.
-                this.ExportDeviceAndFeatureData();
             }
             else
             {
@@ -183,9 +184,6 @@ namespace FeaturesHandler.Export.Feature
             {
                 _deviceUnderProcess = _devicesToProcess.First();
                 this._serializedFeatureList = new List<SerializedFeatureItemData>();
-                // Hooked before the host is told of the device, so a cancel requested meanwhile
-                // unhooks it and the device is not started.
-                _deviceUnderProcess.Device.CommInitializationDone += this.InitializationDone;
 
                 if (this._updateDeviceLabel != null)
                 {
@@ -196,6 +194,7 @@ namespace FeaturesHandler.Export.Feature
                         _devicesToProcess.Count));
                 }
 
+                _deviceUnderProcess.Device.CommInitializationDone += this.InitializationDone;
                 _deviceUnderProcess.Device.InitializeCommunication(ReadWriteStatus.NominalValueWritten);
             }
         }
