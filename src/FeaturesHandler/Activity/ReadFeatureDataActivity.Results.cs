@@ -11,11 +11,6 @@ namespace FeaturesHandler.Activity
         /// </summary>
         private void FeatureHandlerActionDone(object sender, MasterFeatureHandlerResultEventArgs e)
         {
-            if (_currentFeatureHandler == null)
-            {
-                return;
-            }
-
             if (_results == null || _currentFeatureHandler == _featuresToRead.First)
             {
                 _results = new List<FeatureGenerics.ResultEventArgs>();

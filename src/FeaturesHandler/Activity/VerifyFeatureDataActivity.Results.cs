@@ -13,11 +13,6 @@ namespace FeaturesHandler.Activity
         /// </summary>
         private void OnMasterFeatureHandlerActionDone(object sender, MasterFeatureHandlerResultEventArgs e)
         {
-            if (_currentFeatureHandler == null)
-            {
-                return;
-            }
-
             if (_results == null || _currentFeatureHandler == _featuresWrittenToDevicesHandlers.First)
             {
                 _results = new List<ResultEventArgs>();

@@ -12,11 +12,6 @@ namespace FeaturesHandler.Activity
         /// </summary>
         private void FeatureHandler_ActionDone(object sender, MasterFeatureHandlerResultEventArgs e)
         {
-            if (_currentFeatureHandler == null)
-            {
-                return;
-            }
-
             if (_results == null || _currentFeatureHandler == _currentFeatureHandler.List.First)
             {
                 _results = new List<ResultEventArgs>();

@@ -17,16 +17,16 @@ namespace FeaturesHandler.MasterFeatureHandler
         /// </summary>
         public static IMasterFeatureHandler CreateMasterFeatureHandler(List<IFeatureInfo> own, List<IFeatureInfo> all)
         {
-            if (own == null || !own.Any(f => f != null))
+            if (!own.Any())
             {
                 return null;
             }
 
-            IFeatureInfo aloMin = all?.FirstOrDefault(f => f != null && IsFeature(f, FeatureSet.AloMin.FeatureId));
-            bool ownAlo = own.Any(f => f != null && IsFeature(f, FeatureSet.Alo.FeatureId));
-            bool allAlo = all != null && all.Any(f => f != null && IsFeature(f, FeatureSet.Alo.FeatureId));
+            IFeatureInfo aloMin = all.FirstOrDefault(f => IsFeature(f, FeatureSet.AloMin.FeatureId));
+            bool ownAlo = own.Any(f => IsFeature(f, FeatureSet.Alo.FeatureId));
+            bool allAlo = all.Any(f => IsFeature(f, FeatureSet.Alo.FeatureId));
 
-            if (!ownAlo && allAlo && own.All(f => f == null || IsFeature(f, FeatureSet.AloMin.FeatureId)))
+            if (!ownAlo && allAlo && own.All(f => IsFeature(f, FeatureSet.AloMin.FeatureId)))
             {
                 return null;
             }
