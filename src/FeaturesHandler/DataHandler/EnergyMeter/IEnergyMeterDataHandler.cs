@@ -13,8 +13,6 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
 
         EnergyMeterViewModel EnergyMeterViewModel { get; }
 
-        int ScriptVersion { get; }
-
         void Read();
 
         void Reset();
