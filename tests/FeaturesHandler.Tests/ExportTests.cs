@@ -8,9 +8,7 @@ using System.Xml;
 using ClosedXML.Excel;
 using CommLayer;
 using DevLayer;
-using FeatureDiagnostics;
 using FeatureGenerics.ViewModel;
-using FeaturesHandler.DataHandler;
 using FeaturesHandler.DataHandler.Diagnostics;
 using FeaturesHandler.Export;
 using FeaturesHandler.Export.Diagnostics;
@@ -216,8 +214,8 @@ namespace FeaturesHandler.Tests
         {
             StandInDevice device = Device(6740, new FeatureSettings(FeatureSet.DiagnosticsLed.FeatureId, 2, null));
             device.DiagnosticsFileContent = "led";
-            // 3 h 25 min 10 s, 513 starts, -5 degrees, overheat bit set.
-            Comm.SetBytes(6740, 0xC811, 0x04, 0x00, 0x00, 0x30, 0x1E, 0x02, 0x01, 0xFB, 0x01);
+            // 27 h 41 min 5 s, 513 starts, -5 degrees, overheat bit set.
+            Comm.SetBytes(6740, 0xC811, 0x04, 0x00, 0x01, 0x85, 0x51, 0x02, 0x01, 0xFB, 0x01);
             var exportDevice = new ExportDevice(device);
 
             ReadDiagnostics(exportDevice, BehindTheLicence(device));
@@ -232,7 +230,7 @@ namespace FeaturesHandler.Tests
             xml.Load(xmlFile + ".xml");
             string Value(string name) => xml.SelectSingleNode("/SerializedFeature/" + XmlConvert.EncodeLocalName(name)).InnerText;
             Assert.Equal("2", Value(Languages.Resources.MultiOneDiagnosticsStrings.DiagnosticsVersion));
-            Assert.Equal(string.Format(Languages.Resources.MultiOneDiagnosticsStrings.TimeRepresentation, 3, 25), Value("OperatingTime"));
+            Assert.Equal(string.Format(Languages.Resources.MultiOneDiagnosticsStrings.TimeRepresentation, 27, 41), Value("OperatingTime"));
             Assert.Equal("513", Value("StartCounter"));
             Assert.Equal("-5", Value("Temperature"));
             Assert.Equal("True", Value("Bit Overheat"));
@@ -240,18 +238,12 @@ namespace FeaturesHandler.Tests
             Assert.Equal("True", Cell(excelFile, "Bit Overheat"));
         }
 
-        /// <summary>Joined as TabbedFeatureFactory joins the LED diagnostics, with the test's privileges.</summary>
+        /// <summary>TabbedFeatureFactory's own join of the LED diagnostics, with the test's privileges.</summary>
         private static IDiagnosticsDataHandler BehindTheLicence(StandInDevice device)
         {
-            FeaturePrivileges privileges = new TestPrivileges();
-            var plugin = (FeatureDiagnostics.FeatureDiagnostics)FeaturePluginLoader.FindPlugin(FeatureSet.Diagnostics.FeatureId);
-            FeatureViewModel viewModel = plugin.GetViewModel(2, FeatureSet.DiagnosticsLed.FeatureId, FeatureSet.DiagnosticsLed.ShortName);
-            var dataHandler = plugin.GetDataHandler(viewModel);
-            IScriptDataHandler scriptDataHandler = new ScriptDataHandler(dataHandler, privileges, default(ApplicationProfile), false);
-            dataHandler.Script = plugin.GetScript(device.GetFeatureScriptId(FeatureSet.DiagnosticsLed.FeatureId), Comm);
-            dataHandler.ReadNode = device.Node;
-            var master = new MasterFeatureHandlerBase();
-            master.AddFeatureInfo(new FeatureInfo(scriptDataHandler, null, FeatureSet.DiagnosticsLed, viewModel, 2, privileges));
+            MethodInfo join = typeof(TabbedFeatureFactory).GetMethod("GetDiagnosticsMasterFeatureHandler", BindingFlags.NonPublic | BindingFlags.Static, null,
+                new[] { typeof(ApplicationProfile), typeof(CancellationToken), typeof(DeviceLayerInterface.IDevice), typeof(FeaturePrivileges), typeof(IFeatures) }, null);
+            var master = (IMasterFeatureHandler)join.Invoke(null, new object[] { default(ApplicationProfile), null, device, new TestPrivileges(), FeatureSet.DiagnosticsLed });
             return new DiagnosticsMasterFeatureHandlerWrapper(master);
         }
 
