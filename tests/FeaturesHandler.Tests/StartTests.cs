@@ -209,6 +209,24 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void Write_ARightTheFactoryRefusedThePlugin_StaysRefusedAfterTheLicenceGrantsIt()
+        {
+            var privileges = new TestPrivileges();
+            privileges.Denied.Add(FeatureOperation.ConfigurationWrite);
+            IFeatureInfo info = AocInfo(privileges);
+            // The script handler asks the licence again; the plugin keeps the rights it was built with.
+            privileges.Denied.Clear();
+            var model = (AocViewModel)info.ViewModel;
+            model.FeatureEnabled = true;
+            model.AocValue.Value = 700;
+
+            info.DataHandlerFacade.Write();
+            Comm.ProcessQueue();
+
+            Assert.Equal(new byte[] { 1, 0, 0 }, Comm.GetBytes(Address, AocBank, 0, 3));
+        }
+
+        [Fact]
         public void WriteAndVerify_OnAnUnreachableNode_EndsOnceAsCommunicationError()
         {
             IFeatureInfo info = AocInfo(new TestPrivileges());

@@ -1,8 +1,10 @@
 // Stand-in plugin base: the data handler of a feature kept in memory banks. ReadEnabled /
 // ReadConfiguration queue a read of the enabled flag / the parameters and take the reply into
 // TempModel; WriteEnabled / WriteConfiguration write them from Model; ResetConfiguration writes the
-// values of a new view model (the feature's defaults). Saving and loading feature files is
-// FeatureDataHandlerBase's default format.
+// values of a new view model (the feature's defaults). A part whose right the factory refused in
+// the PrivilegesData it handed in (enabled / configuration, read / write) is not read or written,
+// and a reset needs both write rights; with no PrivilegesData handed in nothing is refused. Saving
+// and loading feature files is FeatureDataHandlerBase's default format.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -37,33 +39,33 @@ namespace FeaturePlugins
 
         public override void ReadEnabled()
         {
-            if (Layout.Enabled == null) return;
+            if (Layout.Enabled == null || !Allowed(p => p.AllowEnabledRead)) return;
             ExecuteReadWriteFunction(() => MemoryScript.RequestRead(EnabledStep, new[] { Layout.Enabled }, ReadNode), EnabledStep);
         }
 
         public override void ReadConfiguration()
         {
-            if (Layout.Fields.Count == 0) return;
+            if (Layout.Fields.Count == 0 || !Allowed(p => p.AllowConfigurationRead)) return;
             ExecuteReadWriteFunction(() => MemoryScript.RequestRead(ConfigurationStep, Layout.Fields, ReadNode), ConfigurationStep);
         }
 
         public override void WriteEnabled()
         {
-            if (Layout.Enabled == null) return;
+            if (Layout.Enabled == null || !Allowed(p => p.AllowEnabledWrite)) return;
             var values = new[] { new KeyValuePair<MemoryBankField, object>(Layout.Enabled, Model.FeatureEnabled) };
             ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(EnabledStep, values, WriteNode), EnabledStep);
         }
 
         public override void WriteConfiguration()
         {
-            if (Layout.Fields.Count == 0) return;
+            if (Layout.Fields.Count == 0 || !Allowed(p => p.AllowConfigurationWrite)) return;
             var values = Layout.Fields.Select(f => new KeyValuePair<MemoryBankField, object>(f, ParameterValue(Model, f.Key))).ToList();
             ExecuteReadWriteFunction(() => MemoryScript.RequestWrite(ConfigurationStep, values, WriteNode), ConfigurationStep);
         }
 
         public override void ResetConfiguration()
         {
-            if (_defaults == null) return;
+            if (_defaults == null || !Allowed(p => p.AllowEnabledWrite && p.AllowConfigurationWrite)) return;
             FeatureViewModel defaults = _defaults();
             var values = Layout.Fields.Select(f => new KeyValuePair<MemoryBankField, object>(f, ParameterValue(defaults, f.Key))).ToList();
             if (Layout.Enabled != null) values.Add(new KeyValuePair<MemoryBankField, object>(Layout.Enabled, defaults.FeatureEnabled));
@@ -88,6 +90,12 @@ namespace FeaturePlugins
                 if (!TempModel.Parameters.TryGetValue(field.Key, out Parameter parameter)) continue;
                 parameter.ObjectValue = field.Decode(data, parameter.ValueType);
             }
+        }
+
+        /// <summary>Whether the PrivilegesData handed in grants this right (none handed in: granted).</summary>
+        private bool Allowed(Func<PrivilegesData, bool> right)
+        {
+            return Privileges == null || right(Privileges);
         }
 
         private static object ParameterValue(FeatureViewModel model, string key)
