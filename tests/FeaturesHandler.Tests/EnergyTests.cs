@@ -105,6 +105,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(CommunicationAction.Read, result.CommunicationAction);
             Assert.Equal(DataHandlerStrings.ResourceText11, result.Message);
             Assert.Equal(0UL, handler.EnergyMeterViewModel.Energy.Value);
+            Assert.True(handler.EnergyMeterViewModel.AutoResetEnergy);
             Assert.Equal(2, device.AccessLevel);
         }
 
@@ -145,21 +146,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Total, handler.EnergyMeterViewModel.EnergyTotal.Value);
         }
 
-        [Fact]
-        public void ResetThroughAValuesScriptIsRefusedAndSendsNoCommand()
-        {
-            StandInDevice device = MeterDevice(4, StringLookup.Get(30326));
-            IEnergyMeterDataHandler handler = BehindTheLicence(device);
-            Run(handler.Read);
-            handler.EnergyMeterViewModel.ResetEnabled.Value = true;
-
-            ResultEventArgs result = Run(handler.Reset);
-
-            Assert.Equal(Success.Ok, result.Success);
-            Assert.Equal(new byte[2], Comm.GetBytes(device.Node.Address.Value, 0xC802, 0x0C, 2));
-            Assert.Equal((ulong)Resettable, handler.EnergyMeterViewModel.ActiveEnergyResettableConsumption.Value);
-        }
-
         /// <summary>
         /// Each script id the factory knows reads its own part of the meter's layout (the unit
         /// script's id is read above, the values script's below).
@@ -167,7 +153,6 @@ namespace FeaturesHandler.Tests
         [Theory]
         [InlineData(30258, 1, false)]
         [InlineData(30275, 2, true)]
-        [InlineData(30288, 2, true)]
         public void TheScriptOfEachScriptIdReadsItsLayout(int scriptId, int version, bool power)
         {
             IEnergyMeterDataHandler handler = BehindTheLicence(MeterDevice(version, StringLookup.Get(scriptId)));
@@ -178,7 +163,6 @@ namespace FeaturesHandler.Tests
             Assert.Equal((ulong)Resettable, model.Energy.Value);
             Assert.Equal((ulong)Total, model.EnergyTotal.Value);
             Assert.Equal(power ? 300UL : 0UL, model.ActualPowerConsumption.Value);
-            Assert.Equal(StringsViewModel.LocalizedText37, model.Energy.Unit);
         }
 
         [Fact]

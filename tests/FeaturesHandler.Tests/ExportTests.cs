@@ -8,9 +8,7 @@ using System.Xml;
 using ClosedXML.Excel;
 using CommLayer;
 using DevLayer;
-using FeatureDiagnostics;
 using FeatureGenerics.ViewModel;
-using FeaturesHandler.DataHandler;
 using FeaturesHandler.DataHandler.Diagnostics;
 using FeaturesHandler.Export;
 using FeaturesHandler.Export.Diagnostics;
@@ -64,13 +62,18 @@ namespace FeaturesHandler.Tests
             return device;
         }
 
-        /// <summary>Runs an export on its thread to its end (ActionFinished counted).</summary>
-        private void ExportToTheEnd(IExportHandler handler, UpdateDeviceLabelDelegate label = null, CancellationToken token = null)
+        /// <summary>
+        /// Runs an export as the host does: its thread starts it, the devices answer from the queue
+        /// (processed once the thread has ended, or after the host's act between the two).
+        /// </summary>
+        private void ExportToTheEnd(IExportHandler handler, UpdateDeviceLabelDelegate label = null, CancellationToken token = null, Action meanwhile = null)
         {
             handler.ActionFinished += (s, e) => Interlocked.Increment(ref _finished);
             handler.Export(label, token);
             var thread = (Thread)handler.GetType().GetField("_exportThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
             Assert.True(thread.Join(10000));
+            meanwhile?.Invoke();
+            Comm.ProcessQueue();
         }
 
         private static object Field(object owner, string name, object value = null)
@@ -127,9 +130,10 @@ namespace FeaturesHandler.Tests
             var token = new CancellationToken();
             var labels = new List<string>();
 
-            ExportToTheEnd(handler, text => { labels.Add(text); if (labels.Count == 2) token.Cancel(); }, token);
+            // The host cancels while the first device's communication is being set up.
+            ExportToTheEnd(handler, labels.Add, token, token.Cancel);
 
-            Assert.Equal(2, labels.Count);
+            Assert.Single(labels);
             Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
             Assert.Null(_viewModel.Devices.Last().ExportData);
             Assert.Equal(1, _finished);
@@ -210,8 +214,8 @@ namespace FeaturesHandler.Tests
         {
             StandInDevice device = Device(6740, new FeatureSettings(FeatureSet.DiagnosticsLed.FeatureId, 2, null));
             device.DiagnosticsFileContent = "led";
-            // 3 h 25 min 10 s, 513 starts, -5 degrees, overheat bit set.
-            Comm.SetBytes(6740, 0xC811, 0x04, 0x00, 0x00, 0x30, 0x1E, 0x02, 0x01, 0xFB, 0x01);
+            // 27 h 41 min 5 s, 513 starts, -5 degrees, overheat bit set.
+            Comm.SetBytes(6740, 0xC811, 0x04, 0x00, 0x01, 0x85, 0x51, 0x02, 0x01, 0xFB, 0x01);
             var exportDevice = new ExportDevice(device);
 
             ReadDiagnostics(exportDevice, BehindTheLicence(device));
@@ -226,7 +230,7 @@ namespace FeaturesHandler.Tests
             xml.Load(xmlFile + ".xml");
             string Value(string name) => xml.SelectSingleNode("/SerializedFeature/" + XmlConvert.EncodeLocalName(name)).InnerText;
             Assert.Equal("2", Value(Languages.Resources.MultiOneDiagnosticsStrings.DiagnosticsVersion));
-            Assert.Equal(string.Format(Languages.Resources.MultiOneDiagnosticsStrings.TimeRepresentation, 3, 25), Value("OperatingTime"));
+            Assert.Equal(string.Format(Languages.Resources.MultiOneDiagnosticsStrings.TimeRepresentation, 27, 41), Value("OperatingTime"));
             Assert.Equal("513", Value("StartCounter"));
             Assert.Equal("-5", Value("Temperature"));
             Assert.Equal("True", Value("Bit Overheat"));
@@ -234,18 +238,12 @@ namespace FeaturesHandler.Tests
             Assert.Equal("True", Cell(excelFile, "Bit Overheat"));
         }
 
-        /// <summary>Joined as TabbedFeatureFactory joins the LED diagnostics, with the test's privileges.</summary>
+        /// <summary>TabbedFeatureFactory's own join of the LED diagnostics, with the test's privileges.</summary>
         private static IDiagnosticsDataHandler BehindTheLicence(StandInDevice device)
         {
-            FeaturePrivileges privileges = new TestPrivileges();
-            var plugin = (FeatureDiagnostics.FeatureDiagnostics)FeaturePluginLoader.FindPlugin(FeatureSet.Diagnostics.FeatureId);
-            FeatureViewModel viewModel = plugin.GetViewModel(2, FeatureSet.DiagnosticsLed.FeatureId, FeatureSet.DiagnosticsLed.ShortName);
-            var dataHandler = plugin.GetDataHandler(viewModel);
-            IScriptDataHandler scriptDataHandler = new ScriptDataHandler(dataHandler, privileges, default(ApplicationProfile), false);
-            dataHandler.Script = plugin.GetScript(device.GetFeatureScriptId(FeatureSet.DiagnosticsLed.FeatureId), Comm);
-            dataHandler.ReadNode = device.Node;
-            var master = new MasterFeatureHandlerBase();
-            master.AddFeatureInfo(new FeatureInfo(scriptDataHandler, null, FeatureSet.DiagnosticsLed, viewModel, 2, privileges));
+            MethodInfo join = typeof(TabbedFeatureFactory).GetMethod("GetDiagnosticsMasterFeatureHandler", BindingFlags.NonPublic | BindingFlags.Static, null,
+                new[] { typeof(ApplicationProfile), typeof(CancellationToken), typeof(DeviceLayerInterface.IDevice), typeof(FeaturePrivileges), typeof(IFeatures) }, null);
+            var master = (IMasterFeatureHandler)join.Invoke(null, new object[] { default(ApplicationProfile), null, device, new TestPrivileges(), FeatureSet.DiagnosticsLed });
             return new DiagnosticsMasterFeatureHandlerWrapper(master);
         }
 

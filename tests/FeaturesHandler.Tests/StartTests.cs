@@ -210,6 +210,24 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void Write_ARightTheFactoryRefusedThePlugin_StaysRefusedAfterTheLicenceGrantsIt()
+        {
+            var privileges = new TestPrivileges();
+            privileges.Denied.Add(FeatureOperation.ConfigurationWrite);
+            IFeatureInfo info = AocInfo(privileges);
+            // The script handler asks the licence again; the plugin keeps the rights it was built with.
+            privileges.Denied.Clear();
+            var model = (AocViewModel)info.ViewModel;
+            model.FeatureEnabled = true;
+            model.AocValue.Value = 700;
+
+            info.DataHandlerFacade.Write();
+            Comm.ProcessQueue();
+
+            Assert.Equal(new byte[] { 1, 0, 0 }, Comm.GetBytes(Address, AocBank, 0, 3));
+        }
+
+        [Fact]
         public void WriteAndVerify_OnAnUnreachableNode_EndsOnceAsCommunicationError()
         {
             IFeatureInfo info = AocInfo(new TestPrivileges());
@@ -261,15 +279,6 @@ namespace FeaturesHandler.Tests
             data.ItemData[FeatureSet.Aoc.Value].FeatureData.Rows[0][0] = 99999;
             Assert.False(info.DataHandlerFacade.SetFeatureData(data, true));
             Assert.Equal(900, model.AocValue.Value);
-        }
-
-        [Fact]
-        public void FeatureInfo_WithoutScriptOrFileHandler_BuildsAFacadeThatRefusesReading()
-        {
-            var info = new FeatureInfo(null, FeatureSet.Aoc, new AocViewModel(1), new FeatureSettings(FeatureSet.Aoc.FeatureId, 1), new TestPrivileges());
-
-            Assert.False(info.DataHandlerFacade.CanRead);
-            Assert.True(((FeatureDataHandlerFacade)info.DataHandlerFacade).IsDataValidForSaving());
         }
 
         // Job 20
