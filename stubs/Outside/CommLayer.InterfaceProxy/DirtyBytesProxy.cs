@@ -19,21 +19,17 @@ namespace CommLayer.InterfaceProxy
             _commManager = commManager;
         }
 
-        /// <summary>Node addresses whose devices do not support dirty bytes.</summary>
-        public static HashSet<int> UnsupportedNodes { get; } = new HashSet<int>();
-
         /// <summary>What SetMemorybanksToWrite last stored for each node address.</summary>
         public static IReadOnlyDictionary<int, (List<ushort> Readable, List<ushort> Writable)> Flags => _flags;
 
         public bool DirtyBytesSupported(NetworkNode node)
         {
-            return _commManager != null && node?.Address != null && !UnsupportedNodes.Contains(node.Address.Value);
+            return _commManager != null && node?.Address != null;
         }
 
         public Result SetMemorybanksToWrite(NetworkNode node, List<ushort> readableMemoryBanks, List<ushort> writableMemoryBanks)
         {
             if (_commManager == null || node?.Address == null) return Result.CommunicationLayerFailure;
-            if (!DirtyBytesSupported(node)) return Result.CommandNotSupported;
             lock (_flags)
             {
                 _flags[node.Address.Value] = (new List<ushort>(readableMemoryBanks ?? new List<ushort>()),

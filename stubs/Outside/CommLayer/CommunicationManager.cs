@@ -15,7 +15,6 @@ namespace CommLayer
     public enum CommType
     {
         StandardCommType = 0,
-        WirelessCommType,
     }
 
     public interface ICommunicationLayer

@@ -13,21 +13,10 @@ namespace CommLayerInterface
         Write,
         Reset,
         Reading,
-        Resetting,
-        Verifying,
         Verify,
         WriteAndVerify,
         WriteOnly,
-        FeatureRead,
-        FeatureWrite,
         NominalValueWritten,
-        Success,
-        NoProperties,
-        NotRelevant,
-        STATUS_FAILURE,
-        STATUS_DEST_MULTICAST,
-        STATUS_MISSING_NODE,
-        STATUS_SUBNODES_OUT_OF_RANGE,
     }
 
     public enum Result

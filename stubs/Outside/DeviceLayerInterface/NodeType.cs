@@ -3,9 +3,6 @@ namespace DeviceLayerInterface
 {
     public enum NodeType
     {
-        Unknown = 0,
         CoreLighting,
-        Sensor,
-        Gateway,
     }
 }

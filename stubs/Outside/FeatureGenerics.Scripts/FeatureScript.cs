@@ -3,8 +3,8 @@
 // communication manager (memory-bank reads, writes, commands). The steps wait in the communication
 // manager's queue and run, in order, when it is processed (CommunicationManager.ProcessQueue), like
 // replies arriving from a device. When a step's last action has run, the script raises
-// FeatureWritten for a write status (WRITE, Write, NEW, FeatureWrite, WriteOnly, WriteAndVerify,
-// NominalValueWritten, RESET, Reset, Resetting) and FeatureReceived for every other status, with
+// FeatureWritten for a write status (WRITE, Write, NEW, WriteOnly, WriteAndVerify,
+// NominalValueWritten, RESET, Reset) and FeatureReceived for every other status, with
 // FeatureEventArgs{FeatureName = the step's name, Result = no failed request and no exception}.
 using System;
 using System.Collections.Generic;
@@ -22,9 +22,9 @@ namespace FeatureGenerics.Scripts
     {
         private static readonly ReadWriteStatus[] WriteStatuses =
         {
-            ReadWriteStatus.WRITE, ReadWriteStatus.Write, ReadWriteStatus.NEW, ReadWriteStatus.FeatureWrite,
+            ReadWriteStatus.WRITE, ReadWriteStatus.Write, ReadWriteStatus.NEW,
             ReadWriteStatus.WriteOnly, ReadWriteStatus.WriteAndVerify, ReadWriteStatus.NominalValueWritten,
-            ReadWriteStatus.RESET, ReadWriteStatus.Reset, ReadWriteStatus.Resetting,
+            ReadWriteStatus.RESET, ReadWriteStatus.Reset,
         };
 
         private readonly List<Step> _waitingSteps = new List<Step>();

@@ -1,5 +1,5 @@
 // Stand-in for the outside FeatureGenerics.ViewModel.SerializedFeatureItemData: one exported item
-// (name, value text, unit) with its child items.
+// (name, value text) with its child items. The unit its callers give is not kept: no exporter reads it.
 using System.Collections.Generic;
 
 namespace FeatureGenerics.ViewModel
@@ -10,13 +10,11 @@ namespace FeatureGenerics.ViewModel
         {
             ItemName = itemName;
             ItemValue = itemValue;
-            ItemUnit = itemUnit;
             ItemValues = itemValues ?? new List<SerializedFeatureItemData>();
         }
 
         public string ItemName { get; set; }
         public string ItemValue { get; set; }
-        public string ItemUnit { get; set; }
         public List<SerializedFeatureItemData> ItemValues { get; }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the outside plugin view model FeatureOwp.OwpViewModel: OEM write protection, with
-// (from version 3) the list of features it can protect.
+// (from version 3) the list of features it can protect. Nothing reads an entry of that list back,
+// so an entry keeps nothing of what it is given.
 using System.Collections.Generic;
 using FeatureGenerics.ViewModel;
 using Utility;
@@ -10,13 +11,7 @@ namespace FeatureOwp
     {
         public OwpFeature(string featureId, bool isProtected)
         {
-            FeatureId = featureId;
-            IsProtected = isProtected;
         }
-
-        public string FeatureId { get; }
-
-        public bool IsProtected { get; set; }
     }
 
     public class OwpViewModel : FeatureViewModel
@@ -26,13 +21,6 @@ namespace FeatureOwp
         {
         }
 
-        public List<OwpFeature> Features { get; private set; } = new List<OwpFeature>();
-
-        public override object Clone()
-        {
-            var clone = (OwpViewModel)base.Clone();
-            clone.Features = new List<OwpFeature>(Features);
-            return clone;
-        }
+        public List<OwpFeature> Features { get; } = new List<OwpFeature>();
     }
 }
