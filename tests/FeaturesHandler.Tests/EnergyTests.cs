@@ -50,7 +50,8 @@ namespace FeaturesHandler.Tests
         private static StandInDevice MeterDevice(int version, string scriptId)
         {
             var device = new StandInDevice(new NetworkNode(6700 + version), new[] { new FeatureSettings(FeatureSet.EnergyMeter.FeatureId, version, null) },
-                new StandInDeviceProperties { AutoResetEnergyConsumedEnabled = true }).WithScriptId(FeatureSet.EnergyMeter.FeatureId, scriptId);
+                new StandInDeviceProperties { AutoResetEnergyConsumedEnabled = true });
+            device.ScriptIds[(FeatureSet.EnergyMeter.FeatureId, null)] = scriptId;
             DeviceLayer.GetInstance.SelectedDevice = device;
             int node = device.Node.Address.Value;
             Comm.SetBytes(node, MeterBank, 0x04, 0x00, 0x00, 0x00, 0x01, 0x23, 0x45, 0x00, 0x00, 0x00, 0x00, 0x0A, 0xBC);

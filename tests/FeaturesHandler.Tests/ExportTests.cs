@@ -131,7 +131,7 @@ namespace FeaturesHandler.Tests
             var labels = new List<string>();
 
             // The host cancels while the first device's communication is being set up.
-            ExportToTheEnd(handler, labels.Add, token, token.Cancel);
+            ExportToTheEnd(handler, labels.Add, token, () => token.IsCancellationRequested = true);
 
             Assert.Single(labels);
             Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Failed, d.ExportState));
@@ -140,7 +140,7 @@ namespace FeaturesHandler.Tests
             Assert.False(handler.IsExporting);
             // The cancel handler went with the export: a later cancel changes nothing.
             token.IsCancellationRequested = false;
-            token.Cancel();
+            token.IsCancellationRequested = true;
             Assert.Equal(1, _finished);
         }
 

@@ -178,7 +178,8 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void LuminaireReadWithoutARowKeepsTheNameReadBefore()
         {
-            StandInDevice device = TestDevice.Create(8904, FeatureSet.EcoFactoryLink).WithScriptId(FeatureSet.EcoFactoryLink.FeatureId, StringLookup.Get(30087));
+            StandInDevice device = TestDevice.Create(8904, FeatureSet.EcoFactoryLink);
+            device.ScriptIds[(FeatureSet.EcoFactoryLink.FeatureId, null)] = StringLookup.Get(30087);
             List<IFeatureInfo> infos = Infos();
             new FeaturesHandlerInitializers().InitViewModelsAndDataHandlers(device, infos);
             CommunicationManager.Instance.SetBytes(8904, 0xCF82, 3, Encoding.ASCII.GetBytes("LUM-12NC 9290 011 234"));

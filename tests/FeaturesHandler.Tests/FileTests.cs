@@ -454,7 +454,7 @@ namespace FeaturesHandler.Tests
             Assert.True(readMinDim.Run(0));
             Assert.True(readMinDim.FinishedUnsuccessful);
             Assert.Equal(((int)ExitCode.ReadMinDimLevelFailed37).ToString(), content.StepAndGuiMessage.Item2);
-            Assert.Equal(0, Comm.PendingJobs);
+            Assert.Equal(0, Comm.ProcessQueue());
         }
 
         #endregion

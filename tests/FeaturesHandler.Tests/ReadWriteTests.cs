@@ -70,7 +70,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(20, Model<AloMinViewModel>(content, FeatureSet.AloMin).AloMinValue.Value);
             MinDimLevel1To10VViewModel minDim = Model<MinDimLevel1To10VViewModel>(content, FeatureSet.MinDimLevelOneToTenVolt);
             Assert.Equal(15, minDim.LightLevel.Value);
-            Assert.True(minDim.EnabledDimToOff.Value);
+            Assert.Equal(true, minDim.Parameters[FeatureSet.MinDimLevelOneToTenVolt.EnabledDimToOff].ObjectValue);
         }
 
         [Fact]

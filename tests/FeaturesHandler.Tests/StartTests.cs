@@ -201,12 +201,11 @@ namespace FeaturesHandler.Tests
             List<ResultEventArgs> results = Collect(info.DataHandlerFacade);
 
             info.DataHandlerFacade.Read();
-            Comm.ProcessQueue();
+            Assert.Equal(0, Comm.ProcessQueue());
 
             ResultEventArgs result = Assert.Single(results);
             Assert.Equal(Success.CommunicationError, result.Success);
             Assert.Equal(FeatureSet.Aoc.FeatureId, result.FeatureName);
-            Assert.Equal(0, Comm.PendingJobs);
         }
 
         [Fact]

@@ -101,12 +101,6 @@ namespace CommLayer
         /// <summary>Raised after a script's write was stored in its bank; a stand-in device acts on it here.</summary>
         public event EventHandler<MemoryWrittenEventArgs> MemoryWritten;
 
-        /// <summary>Number of queued jobs not yet run.</summary>
-        public int PendingJobs
-        {
-            get { lock (_jobs) return _jobs.Count; }
-        }
-
         public void QueueJob(Action job)
         {
             lock (_jobs) _jobs.Enqueue(job);

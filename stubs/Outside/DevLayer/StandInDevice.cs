@@ -48,13 +48,6 @@ namespace DevLayer
         /// <summary>How often LoadDeviceValues was called.</summary>
         public int LoadDeviceValuesCount { get; private set; }
 
-        /// <summary>Sets the script id of a feature (and extension).</summary>
-        public StandInDevice WithScriptId(string featureId, string scriptId, int? featureIdExtension = null)
-        {
-            ScriptIds[(featureId, featureIdExtension)] = scriptId;
-            return this;
-        }
-
         public bool HasFeature(string featureId, int? featureIdExtension = null)
         {
             return Features.Any(f => f.FeatureId == featureId && (featureIdExtension == null || f.FeatureIdExtension == featureIdExtension));

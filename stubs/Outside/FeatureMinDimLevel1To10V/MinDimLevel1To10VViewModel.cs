@@ -17,8 +17,6 @@ namespace FeatureMinDimLevel1To10V
 
         public Parameter<int> LightLevel => (Parameter<int>)Parameters[FeatureSet.MinDimLevelOneToTenVolt.MinDimLevel];
 
-        public Parameter<bool> EnabledDimToOff => (Parameter<bool>)Parameters[FeatureSet.MinDimLevelOneToTenVolt.EnabledDimToOff];
-
         public override void InitializeParameterDictionary()
         {
             string level = FeatureSet.MinDimLevelOneToTenVolt.MinDimLevel;

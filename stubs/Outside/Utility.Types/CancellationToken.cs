@@ -19,10 +19,5 @@ namespace Utility.Types
                 ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        public void Cancel()
-        {
-            IsCancellationRequested = true;
-        }
     }
 }
