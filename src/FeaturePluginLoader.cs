@@ -21,8 +21,7 @@ internal static class FeaturePluginLoader
   private static readonly List<IFeaturePlugin> _availablePlugins = new List<IFeaturePlugin>();
 
   /// <summary>
-  /// Runs once on first use of the class; loading every plugin happens here, so a failure while
-  /// loading surfaces as a type initialization error.
+  /// Runs once on first use of the class; loading every plugin happens here.
   /// </summary>
   static FeaturePluginLoader()
   {
@@ -64,7 +63,15 @@ internal static class FeaturePluginLoader
         // The check is on the full path, so any file whose path contains this name is skipped.
         if (plugin.Contains("FeatureGenerics.dll")) continue;
         
-        List<IFeaturePlugin> featurePlugins = LoadPlugin(plugin);
+        List<IFeaturePlugin> featurePlugins;
+        // A file that is no assembly, or whose types need a missing dependency, is skipped, so the
+        // other plugins still load.
+        try { featurePlugins = LoadPlugin(plugin); }
+        catch (Exception ex)
+        {
+          Trace.WriteLine(string.Format("Could not load plugin file {0}. Message={1}", plugin, ex.Message));
+          continue;
+        }
         // Null entries are dropped so that FindPlugin can dereference each plugin without a check.
         if (featurePlugins.Any())
           Plugins.AddRange(featurePlugins.Where(x => x != null));
@@ -96,7 +103,7 @@ internal static class FeaturePluginLoader
     foreach (Type type in types)
     {
       // The try covers each type separately, so one plugin whose constructor throws does not stop
-      // the rest of the assembly; the GetTypes call above is outside it.
+      // the rest of the assembly; a failing GetTypes above skips the file in Init.
       try
       {
         // Check if type is not interface and not abstract and public and has IFeaturePlugin

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CommLayer;
 using DatabaseHandler;
 using DevLayer;
@@ -68,6 +69,28 @@ namespace FeaturesHandler.Tests
 
             Assert.Equal(new[] { FeatureSet.OccupancyDaylight.FeatureId, FeatureSet.Aoc.FeatureId }, infos.Select(i => i.Feature.FeatureId));
             Assert.IsType<AocViewModel>(infos[1].ViewModel);
+        }
+
+        [Fact]
+        public void PluginLoader_AFileInThePluginsFolderThatIsNoAssembly_LeavesTheOtherPluginsLoaded()
+        {
+            string broken = Path.Combine(Path.GetDirectoryName(typeof(FeaturePluginLoader).Assembly.Location), "plugins", "FeatureBroken.dll");
+            var loaded = FeaturePluginLoader.Plugins.ToList();
+            File.WriteAllText(broken, "no assembly");
+            try
+            {
+                FeaturePluginLoader.Plugins.Clear();
+                // The loading the static constructor does on first use, run again with the file in place.
+                typeof(FeaturePluginLoader).GetMethod("Init", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+                Assert.NotNull(FeaturePluginLoader.FindPlugin(FeatureSet.Aoc.FeatureId));
+            }
+            finally
+            {
+                File.Delete(broken);
+                FeaturePluginLoader.Plugins.Clear();
+                FeaturePluginLoader.Plugins.AddRange(loaded);
+            }
         }
 
         [Fact]
