@@ -206,6 +206,7 @@ class EnergyMeterFeature : EnergyMeterDataHandlerBase
 
       ulong result = (ulong)data.Rows[0][FeatureSet.EnergyMeter.ActualPowerConsumption];
       TempModelData.ActualPowerConsumption.Value = result;
+      TempModelData.ResetEnabled.Value = false;
     }
 
     private void HandleUnitOfEnergyConsumed(string featureName, DataTable data)
