@@ -457,6 +457,22 @@ namespace FeaturesHandler.Tests
             Assert.Equal(0, Comm.ProcessQueue());
         }
 
+        [Fact]
+        public void An_unanswered_1_10V_read_ends_unsuccessfully_once()
+        {
+            Comm.MissingNodes.Add(38);
+            var content = new ReadContent { ReadDevice = TestDevice.Create(38, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt) };
+            var readMinDim = new ReadMinDimLevel1To10VActivity(content, false) { FeatureFactory = new FactoryBehindLicence() };
+
+            readMinDim.Run(0);
+            Comm.ProcessQueue();
+
+            // The failed read replaces the view model too; only ActionDone's result ends the read.
+            Assert.True(readMinDim.FinishedUnsuccessful);
+            Assert.Equal(1, readMinDim.FinishCount);
+            Assert.Equal(((int)ExitCode.ReadMinDimLevelFailed37).ToString(), content.StepAndGuiMessage.Item2);
+        }
+
         #endregion
 
         #region migration (job 14)

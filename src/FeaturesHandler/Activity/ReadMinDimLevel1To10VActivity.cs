@@ -68,8 +68,8 @@ namespace FeaturesHandler.Activity
                 _masterFeatureHandler = new MasterFeatureHandlerBase();
 
                 _viewModel = (MinDimLevel1To10VViewModel)_minDimLevel1To10VFeatureInfo.ViewModel;
-                // The read result arrives through the view model being replaced, not through
-                // ActionDone; the success path finishes here.
+                // The read level arrives through the view model being replaced, which a failed read
+                // raises too; ActionDone, raised after it, decides the outcome.
                 _viewModel.ViewModelReplaced += OnViewModelReplaced;
 
                 _masterFeatureHandler.AddFeatureInfo(_minDimLevel1To10VFeatureInfo);
@@ -103,8 +103,7 @@ namespace FeaturesHandler.Activity
 
         private void OnViewModelReplaced(object sender, EventArgs e)
         {
-            // Unsubscribe first so a later replacement cannot store the level or signal done a
-            // second time.
+            // Unsubscribe first so a later replacement cannot store the level a second time.
             _viewModel.ViewModelReplaced -= OnViewModelReplaced;
 
             // Assumes LightLevel has a value once the view model is replaced; an empty value
@@ -113,7 +112,6 @@ namespace FeaturesHandler.Activity
             _activityContent.SetCurrentStep(
                 Enum.GetName(typeof(ReadMinDimLevel1To10VActivityStep),
                     ReadMinDimLevel1To10VActivityStep.VerifyMinDimLevel1To10VReadSuccess));
-            InvokeDone(new SuccessPurpose());
         }
         
         private void OnReadError(object sender, ResultEventArgs e)
@@ -133,8 +131,7 @@ namespace FeaturesHandler.Activity
 
             _masterFeatureHandler.RemoveDataHandlerFacadeEvents(_minDimLevel1To10VFeatureInfo, null, OnReadError);
 
-            // With an empty result list nothing happens here; success is left to
-            // OnViewModelReplaced.
+            // With an empty result list nothing happens here.
             if (e.ResultEventArgs.Any())
             {
                 // Only the first result is checked, since just one feature info was handed to the
@@ -142,7 +139,7 @@ namespace FeaturesHandler.Activity
                 switch (e.ResultEventArgs.First().Success)
                 {
                     case Success.SUCCESSFUL:
-                        //Continue
+                        InvokeDone(new SuccessPurpose());
                         break;
                     // Any outcome other than Success ends the activity with exit code 37.
                     default:
