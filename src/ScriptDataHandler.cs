@@ -140,7 +140,7 @@ internal class ScriptDataHandler : IScriptDataHandler
     /// Can we reset this feature (according to privileges)?
     /// </summary>
     /// <returns>true if we can, otherwise false</returns>
-    public bool CanReset() { return CanWrite() ? _isResettable : false; }
+    public bool CanReset() { return _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE) && _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE_GROUP) ? _isResettable : false; }
 
     /// <summary>
     /// Indicate if one has the privileges to save a feature
@@ -267,8 +267,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         ClearFeaturesPending();
         if (Script == null) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText19); return; }
 
-        // Reset needs both write privileges, while CanReset accepts either one plus the resettable
-        // flag.
+        // Reset needs both write privileges, as CanReset does.
         if (_privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE) && _privileges.IsOperationAllowedOnFeature(_privilegesFeature, FeatureOperation.WRITE_GROUP))
         {
             try { _dataHandler.ResetConfiguration(); }
