@@ -225,7 +225,7 @@ namespace FeaturesHandler.Activity
             }
 
             var messageList = new List<string>();
-            var featureCount = new Dictionary<string, int>();
+            var featureCount = new Dictionary<(IDevice, string), int>();
 
             /*
              * Set data on the features with data
@@ -246,23 +246,20 @@ namespace FeaturesHandler.Activity
                     if (tmpFeat1 == null)
                     {
                         // A file feature that has no direct match may be covered by a master view
-                        // model that groups several sub-features. The hit is counted per master
-                        // feature id, so validation can wait until all of its sub-features have
-                        // received data.
+                        // model that groups several sub-features. The hit is counted per device and
+                        // master feature id, so validation can wait until all of its sub-features
+                        // have received data on that device.
                         tmpFeat1 = FindCachedFeatureInfo(fh.Value, fd);
 
                         if (tmpFeat1 != null)
                         {
-                            // The count is keyed by feature id only and is shared across devices.
-                            // With two devices and a master of two sub-features, the count reaches
-                            // 2 once one sub-feature has been found on each device.
-                            if (featureCount.ContainsKey(tmpFeat1.Feature.FeatureId))
+                            if (featureCount.ContainsKey((fh.Key, tmpFeat1.Feature.FeatureId)))
                             {
-                                featureCount[tmpFeat1.Feature.FeatureId] += 1;
+                                featureCount[(fh.Key, tmpFeat1.Feature.FeatureId)] += 1;
                             }
                             else
                             {
-                                featureCount.Add(tmpFeat1.Feature.FeatureId, 1);
+                                featureCount.Add((fh.Key, tmpFeat1.Feature.FeatureId), 1);
                             }
                         }
                     }
@@ -302,11 +299,11 @@ namespace FeaturesHandler.Activity
                         return;
                     }
 
-                    // A master feature is validated only once its hit count equals its number of
-                    // sub view models. For example, with three sub view models it is validated on
-                    // the third hit, not on the first two.
-                    if (featureCount.ContainsKey(tmpFeat1.Feature.FeatureId) &&
-                        featureCount[tmpFeat1.Feature.FeatureId] ==
+                    // A master feature is validated only once its hit count on this device equals its
+                    // number of sub view models. For example, with three sub view models it is
+                    // validated on the third hit, not on the first two.
+                    if (featureCount.ContainsKey((fh.Key, tmpFeat1.Feature.FeatureId)) &&
+                        featureCount[(fh.Key, tmpFeat1.Feature.FeatureId)] ==
                         ((MasterViewModel)tmpFeat1.ViewModel).ViewModels.Count)
                     {
                         tmpFeat1.ViewModel.Validate();
