@@ -1356,7 +1356,7 @@ namespace FeaturesHandler
             // initialized with null properties.
             if (device != null)
             {
-                var localDeviceVersion = device.Features.Find(x => x.FeatureId == FeatureSet.TouchAndDim.FeatureId).FeatureVersion;
+                var localDeviceVersion = device.Features.Find(x => x.FeatureId == FeatureSet.TouchAndDim.FeatureId)?.FeatureVersion ?? 0;
                 if (featureVersion > localDeviceVersion)
                 {
                     return new ViewableConfigConverterResult(FeatureSet.TouchAndDim.FeatureId, false, WarningsLanguage.FeatureVersionNotSupported);

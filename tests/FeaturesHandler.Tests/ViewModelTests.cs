@@ -123,6 +123,8 @@ namespace FeaturesHandler.Tests
             Assert.False(tooNew.Succeeded);
             Assert.Equal(WarningsLanguage.FeatureVersionNotSupported, tooNew.ErrorMessage);
             Assert.Empty(tooNew.FeatureViewModels);
+            // A device without touch and dim supports no version of it.
+            Assert.Equal(WarningsLanguage.FeatureVersionNotSupported, ViewableConfigConverter.GetTouchAndDimViewModel(Device(), null, null, null, null).ErrorMessage);
         }
 
         [Fact]
