@@ -20,13 +20,11 @@ namespace FeaturesHandler.ViewModel
 
         public override void Copy(FeatureViewModel model)
         {
-            // Unsubscribe first so each parameter assignment in base.Copy does not fire handlers.
+            // Unsubscribe first so each parameter assignment in base.Copy does not fire handlers;
+            // base.Copy raises the one notification after the whole copy.
             UnsubscribeEvents();
             base.Copy(model);
             SubscribeEvents();
-            // One notification after the whole copy replaces the per-parameter ones suppressed
-            // above.
-            InvokeViewModelChanged(false);
         }
 
         #endregion
