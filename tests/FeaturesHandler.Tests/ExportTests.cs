@@ -123,6 +123,27 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
+        public void ASecondDiagnosticsExportLeavesTheSavedDevicesAsTheyAre()
+        {
+            var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));
+            foreach (int address in new[] { 6728, 6729 }) handler.AddDevice(Device(address));
+            // The earlier run saved the first device.
+            IExportDevice saved = _viewModel.Devices.First();
+            saved.ExportState = ExportProcessState.Saved;
+            var data = new List<SerializedFeatureItemData>();
+            saved.ExportData = data;
+            var labels = new List<string>();
+
+            ExportToTheEnd(handler, labels.Add);
+
+            Assert.Single(labels);
+            Assert.Equal(ExportProcessState.Saved, saved.ExportState);
+            Assert.Same(data, saved.ExportData);
+            Assert.Equal(ExportProcessState.Failed, _viewModel.Devices.Last().ExportState);
+            Assert.Equal(1, _finished);
+        }
+
+        [Fact]
         public void CancelEndsTheExportAndStopsTheRemainingDevices()
         {
             var handler = new ExportDiagnosticsHandler(_viewModel, Comm, default(ApplicationProfile));

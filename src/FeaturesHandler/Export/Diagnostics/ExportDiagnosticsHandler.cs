@@ -161,7 +161,8 @@ namespace FeaturesHandler.Export.Diagnostics
             IsExporting = true;
             var filteredList =
                 _viewModel.Devices.Where(x => x.Selected).ToList();
-            ReportProgress(filteredList, ExportProcessState.Queued);
+            // Saved devices keep their state, so a run again skips them.
+            ReportProgress(filteredList.Where(x => x.ExportState != ExportProcessState.Saved), ExportProcessState.Queued);
             // Nothing is queued when every selected device is already Saved, or when cancellation
             // was requested before starting; the export then ends at once.
             if (!filteredList.Any(x => x.ExportState != ExportProcessState.Saved) ||
