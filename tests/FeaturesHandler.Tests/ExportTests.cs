@@ -50,7 +50,9 @@ namespace FeaturesHandler.Tests
         private class ExportViewModel : IExportViewModel
         {
             private readonly List<IExportDevice> _devices = new List<IExportDevice>();
-            public IEnumerable<IExportDevice> Devices => _devices;
+            /// <summary>What the host does while the selection is read (it may cancel then).</summary>
+            public Action Reading;
+            public IEnumerable<IExportDevice> Devices { get { Reading?.Invoke(); return _devices; } }
             public void AddSelectedDevice(IExportDevice device) => _devices.Add(device);
             public void ClearSelectedDevices() => _devices.Clear();
         }
@@ -89,16 +91,36 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void FeatureExportThroughTheLicenceEndsWithTheDeviceStateAndOneActionFinished()
+        public void FeatureExportThroughTheLicenceGoesThroughEachDeviceAndEndsWithOneActionFinished()
         {
-            StandInDevice device = Device(6721, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null));
             var handler = new ExportFeatureHandler(_viewModel, default(ApplicationProfile), null);
-            handler.AddDevice(device);
+            foreach (int address in new[] { 6721, 6731 }) handler.AddDevice(Device(address, new FeatureSettings(FeatureSet.LineSwitch.FeatureId, 1, null)));
+            var labels = new List<string>();
 
-            ExportToTheEnd(handler);
+            ExportToTheEnd(handler, labels.Add);
 
-            // The licence shows no feature, so the device has nothing it may read.
-            Assert.Equal(ExportProcessState.NotRelevant, _viewModel.Devices.Single().ExportState);
+            // The licence shows no feature, so each device has nothing it may read and none fails.
+            Assert.Equal(2, labels.Count);
+            Assert.All(_viewModel.Devices, d => Assert.Equal(ExportProcessState.Successful, d.ExportState));
+            Assert.Equal(1, _finished);
+            Assert.False(handler.IsExporting);
+        }
+
+        [Fact]
+        public void ACancelBeforeTheFirstDeviceIsStartedEndsTheFeatureExportOnce()
+        {
+            var handler = new ExportFeatureHandler(_viewModel, default(ApplicationProfile), null);
+            handler.AddDevice(Device(6732));
+            var token = new CancellationToken();
+            var labels = new List<string>();
+            Exception thrown = null;
+            // The host cancels while the export thread reads the selection.
+            _viewModel.Reading = () => { try { token.IsCancellationRequested = true; } catch (Exception e) { thrown = e; } };
+
+            ExportToTheEnd(handler, labels.Add, token);
+
+            Assert.Null(thrown);
+            Assert.Empty(labels);
             Assert.Equal(1, _finished);
             Assert.False(handler.IsExporting);
         }

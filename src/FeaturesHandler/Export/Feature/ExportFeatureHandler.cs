@@ -99,8 +99,9 @@ namespace FeaturesHandler.Export.Feature
         private void Cancel(object sender, EventArgs e)
         {
             // ValueChanged can fire without the token being set, so this handler acts only once
-            // cancellation is really requested.
-            if (this._cancellationToken.IsCancellationRequested)
+            // cancellation is really requested, and only once a device has been started: before
+            // that, ReadFromCloud ends the export itself.
+            if (this._cancellationToken.IsCancellationRequested && this._deviceUnderProcess != null)
             {
                 // The device is unhooked first, so that an initialisation finishing late does not
                 // start reading features after the cancel.
@@ -152,25 +153,26 @@ namespace FeaturesHandler.Export.Feature
             // not carry into this one.
             Export(selectedDevices, ExportProcessState.Idle);
 
-            if (selectedDevices.Any(x => x.ExportState != ExportProcessState.Successful))
+            // A cancel requested before the first device is started ends the export here.
+            if (selectedDevices.Any(x => x.ExportState != ExportProcessState.Successful) &&
+                (this._cancellationToken == null || !this._cancellationToken.IsCancellationRequested))
             {
                 // Devices already marked Successful are skipped. On a new run the Idle reset above
                 // means every selected device is processed again.
                 _devicesToProcess = selectedDevices.Where(x => x.ExportState != ExportProcessState.Successful).ToList();
 
-                // Each device in the list is handled one after another. The next one starts only
-                // when HandleResult removes the finished device, so this call returns before the
-                // export has ended.
-                this.ExportDeviceAndFeatureData();
-
-                // This runs as soon as the first device has been started, not after the export has
-                // ended. It resets every device still in the list to NotRelevant and clears
-                // DeviceFailed.
+                // Every device in the list is reset to NotRelevant and DeviceFailed is cleared
+                // before the first one is started, so no result of the export is overwritten.
                 foreach (IExportDevice device in this._devicesToProcess)
                 {
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotRelevant;
                 }
+
+                // Each device in the list is handled one after another. The next one starts only
+                // when HandleResult removes the finished device, so this call returns before the
+                // export has ended.
+                this.ExportDeviceAndFeatureData();
             }
             else
             {
@@ -247,8 +249,8 @@ namespace FeaturesHandler.Export.Feature
                 }
             }
 
-            // If the device has no readable features, the export ends here. The device is not
-            // marked Successful and any other devices in the list are not processed.
+            // If the device has no readable features, it is done at once and the export goes on
+            // with the next device.
             LinkedListNode<IMasterFeatureHandler> node = this._featuresToRead.First;
 
             if (node != null)
@@ -257,8 +259,7 @@ namespace FeaturesHandler.Export.Feature
             }
             else
             {
-                this.IsExporting = false;
-                OnActionFinished();
+                this.HandleResult();
             }
         }
 
@@ -281,8 +282,9 @@ namespace FeaturesHandler.Export.Feature
         private void HandleResult()
         {
             // This is the next handler in the chain, not one that has been removed. When it is
-            // null, the current device is finished.
-            LinkedListNode<IMasterFeatureHandler> removedItem = this._currentFeatureHandler.Next;
+            // null, the current device is finished; so it is for a device with no readable features,
+            // whose list was just cleared (no current handler, or one of the cleared list).
+            LinkedListNode<IMasterFeatureHandler> removedItem = this._currentFeatureHandler?.Next;
 
             if (removedItem != null)
             {
