@@ -458,19 +458,24 @@ namespace FeaturesHandler.Tests
         }
 
         [Fact]
-        public void An_unanswered_1_10V_read_ends_unsuccessfully_once()
+        public void An_unanswered_AOC_or_1_10V_read_ends_unsuccessfully_once()
         {
             Comm.MissingNodes.Add(38);
             var content = new ReadContent { ReadDevice = TestDevice.Create(38, FeatureSet.Aoc, FeatureSet.MinDimLevelOneToTenVolt) };
+            var readAoc = new ReadAocValueActivity(content, false) { FeatureFactory = new FactoryBehindLicence() };
             var readMinDim = new ReadMinDimLevel1To10VActivity(content, false) { FeatureFactory = new FactoryBehindLicence() };
 
-            readMinDim.Run(0);
-            Comm.ProcessQueue();
+            foreach (var (activity, exitCode) in new (ActivitiesInterface.Activity, int)[]
+                { (readAoc, (int)ExitCode.FeaturesHandler_Activity_ReadAocValueActivity_HandleReadDataResult_Read_aoc), (readMinDim, (int)ExitCode.ReadMinDimLevelFailed37) })
+            {
+                activity.Run(0);
+                Comm.ProcessQueue();
 
-            // The failed read replaces the view model too; only ActionDone's result ends the read.
-            Assert.True(readMinDim.FinishedUnsuccessful);
-            Assert.Equal(1, readMinDim.FinishCount);
-            Assert.Equal(((int)ExitCode.ReadMinDimLevelFailed37).ToString(), content.StepAndGuiMessage.Item2);
+                // The failed read replaces the view model too; only ActionDone's result ends the read.
+                Assert.True(activity.FinishedUnsuccessful);
+                Assert.Equal(1, activity.FinishCount);
+                Assert.Equal(exitCode.ToString(), content.StepAndGuiMessage.Item2);
+            }
         }
 
         #endregion

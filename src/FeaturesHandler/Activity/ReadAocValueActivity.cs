@@ -96,8 +96,8 @@ namespace FeaturesHandler.Activity
                 _activityContent.FeaturesHandlerInitializers.InitViewModelsAndDataHandlers(_activityContent.ReadDevice,
                     new List<IFeatureInfo> { _aocFeatureInfo });
                 // Subscribing before HandleFeatureInfos starts the read ensures a replacement
-                // raised during the read is not missed; success is reported only from
-                // ViewModelReplaced.
+                // raised during the read is not missed; a failed read replaces the view model too,
+                // so success is reported only from HandleReadDataResultAocValue.
                 _viewModel.ViewModelReplaced += ViewModelReplaced;
                 _masterFeatureHandler.ActionDone += HandleReadDataResultAocValue;
                 _masterFeatureHandler.AddFeatureInfo(_aocFeatureInfo);
@@ -110,7 +110,7 @@ namespace FeaturesHandler.Activity
         }
 
         /// <summary>
-        /// Unsubscribes first so a later replacement cannot complete the activity a second time.
+        /// Unsubscribes first so a later replacement cannot store the value a second time.
         /// AocValue.Value is read from the replacement-raising view model.
         /// </summary>
         private void ViewModelReplaced(object sender, EventArgs e)
@@ -119,7 +119,6 @@ namespace FeaturesHandler.Activity
             _activityContent.ReadAocValue = _viewModel.AocValue.Value;
             _activityContent.SetCurrentStep(Enum.GetName(typeof(ReadAocValueActivityStep),
                 ReadAocValueActivityStep.ReadAocValueFromViewModel));
-            InvokeDone(new SuccessPurpose());
         }
 
         private void DataHandlerFacadeInit_OnFeatureResultAvailable(object sender, ResultEventArgs e)
@@ -132,8 +131,7 @@ namespace FeaturesHandler.Activity
 
         /// <summary>
         /// Both handlers are detached so a later read on the same master handler cannot reach this
-        /// activity. Only the first result is checked; when the list is empty or the read
-        /// succeeded, nothing is done here and completion is left to ViewModelReplaced.
+        /// activity. Only the first result is checked; when the list is empty nothing is done here.
         /// </summary>
         private void HandleReadDataResultAocValue(object sender, MasterFeatureHandlerResultEventArgs e)
         {
@@ -145,6 +143,10 @@ namespace FeaturesHandler.Activity
                 {
                     _activityContent.StepAndGuiMessage = new Tuple<string, string>(Enum.GetName(typeof(ReadAocValueActivityStep), ReadAocValueActivityStep.HandleReadFailure), ((int)ExitCode.FeaturesHandler_Activity_ReadAocValueActivity_HandleReadDataResult_Read_aoc).ToString());
                     FinishAsUnsuccessful();
+                }
+                else
+                {
+                    InvokeDone(new SuccessPurpose());
                 }
             }
         }
