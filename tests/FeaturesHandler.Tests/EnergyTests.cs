@@ -15,7 +15,7 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Job 23: the energy meter of the selected device through TabbedFeatureFactory, and behind the
+    /// The energy meter of the selected device through TabbedFeatureFactory, and behind the
     /// licence through the same join with the test's own privileges. The device stand-in holds the
     /// meter in bank 0xC803 and answers the reset command (bank 0xC802, command 0x04) by zeroing
     /// the resettable counter (0x0A..0x0F).

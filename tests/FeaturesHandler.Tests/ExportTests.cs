@@ -23,7 +23,7 @@ using CancellationToken = Utility.Types.CancellationToken;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Jobs 21 and 22: the export of feature settings and of diagnostics. Through the real licence
+    /// The export of feature settings and of diagnostics. Through the real licence
     /// both handlers run from Export; behind it the test builds the handlers with its own privileges
     /// the way the export handlers join them and lets the export handler read them.
     /// </summary>

@@ -18,7 +18,7 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Factory link (job 26) and the luminaire name it reads and writes (job 25): the default
+    /// Factory link and the luminaire name it reads and writes: the default
     /// feature of the factory, initialised as the host does it (FeaturesHandlerInitializers, which
     /// synchronises it with the cloud stand-in when the device does not report the feature itself).
     /// </summary>
@@ -148,7 +148,7 @@ namespace FeaturesHandler.Tests
             Assert.True(model.IsValid);
         }
 
-        // Job 25: the luminaire name, through the factory link's facade.
+        // The luminaire name, through the factory link's facade.
 
         [Fact]
         public void LuminaireNameWrittenThroughTheFacadeLandsInItsFieldAndReadsBack()

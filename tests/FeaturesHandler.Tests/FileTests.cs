@@ -1,4 +1,4 @@
-// Part 4: feature files and project files (open, load, migrate and convert, save), the AOC and
+// Feature files and project files (open, load, migrate and convert, save), the AOC and
 // 1-10 V values, and the coded-light calibration file. Every file is written by the tests into a
 // temporary folder.
 using System;
@@ -33,7 +33,7 @@ namespace FeaturesHandler.Tests
         private const ushort AocBank = 0xC920;
         private const ushort MinDimBank = 0xC913;
         private static CommunicationManager Comm => CommunicationManager.Instance;
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "p4-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "files-" + Guid.NewGuid().ToString("N"));
 
         public FileTests()
         {
@@ -152,7 +152,7 @@ namespace FeaturesHandler.Tests
 
         #endregion
 
-        #region open, save, load (jobs 12, 13, 15)
+        #region open, save, load
 
         [Fact]
         public void OpenFileActivity_gives_the_features_of_the_file()
@@ -249,7 +249,7 @@ namespace FeaturesHandler.Tests
 
         #endregion
 
-        #region coded light (job 16)
+        #region coded light
 
         private static CodedLightData Calibration(int fileVersion)
         {
@@ -301,7 +301,7 @@ namespace FeaturesHandler.Tests
 
         #endregion
 
-        #region convert (job 14)
+        #region convert
 
         [Fact]
         public void ConvertFeatureDataActivity_reports_the_features_the_refusing_licence_left_out_after_migrating_MTP_by_the_read_device()
@@ -358,7 +358,7 @@ namespace FeaturesHandler.Tests
 
         #endregion
 
-        #region AOC and 1-10 V values (jobs 10, 11)
+        #region AOC and 1-10 V values
 
         [Fact]
         public void The_users_AOC_value_and_1_10V_level_land_in_their_view_models()
@@ -480,7 +480,7 @@ namespace FeaturesHandler.Tests
 
         #endregion
 
-        #region migration (job 14)
+        #region migration
 
         [Fact]
         public void An_old_feature_file_is_migrated_step_by_step_to_the_current_version()

@@ -23,7 +23,7 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Part 3: bulk read, write, verify, write flags, handlers to write and the master feature
+    /// Bulk read, write, verify, write flags, handlers to write and the master feature
     /// handlers, run through the activity engine on the communication stand-in. The feature infos
     /// are built behind the licence with the test's own privileges.
     /// </summary>

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace FeaturesHandler.Tests
 {
-    /// <summary>Part 2, the start: feature list (job 1), infos (job 2), one feature's read/write/verify (job 3), Coded Mains (job 20).</summary>
+    /// <summary>The start: feature list, infos, one feature's read/write/verify, Coded Mains.</summary>
     [Collection("CommunicationStandIn")]
     public class StartTests
     {
@@ -45,7 +45,7 @@ namespace FeaturesHandler.Tests
             return TestDevice.BuildInfos(device, privileges, FeatureSet.Aoc).Single();
         }
 
-        // Job 1
+        // The feature list
 
         [Fact]
         public void FeatureList_UnderTheRealLicence_IsEmpty()
@@ -96,7 +96,7 @@ namespace FeaturesHandler.Tests
         [Fact]
         public void FeatureTypes_ComeFromTheDatabase_AndAMissingDatabaseIsADatabaseException()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "p2-start-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string schema = Path.Combine(folder, "types.sql");
             File.WriteAllText(schema, string.Format(
@@ -122,7 +122,7 @@ namespace FeaturesHandler.Tests
             }
         }
 
-        // Job 2
+        // The infos
 
         [Fact]
         public void InitViewModelsAndDataHandlers_GivesEachInfoItsScriptAndNodes_AndSetsTheDevicesInterfaceFlags()
@@ -173,7 +173,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(second.Node, factoryLink.ScriptHandler.WriteNode);
         }
 
-        // Job 3
+        // One feature's read, write and verify
 
         [Fact]
         public void Facade_WritesReadsBackAndVerifiesOnTheCommunicationStandIn()
@@ -303,7 +303,7 @@ namespace FeaturesHandler.Tests
             Assert.Equal(900, model.AocValue.Value);
         }
 
-        // Job 20
+        // Coded Mains
 
         [Fact]
         public void CodedMains_IsRemovedFromTheInterfaces_UnderTheRealLicence()

@@ -9,7 +9,7 @@ using Xunit;
 namespace FeaturesHandler.Tests
 {
     /// <summary>
-    /// Traceability (job 24) on the communication stand-in. The
+    /// Traceability on the communication stand-in. The
     /// test's device acts on the session write as a device would: when a part's checksum lands in
     /// the control bank it checks it, and after part 2 it stores the session as the next log record.
     /// </summary>

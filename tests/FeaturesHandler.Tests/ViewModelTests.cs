@@ -35,7 +35,7 @@ using Xunit;
 
 namespace FeaturesHandler.Tests
 {
-    /// <summary>Part 5: configured view models from plain values, corrections, combined view models.</summary>
+    /// <summary>Configured view models from plain values, corrections, combined view models.</summary>
     [Collection("CommunicationStandIn")]
     public class ViewModelTests
     {

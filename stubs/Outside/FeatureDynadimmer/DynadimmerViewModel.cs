@@ -31,30 +31,30 @@ namespace FeatureDynadimmer
         {
             Parameters[nameof(TimeBased)] = new Parameter<bool>(nameof(TimeBased), nameof(TimeBased));
             Parameters[nameof(TimeBasedType)] = new Parameter<DynadimTimeBased>(nameof(TimeBasedType), nameof(TimeBasedType));
-            // (p5) What ViewableConfigConverter sets: the override switch, the midnight offset and the schedule.
+            // What ViewableConfigConverter sets: the override switch, the midnight offset and the schedule.
             Parameters[nameof(OverrideEnabled)] = new Parameter<bool>(nameof(OverrideEnabled), nameof(OverrideEnabled));
             Parameters[nameof(MidnightOffset)] = new Parameter<int>(nameof(MidnightOffset), nameof(MidnightOffset)) { Min = -720, Max = 720, Unit = "min" };
             Parameters[nameof(Schedule)] = new ContainerParameter<DynadimScene>(nameof(Schedule), nameof(Schedule));
         }
 
-        /// <summary>(p5) True when the override option is shown.</summary>
+        /// <summary>True when the override option is shown.</summary>
         public bool HasOverride { get; set; }
 
         public Parameter<bool> OverrideEnabled => (Parameter<bool>)Parameters[nameof(OverrideEnabled)];
 
-        /// <summary>(p5) Shift of the night's midpoint from midnight, in minutes.</summary>
+        /// <summary>Shift of the night's midpoint from midnight, in minutes.</summary>
         public Parameter<int> MidnightOffset => (Parameter<int>)Parameters[nameof(MidnightOffset)];
 
         public ContainerParameter<DynadimScene> Schedule => (ContainerParameter<DynadimScene>)Parameters[nameof(Schedule)];
 
-        /// <summary>(p5) The hour the night schedule starts (evening).</summary>
+        /// <summary>The hour the night schedule starts (evening).</summary>
         public int StartHour => 18;
 
-        /// <summary>(p5) The hour the night schedule ends, counted on from the evening's midnight (32 = 08:00 next day).</summary>
+        /// <summary>The hour the night schedule ends, counted on from the evening's midnight (32 = 08:00 next day).</summary>
         public int EndHour => 32;
     }
 
-    /// <summary>(p5) One Dynadimmer scene: from Time on the level is DimLevel (percent), reached in FadeTime.</summary>
+    /// <summary>One Dynadimmer scene: from Time on the level is DimLevel (percent), reached in FadeTime.</summary>
     public class DynadimScene : ContainerParameter<Parameter>
     {
         public DynadimScene()

@@ -23,11 +23,11 @@ namespace FeatureMinDimLevel1To10V
             string dimToOff = FeatureSet.MinDimLevelOneToTenVolt.EnabledDimToOff;
             Parameters[level] = new Parameter<int>(level, level) { Min = 0, Max = 100, Unit = "%" };
             Parameters[dimToOff] = new Parameter<bool>(dimToOff, dimToOff);
-            // (p5) The dimming curve, chosen by its key in AvailableCurves.
+            // The dimming curve, chosen by its key in AvailableCurves.
             Parameters["CurveSelection"] = new Parameter<int>("CurveSelection", "Curve") { Min = 0, Max = AvailableCurves.Count - 1 };
         }
 
-        /// <summary>(p5) The dimming curves offered: selection value -> display name.</summary>
+        /// <summary>The dimming curves offered: selection value -> display name.</summary>
         public Dictionary<int, string> AvailableCurves { get; } = new Dictionary<int, string> { { 0, "Linear" }, { 1, "Logarithmic" } };
 
         public Parameter<int> CurveSelection => (Parameter<int>)Parameters["CurveSelection"];
