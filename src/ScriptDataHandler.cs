@@ -213,8 +213,7 @@ internal class ScriptDataHandler : IScriptDataHandler
 
         // Reached only when neither read privilege is held.
         if (!success) { HLLDone(Success.NOT_SUCCESSFUL, "No privileges to read this feature."); return; }
-        List<string> pending = _dataHandler.FeaturesPending;
-        lock (pending)
+        lock (_dataHandler.FeaturesPending)
         {
             if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Read not finished yet!"); }
         }
@@ -247,12 +246,11 @@ internal class ScriptDataHandler : IScriptDataHandler
         {
             try { _dataHandler.WriteConfiguration(); success = true; }
             catch (InvalidCastException) { HLLDone(Success.NOT_SUCCESSFUL, DataHandlerStrings.ResourceText03); return; }
-            catch (ArgumentException) { HLLDone(Success.NOT_SUCCESSFUL, $"{String.Format(DataHandlerStrings.ResourceText06, FeatureLongName)}"); return; }
+            catch (ArgumentException) { HLLDone(Success.NOT_SUCCESSFUL, String.Format(DataHandlerStrings.ResourceText06, FeatureLongName)); return; }
         }
 
         if (!success) { HLLDone(Success.NOT_SUCCESSFUL, "No privileges to write this feature."); return; }
-        List<string> pending = _dataHandler.FeaturesPending;
-        lock (pending)
+        lock (_dataHandler.FeaturesPending)
         {
             if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Write not finished yet!"); }
         }
@@ -276,8 +274,7 @@ internal class ScriptDataHandler : IScriptDataHandler
         }
         else { HLLDone(Success.NOT_SUCCESSFUL, "No privileges to write this feature."); return; }
 
-        List<string> pending = _dataHandler.FeaturesPending;
-        lock (pending)
+        lock (_dataHandler.FeaturesPending)
         {
             if (!_dataHandler.FeaturesPending.Any()) { HLLDone(Success.IN_PROGRESS, "Reset not finished yet!"); }
         }

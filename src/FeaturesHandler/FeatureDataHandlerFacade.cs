@@ -440,7 +440,7 @@ namespace FeaturesHandler
             // the call cannot leave it null.
             var writeDoneHandler = WriteDone;
 
-            if (!(writeDoneHandler != null))
+            if (writeDoneHandler == null)
             {
                 return;
             }
@@ -452,7 +452,7 @@ namespace FeaturesHandler
         {
             var readDoneHandler = ReadDone;
 
-            if (!(readDoneHandler != null))
+            if (readDoneHandler == null)
             {
                 return;
             }
@@ -464,7 +464,7 @@ namespace FeaturesHandler
         {
             var verifyDoneHandler = VerifyDone;
 
-            if (!(verifyDoneHandler != null))
+            if (verifyDoneHandler == null)
             {
                 return;
             }
@@ -476,7 +476,7 @@ namespace FeaturesHandler
         {
             var highLevelLoggingHandler = HighLevelLogging;
 
-            if (!(highLevelLoggingHandler != null))
+            if (highLevelLoggingHandler == null)
             {
                 return;
             }

@@ -17,7 +17,7 @@ namespace FeaturesHandler.Activity
 
         public InitializeFeaturesToWriteActivity(IInitializeFeaturesToWriteActivityContent activityContent,
                                                  bool waitForUserInput)
-            : base((IActivityContent) activityContent, waitForUserInput)
+            : base(activityContent, waitForUserInput)
         {
             _activityContent = activityContent;
         }

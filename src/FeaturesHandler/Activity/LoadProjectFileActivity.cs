@@ -20,7 +20,7 @@ namespace FeaturesHandler.Activity
         readonly ILoadProjectFileActivityContent _activityContent;
 
         public LoadProjectFileActivity(ILoadProjectFileActivityContent activityContent, bool waitForUserInput)
-            : base((IActivityContent) activityContent, waitForUserInput)
+            : base(activityContent, waitForUserInput)
         {
             _activityContent = activityContent;
         }

@@ -53,8 +53,7 @@ namespace FeaturesHandler.Activity
 
         protected override void ResetActivity()
         {
-            var tempStep = (int)ReadFeatureDataActivityStep.ReadingFeatures;
-            _activityContent.SetCurrentStep(Enum.GetName(typeof(ReadFeatureDataActivityStep), tempStep));
+            _activityContent.SetCurrentStep(Enum.GetName(typeof(ReadFeatureDataActivityStep), ReadFeatureDataActivityStep.ReadingFeatures));
         }
 
         protected override void RunActivity()

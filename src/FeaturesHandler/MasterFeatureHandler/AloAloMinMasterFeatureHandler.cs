@@ -43,12 +43,12 @@ namespace FeaturesHandler.MasterFeatureHandler
 				// The extra path runs only when Alo is being handled, AloMin is not queued in this
 				// pass, and the device does have an AloMin feature. Otherwise Alo is written
 				// directly.
-				if (featureInfo.FeatureSettings.FeatureId != FeatureSet.Alo.FeatureId || !FeatureInfosToHandle.All((IFeatureInfo f) => f.FeatureSettings.FeatureId != FeatureSet.AloMin.FeatureId) || !FeatureInfos.Any((IFeatureInfo f) => f.FeatureSettings.FeatureId == FeatureSet.AloMin.FeatureId))
+				if (featureInfo.FeatureSettings.FeatureId != FeatureSet.Alo.FeatureId || !FeatureInfosToHandle.All(f => f.FeatureSettings.FeatureId != FeatureSet.AloMin.FeatureId) || !FeatureInfos.Any(f => f.FeatureSettings.FeatureId == FeatureSet.AloMin.FeatureId))
 				{
 					break;
 				}
 				_writeAloMinWithoutAlo = true;
-				_aloMinFeatureInfo = FeatureInfos.First((IFeatureInfo f) => f.FeatureSettings.FeatureId == FeatureSet.AloMin.FeatureId);
+				_aloMinFeatureInfo = FeatureInfos.First(f => f.FeatureSettings.FeatureId == FeatureSet.AloMin.FeatureId);
 				// The base handler is detached while AloMin is read, so this read does not advance
 				// the feature queue.
 				_aloMinFeatureInfo.DataHandlerFacade.ReadDone -= base.CommunicationDone;
@@ -74,7 +74,7 @@ namespace FeaturesHandler.MasterFeatureHandler
 		{
 			if (_writeAloMinWithoutAlo)
 			{
-				FeatureInfosToHandle.First((IFeatureInfo f) => f.FeatureSettings.FeatureId == FeatureSet.Alo.FeatureId).ViewModel.InvokeViewModelChanged(invokeAsync: true);
+				FeatureInfosToHandle.First(f => f.FeatureSettings.FeatureId == FeatureSet.Alo.FeatureId).ViewModel.InvokeViewModelChanged(invokeAsync: true);
 				InvokeActionDone();
 			}
 			else
