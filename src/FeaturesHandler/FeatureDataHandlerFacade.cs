@@ -240,11 +240,11 @@ namespace FeaturesHandler
 
             resultEventArgs.FeatureName = _featureId;
 
-            string templatePart0 = _state == HandlerState.ReadingBeforeVerifyAfterWriting
+            string messageTemplate = _state == HandlerState.ReadingBeforeVerifyAfterWriting
                                        ? DataHandlerStrings.ResourceText13
                                        : DataHandlerStrings.ResourceText11;
 
-            resultEventArgs.Message = string.Format(templatePart0, GetWrongFeaturesNameList());
+            resultEventArgs.Message = string.Format(messageTemplate, GetWrongFeaturesNameList());
             resultEventArgs.Success = Success.CommunicationError;
 
             // A failed read-back after a write is reported through WriteDone, so the caller of

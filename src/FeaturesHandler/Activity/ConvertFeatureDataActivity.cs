@@ -187,11 +187,11 @@ namespace FeaturesHandler.Activity
                 // Only the first device's handlers are checked. Every device is built from the
                 // same settings and the same read device, so the first one stands for all of them.
                 // If no physical devices were found, First() throws here.
-                var f = deviceFeatures.Values.First()
+                var selectedHardwareFeatures = deviceFeatures.Values.First()
                              .SelectMany(fi => fi.FeatureInfos)
                              .Where(fi => fi.Selected)
                              .Where(fi => fi.IsSoftwareOnlyFeature == false);
-                if (f.Any() == false)
+                if (selectedHardwareFeatures.Any() == false)
                 {
                     var messageToLog = LanguageResources.ResourceManager.GetString(
                         "FeaturesHandler_Activity_ConvertFeatureDataActivity_NoFeaturesPa_no_Please_close_this_GUI_and_launch",
@@ -392,9 +392,9 @@ namespace FeaturesHandler.Activity
         {
             // A direct match needs only the id and extension to agree. The version is not compared
             // here.
-            var writeDeviceFeatures = _activityContent.WriteDevice.Features.Any(f => f.FeatureId == featureFromFile.FeatureSettings.FeatureId &&
+            var hasSameFeature = _activityContent.WriteDevice.Features.Any(f => f.FeatureId == featureFromFile.FeatureSettings.FeatureId &&
                                                                                    f.FeatureIdExtension == featureFromFile.FeatureSettings.FeatureIdExtension);
-            if (writeDeviceFeatures)
+            if (hasSameFeature)
             {
                 return true;
             }

@@ -118,14 +118,14 @@ namespace FeaturesHandler.Activity
         /// </summary>
         private void SetupFeatureIfNeeded()
         {
-            var stringBuilder = new List<string>();
+            var featureEntries = new List<string>();
             foreach (var fi in _featuresToRead.SelectMany(f => f.FeatureInfos))
             {
-                stringBuilder.Add(string.Format("({0}, {1})", fi.FeatureSettings.FeatureId, fi.FeatureSettings.FeatureVersion));
+                featureEntries.Add(string.Format("({0}, {1})", fi.FeatureSettings.FeatureId, fi.FeatureSettings.FeatureVersion));
             }
 
             InvokeLoggableEvent(string.Format("'{0}' is starting a Bulk Read for the following Features: {1}", _activityContent.ReadDevice, string.Join(", ",
-                stringBuilder.ToArray())), LoggableEventArgs.Levels.Debug);
+                featureEntries.ToArray())), LoggableEventArgs.Levels.Debug);
 
             // Init viewmodels.
             _activityContent.FeaturesHandlerInitializers.InitViewModelsAndDataHandlers(_activityContent.ReadDevice, _featuresToRead.SelectMany(f => f.FeatureInfos.Where(fi => fi.IsWrittenToDevice == false)).ToList(), null);
@@ -178,7 +178,7 @@ namespace FeaturesHandler.Activity
             var featureHandlerNode = _featuresToRead.First;
             if (featureHandlerNode != null)
             {
-                FeatureReadTuning(featureHandlerNode);
+                StartFeatureRead(featureHandlerNode);
             }
             else
             {
@@ -189,7 +189,7 @@ namespace FeaturesHandler.Activity
         /// <summary>
         /// Start HandleFeatureInfos for a single IMasterFeatureHandler.
         /// </summary>
-        private void FeatureReadTuning(LinkedListNode<IMasterFeatureHandler> featureHandler)
+        private void StartFeatureRead(LinkedListNode<IMasterFeatureHandler> featureHandler)
         {
             _currentFeatureHandler = featureHandler;
             // The current node is stored before the call because the completion handler advances
@@ -207,7 +207,7 @@ namespace FeaturesHandler.Activity
             var node = _currentFeatureHandler.Next;
             if (node != null)
             {
-                FeatureReadTuning(node);
+                StartFeatureRead(node);
                 return;
             }
 

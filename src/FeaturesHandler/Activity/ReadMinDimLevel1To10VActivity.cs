@@ -62,8 +62,8 @@ namespace FeaturesHandler.Activity
             {
                 // Only the min dim level feature is kept below; the rest of the initialized list
                 // is discarded.
-                var _ippIndoorInfos = FeatureFactory.InitializeFeatures(_activityContent.ReadDevice.Features, _activityContent.ReadDevice).ToList();
-                _minDimLevel1To10VFeatureInfo = _ippIndoorInfos.Find(x => x.Feature.FeatureId == FeatureSet.MinDimLevelOneToTenVolt.FeatureId);
+                var featureInfos = FeatureFactory.InitializeFeatures(_activityContent.ReadDevice.Features, _activityContent.ReadDevice).ToList();
+                _minDimLevel1To10VFeatureInfo = featureInfos.Find(x => x.Feature.FeatureId == FeatureSet.MinDimLevelOneToTenVolt.FeatureId);
 
                 _masterFeatureHandler = new MasterFeatureHandlerBase();
 

@@ -58,10 +58,10 @@ namespace FeaturesHandler.Activity
                 }
                 else
                 {
-                    var resFirstMethod = _proxy.SetMemorybanksToWrite(_activityContent.WriteDevice.Node, featMembanksReadable, memoryBanksWritables);
+                    var result = _proxy.SetMemorybanksToWrite(_activityContent.WriteDevice.Node, featMembanksReadable, memoryBanksWritables);
 
-                    if (resFirstMethod != CommLayerInterface.Result.Success)
-                        SetStepToFinishAsUnsuccessful(resFirstMethod);
+                    if (result != CommLayerInterface.Result.Success)
+                        SetStepToFinishAsUnsuccessful(result);
                     else
                         InvokeDone(new SuccessPurpose());
                 }

@@ -230,7 +230,7 @@ namespace FeaturesHandler.Activity
             if (networkInfo.Any())
             {
                 HashSet<NetworkAddress> networkAddresses = FetchNetworkTargetDevices();
-                string verifyInfo = "Verifying " + networkInfo + " on " + GetFeatureDeviceNetworkAddress(featureHandler.Value) + ", " + string.Format("device {0} of {1}", IdentifyMaseterProductNameCountToVerifyAgainst(featureHandler.Value, networkAddresses), networkAddresses.Count);
+                string verifyInfo = "Verifying " + networkInfo + " on " + GetFeatureDeviceNetworkAddress(featureHandler.Value) + ", " + string.Format("device {0} of {1}", IdentifyDevicePositionToVerifyAgainst(featureHandler.Value, networkAddresses), networkAddresses.Count);
                 InvokeLoggableEvent(verifyInfo, LoggableEventArgs.Levels.Debug);
 
                 foreach (IFeatureInfo info in featureHandler.Value.FeatureInfos)
@@ -306,7 +306,7 @@ namespace FeaturesHandler.Activity
         /// <param name="featureHandler" >Handler that holds the feature to verify. </param>
         /// <param name="networkDevices">A list of all the devices in the network</param>
         /// <returns>The position of the device in the network devices.</returns>
-        private int IdentifyMaseterProductNameCountToVerifyAgainst(IMasterFeatureHandler featureHandler, HashSet<NetworkAddress> networkDevices)
+        private int IdentifyDevicePositionToVerifyAgainst(IMasterFeatureHandler featureHandler, HashSet<NetworkAddress> networkDevices)
         {
             //if featurehandler has fttosdh one of our special features
             if (featureHandler.FeatureInfos.First().Feature.FeatureId == FeatureSet.FttOsdh.FeatureId)

@@ -66,7 +66,7 @@ namespace FeaturesHandler.Activity
             var deviceFeatures = _activityContent.DeviceFeatures.First();
             // At least one feature must be known to the read device or be software-only; otherwise
             // there is nothing to write.
-            if (!deviceFeatures.Value.SelectMany(df => df.FeatureInfos).Any(AnyFeatures))
+            if (!deviceFeatures.Value.SelectMany(df => df.FeatureInfos).Any(IsFeatureAvailable))
             {
                 _activityContent.LastExitCode = ExitCode.NoFeatureIsSelected;
                 InvokeLoggableEvent(Languages.Resources.ComponentStrings.CmnActivityFinishedUnsuccessful,
@@ -234,10 +234,10 @@ namespace FeaturesHandler.Activity
         /// <summary>
         /// Counts a feature as writable when the read device has it or when it is software-only.
         /// </summary>
-        private bool AnyFeatures(IFeatureInfo x)
+        private bool IsFeatureAvailable(IFeatureInfo featureInfo)
         {
-            return _activityContent.ReadDevice.HasFeature(x.FeatureSettings.FeatureId, x.FeatureSettings.FeatureIdExtension)
-                   || x.IsSoftwareOnlyFeature;
+            return _activityContent.ReadDevice.HasFeature(featureInfo.FeatureSettings.FeatureId, featureInfo.FeatureSettings.FeatureIdExtension)
+                   || featureInfo.IsSoftwareOnlyFeature;
         }
 
     }

@@ -52,7 +52,7 @@ namespace FeaturesHandler.MasterFeatureHandler
 				// The base handler is detached while AloMin is read, so this read does not advance
 				// the feature queue.
 				_aloMinFeatureInfo.DataHandlerFacade.ReadDone -= base.CommunicationDone;
-				_aloMinFeatureInfo.DataHandlerFacade.ReadDone += _aloMinAloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
+				_aloMinFeatureInfo.DataHandlerFacade.ReadDone += _aloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
 				_aloMinFeatureInfo.DataHandlerFacade.Read();
 				return;
 			case ReadWriteStatus.Read:
@@ -83,11 +83,11 @@ namespace FeaturesHandler.MasterFeatureHandler
 			}
 		}
 
-		private void _aloMinAloMinFeatureInfo_DataHandlerFacade_CommunicationDone(object sender, ResultEventArgs e)
+		private void _aloMinFeatureInfo_DataHandlerFacade_CommunicationDone(object sender, ResultEventArgs e)
 		{
 			// The base handler is attached again before anything else, so later AloMin reads reach
 			// the queue normally.
-			_aloMinFeatureInfo.DataHandlerFacade.ReadDone -= _aloMinAloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
+			_aloMinFeatureInfo.DataHandlerFacade.ReadDone -= _aloMinFeatureInfo_DataHandlerFacade_CommunicationDone;
 			_aloMinFeatureInfo.DataHandlerFacade.ReadDone += base.CommunicationDone;
 			if (e.Success != Success.SUCCESSFUL)
 			{

@@ -196,7 +196,7 @@ namespace FeaturesHandler.MasterFeatureHandler
 
         protected virtual IEnumerable<IFeatureInfo> GetFeatureInfosToHandle(bool ignoreWrittenFeatures = false, bool ignoreSoftwareOnlyFeatures = false)
         {
-            return FeatureInfos.Where(f => CorructedFeaturesFilter(ignoreWrittenFeatures, ignoreSoftwareOnlyFeatures, f));
+            return FeatureInfos.Where(f => PassesFeatureFilters(ignoreWrittenFeatures, ignoreSoftwareOnlyFeatures, f));
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace FeaturesHandler.MasterFeatureHandler
         /// <param name="ignoreSoftwareOnlyFeatures">If ignore software only features.</param>
         /// <param name="f">Feature info to be checked against filters.</param>
         /// <returns>The function gives a positive result when the feature info object does not raise any filter flags enabled and the feature is selected. Otherwise the result is a negative value.</returns>
-        private static bool CorructedFeaturesFilter(bool ignoreWrittenFeatures, bool ignoreSoftwareOnlyFeatures, IFeatureInfo f)
+        private static bool PassesFeatureFilters(bool ignoreWrittenFeatures, bool ignoreSoftwareOnlyFeatures, IFeatureInfo f)
         {
             // A feature is handled only when it is selected and passes both enabled filters.
             // Previously written features are skipped when ignoreWrittenFeatures is set, and
