@@ -240,11 +240,11 @@ namespace FeaturesHandler
 
             resultEventArgs.FeatureName = _featureId;
 
-            string templatePart0 = _state == HandlerState.ReadingBeforeVerifyAfterWriting
+            string messageTemplate = _state == HandlerState.ReadingBeforeVerifyAfterWriting
                                        ? DataHandlerStrings.ResourceText13
                                        : DataHandlerStrings.ResourceText11;
 
-            resultEventArgs.Message = string.Format(templatePart0, GetWrongFeaturesNameList());
+            resultEventArgs.Message = string.Format(messageTemplate, GetWrongFeaturesNameList());
             resultEventArgs.Success = Success.CommunicationError;
 
             // A failed read-back after a write is reported through WriteDone, so the caller of
@@ -440,7 +440,7 @@ namespace FeaturesHandler
             // the call cannot leave it null.
             var writeDoneHandler = WriteDone;
 
-            if (!(writeDoneHandler != null))
+            if (writeDoneHandler == null)
             {
                 return;
             }
@@ -452,7 +452,7 @@ namespace FeaturesHandler
         {
             var readDoneHandler = ReadDone;
 
-            if (!(readDoneHandler != null))
+            if (readDoneHandler == null)
             {
                 return;
             }
@@ -464,7 +464,7 @@ namespace FeaturesHandler
         {
             var verifyDoneHandler = VerifyDone;
 
-            if (!(verifyDoneHandler != null))
+            if (verifyDoneHandler == null)
             {
                 return;
             }
@@ -476,7 +476,7 @@ namespace FeaturesHandler
         {
             var highLevelLoggingHandler = HighLevelLogging;
 
-            if (!(highLevelLoggingHandler != null))
+            if (highLevelLoggingHandler == null)
             {
                 return;
             }
