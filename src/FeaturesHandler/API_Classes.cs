@@ -20,7 +20,7 @@ namespace FeaturesHandler
       FeatureGenerics.ViewModel.FeatureViewModel vm)
     {
       bool isAllValid = true;
-      var returnString = new System.Text.StringBuilder(); ;
+      var returnString = new System.Text.StringBuilder();
       // Parameters are only read after Validate has run, so each IsValid and StatusMessage
       // reflects the current values rather than the last validation.
       vm.Validate();

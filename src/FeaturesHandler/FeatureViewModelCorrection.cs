@@ -149,7 +149,7 @@ namespace FeaturesHandler
                 : viewModel.AvailableInterfaces.Parameters.FirstOrDefault(p => p.Name.Equals(Utility.FeatureSet.LineSwitch.FeatureId));
             if (lineSwitchInterface != null)
             {
-                viewModel.SetSelectedInterface(viewModel.AvailableInterfaces.Parameters.IndexOf(lineSwitchInterface), (List<string>)null);
+                viewModel.SetSelectedInterface(viewModel.AvailableInterfaces.Parameters.IndexOf(lineSwitchInterface), null);
             }
         }
 

@@ -13,8 +13,8 @@ namespace FeaturesHandler.FeatureFactories
       base.AddDeviceFeatures(featureListToBuild, deviceFeatures, privileges);
       List<IFeatures> featureSet = new List<IFeatures>()
       {
-        (IFeatures) Utility.FeatureSet.CodedLightInjector,
-        (IFeatures) Utility.FeatureSet.CodedLightPwm
+        Utility.FeatureSet.CodedLightInjector,
+        Utility.FeatureSet.CodedLightPwm
       };
       // The list goes by ref, so BuildFeatureGroup may replace it as well as append to it.
       BuildFeatureGroup(featureSet, ref featureListToBuild, deviceFeatures, privileges);
