@@ -16,7 +16,7 @@ internal static class FeatureHandlerBuilder
 	{
 		IFeatureFactory workflowFeatureFactory =
 			FeatureFactoryFactory.GetWorkflowFeatureFactory();
-		List<IFeatureInfo> list = Enumerable.ToList<IFeatureInfo>(
+		List<IFeatureInfo> readFeatureInfos = Enumerable.ToList<IFeatureInfo>(
 			workflowFeatureFactory.InitializeFeatures(readDevice.Features, readDevice));
 		List<IFeatureInfo> featureInfos =
 			workflowFeatureFactory.InitializeFeatures(featuresToWrite, readDevice);
@@ -30,12 +30,12 @@ internal static class FeatureHandlerBuilder
 			}));
 		// Union keeps the first match, so when a feature is both read and requested, the info
 		// built from the read device wins over the requested one.
-		List<IFeatureInfo> list3 = Enumerable.ToList<IFeatureInfo>(Enumerable.Union<IFeatureInfo>(list, featureInfosToWriteAndResume,
+		List<IFeatureInfo> featureInfoUnion = Enumerable.ToList<IFeatureInfo>(Enumerable.Union<IFeatureInfo>(readFeatureInfos, featureInfosToWriteAndResume,
 			new FeatureInfoComparer()));
-		List<IFeatureInfo> list2 = new List<IFeatureInfo>(list3);
-		LinkedList<IMasterFeatureHandler> linkedList = new LinkedList<IMasterFeatureHandler>();
+		List<IFeatureInfo> allFeatureInfos = new List<IFeatureInfo>(featureInfoUnion);
+		LinkedList<IMasterFeatureHandler> masterFeatureHandlers = new LinkedList<IMasterFeatureHandler>();
 
-		foreach (IFeatureInfo info in list2)
+		foreach (IFeatureInfo info in allFeatureInfos)
 		{
 			// A feature is marked for writing only when a requested info has the same feature id
 			// and id extension; read-only features stay unselected.
@@ -52,14 +52,14 @@ internal static class FeatureHandlerBuilder
 					new List<IFeatureInfo>
 					{
 						info
-					}, list2);
+					}, allFeatureInfos);
 			// The factory may return null for a feature, and such features get no handler.
 			if (masterFeatureHandlerToWriteWith != null)
 			{
-				linkedList.AddLast(masterFeatureHandlerToWriteWith);
+				masterFeatureHandlers.AddLast(masterFeatureHandlerToWriteWith);
 			}
 		}
-		return linkedList;
+		return masterFeatureHandlers;
 	}
 
 	/// <summary>
@@ -69,37 +69,35 @@ internal static class FeatureHandlerBuilder
 	/// </summary>
 	public static void EnsureRequiredFeatureSettings(List<IFeatureSettings> features)
 	{
-		IFeatureSettings featureSettings = features.FirstOrDefault(delegate(IFeatureSettings f)
+		IFeatureSettings occupancyDaylightSettings = features.FirstOrDefault(delegate(IFeatureSettings f)
 		{
 			return f.FeatureId == FeatureSet.OccupancyDaylight.FeatureId && f.FeatureVersion >= 2;
 		});
-		IFeatureSettings featureSettings2 = features.FirstOrDefault(delegate(IFeatureSettings f)
+		IFeatureSettings fieldTaskTuningSettings = features.FirstOrDefault(delegate(IFeatureSettings f)
 		{
 			return f.FeatureId == FeatureSet.FieldTaskTuning.FeatureId && f.FeatureVersion >= 1;
 		});
-		if (featureSettings == null || featureSettings2 == null)
+		if (occupancyDaylightSettings == null || fieldTaskTuningSettings == null)
 		{
 			return;
 		}
 		features.Add(new FeatureSettings(FeatureSet.FttOsdh.FeatureId, 1, null));
-		features.Remove(featureSettings);
-		features.Remove(featureSettings2);
+		features.Remove(occupancyDaylightSettings);
+		features.Remove(fieldTaskTuningSettings);
 	}
 
 	private class FeatureInfoComparer : IEqualityComparer<IFeatureInfo>
 	{
 		public bool Equals(IFeatureInfo x, IFeatureInfo y)
 		{
-			bool flag = x.FeatureSettings.FeatureId == y.FeatureSettings.FeatureId;
-			return flag && x.FeatureSettings.FeatureIdExtension == y.FeatureSettings.FeatureIdExtension;
+			return x.FeatureSettings.FeatureId == y.FeatureSettings.FeatureId && x.FeatureSettings.FeatureIdExtension == y.FeatureSettings.FeatureIdExtension;
 		}
 
 		public int GetHashCode(IFeatureInfo obj)
 		{
 			// Concatenating id and extension matches the two fields compared in Equals, so equal
 			// infos always hash the same.
-			string text = string.Concat(obj.FeatureSettings.FeatureId, obj.FeatureSettings.FeatureIdExtension);
-			return text.GetHashCode();
+			return string.Concat(obj.FeatureSettings.FeatureId, obj.FeatureSettings.FeatureIdExtension).GetHashCode();
 		}
 	}
 }
