@@ -34,9 +34,9 @@ namespace FeaturesHandler.Privileges
 			// Only whole entries matching the coded mains id are dropped. For "a,b,c" where "b" is
 			// that id, the result is "a,c". Other entries, including empty ones, are kept in
 			// order.
-			if (featureParameter != null && featureParameter.ContainsKey("AvailableInterfaces"))
+			if (featureParameter != null && featureParameter.ContainsKey(AVAILABLE_INTERFACES))
 			{
-				featureParameter["AvailableInterfaces"] = string.Join(",", (from f in featureParameter["AvailableInterfaces"].Split(new char[1] { ',' })
+				featureParameter[AVAILABLE_INTERFACES] = string.Join(",", (from f in featureParameter[AVAILABLE_INTERFACES].Split(new char[1] { ',' })
 					where f != FeatureSet.CodedMains.FeatureId
 					select f).ToArray());
 			}
