@@ -237,8 +237,7 @@ namespace FeaturesHandler
             foreach (IFeatureInfo featureInfo in featureInfos)
             {
                 FeatureViewModel model = featureInfo.ViewModel;
-                bool flag = _controlsInterfaceSelectionSupportedFeatures.Contains(featureInfo.Feature.FeatureId);
-                if (flag)
+                if (_controlsInterfaceSelectionSupportedFeatures.Contains(featureInfo.Feature.FeatureId))
                 {
                     model.HasEnabled = true;
                     model.FeatureEnabled = false;
