@@ -31,10 +31,10 @@ namespace FeaturesHandler
             // takes the legacy path even if it also lists LED diagnostics features.
             if (legacy)
             {
-                MasterFeatureHandlerBase har = GetLegacyDiagnostics(deviceLayer, communicationLayer, profile, cancellationToken, privileges, deviceLayer.SelectedDevice);
+                MasterFeatureHandlerBase legacyHandler = GetLegacyDiagnostics(deviceLayer, communicationLayer, profile, cancellationToken, privileges, deviceLayer.SelectedDevice);
                 // Only the legacy and LED paths wrap without a null check. Here
                 // GetLegacyDiagnostics always returns a handler.
-                return new DiagnosticsMasterFeatureHandlerWrapper(har);
+                return new DiagnosticsMasterFeatureHandlerWrapper(legacyHandler);
             }
 
             if (HasLedDiagnostics(deviceLayer.SelectedDevice))
@@ -200,14 +200,14 @@ namespace FeaturesHandler
             IDevice device, ApplicationProfile profile, FeaturePrivileges privileges, CancellationToken cancellationToken)
         {
             List<IFeatureInfo> featureInfos = new List<IFeatureInfo>();
-            foreach (var diagnosticsLedSubset in otherDiagnosticsFeatures)
+            foreach (var diagnosticsFeature in otherDiagnosticsFeatures)
             {
-                string featureId = diagnosticsLedSubset.FeatureId;
-                int version = diagnosticsLedSubset.FeatureVersion;
+                string featureId = diagnosticsFeature.FeatureId;
+                int version = diagnosticsFeature.FeatureVersion;
                 DiagnosticsViewModel viewModel = new DiagnosticsViewModel(featureId, FeatureSet.GetShortNameByFeatureId(featureId), version);
-                string diagnosticsLedSubsetScriptId = device.GetFeatureScriptId(featureId);
+                string diagnosticsScriptId = device.GetFeatureScriptId(featureId);
                 IScriptDataHandler scriptDataHandler =
-                    GetDiagnosticsScriptDataHandler(device, profile, privileges, cancellationToken, viewModel, diagnosticsLedSubsetScriptId);
+                    GetDiagnosticsScriptDataHandler(device, profile, privileges, cancellationToken, viewModel, diagnosticsScriptId);
                 featureInfos.Add(new FeatureInfo(
                     scriptDataHandler,
                     null,
