@@ -149,7 +149,7 @@ namespace FeaturesHandler
                 : viewModel.AvailableInterfaces.Parameters.FirstOrDefault(p => p.Name.Equals(Utility.FeatureSet.LineSwitch.FeatureId));
             if (lineSwitchInterface != null)
             {
-                viewModel.SetSelectedInterface(viewModel.AvailableInterfaces.Parameters.IndexOf(lineSwitchInterface), (List<string>)null);
+                viewModel.SetSelectedInterface(viewModel.AvailableInterfaces.Parameters.IndexOf(lineSwitchInterface), null);
             }
         }
 
@@ -237,8 +237,7 @@ namespace FeaturesHandler
             foreach (IFeatureInfo featureInfo in featureInfos)
             {
                 FeatureViewModel model = featureInfo.ViewModel;
-                bool flag = _controlsInterfaceSelectionSupportedFeatures.Contains(featureInfo.Feature.FeatureId);
-                if (flag)
+                if (_controlsInterfaceSelectionSupportedFeatures.Contains(featureInfo.Feature.FeatureId))
                 {
                     model.HasEnabled = true;
                     model.FeatureEnabled = false;
