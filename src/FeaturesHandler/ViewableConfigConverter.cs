@@ -1487,7 +1487,7 @@ namespace FeaturesHandler
             // The out value is assigned before validation, so on a false return it may still hold
             // the unsigned or out-of-range value. Callers must only use it on true.
             locationLongitude = longitudeCoordinate.ToSingleDecimal();
-            if (locationLongitude > new decimal(180) || locationLongitude < decimal.Zero)
+            if (locationLongitude > 180m || locationLongitude < 0m)
             {
                 return false;
             }
@@ -1511,7 +1511,7 @@ namespace FeaturesHandler
         private static bool TryGetLatitude(out decimal locationLatitude, PolarCoordinate latitudeCoordinate, bool north, bool south)
         {
             locationLatitude = latitudeCoordinate.ToSingleDecimal();
-            if (locationLatitude > new decimal(85) || locationLatitude < decimal.Zero)
+            if (locationLatitude > 85m || locationLatitude < 0m)
             {
                 return false;
             }
