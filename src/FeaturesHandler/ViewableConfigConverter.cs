@@ -1455,8 +1455,6 @@ namespace FeaturesHandler
             var midnight = default(DateTime);
             DateTime compareTime;
 
-            int? midnightShift = null;
-
             // Reference point is midnight at the start of 2 Jan 1982, the same reference day that
             // ParseScheduleTime places schedule times on. The shift is measured against it.
             compareTime = new DateTime(1982, 1, 2, 0, 0, 0);
@@ -1465,16 +1463,14 @@ namespace FeaturesHandler
             // overwrite MidnightOffset.
             if (!Calculation.CalculateMidpoint(latitude, longitude, (decimal)timeZone.Value, ref midnight, (bool)daylightSaving))
             {
-                return midnightShift;
+                return null;
             }
 
             // The shift is the signed number of whole minutes from the reference midnight. For
             // example, a midpoint of 1 Jan 23:30 gives -30, and 2 Jan 00:45 gives 45. Fractional
             // minutes are truncated by the int cast.
-            var date = midnight - compareTime;
-            midnightShift = (int)date.TotalMinutes;
-
-            return midnightShift;
+            var shift = midnight - compareTime;
+            return (int)shift.TotalMinutes;
         }
 
         /// <summary>
