@@ -103,14 +103,8 @@ namespace FeaturesHandler.Export.Diagnostics
 
             if (_cancellationToken.IsCancellationRequested)
             {
-                var sourceListWithExportDevices = _devicesToProcess;
-                var mustLock = false;
-                try
+                lock (_devicesToProcess)
                 {
-                    // The lock object is taken from a local copy, so Exit always matches the
-                    // object that was entered. The ref flag makes Exit run only if the lock was
-                    // actually acquired.
-                    Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                     if (_devicesToProcess.Any())
                     {
                         // Unsubscribing stops a pending communication initialisation from starting
@@ -133,11 +127,6 @@ namespace FeaturesHandler.Export.Diagnostics
                         }
                         reportFinished = true;
                     }
-                }
-                finally
-                {
-                    if (mustLock)
-                        Monitor.Exit(sourceListWithExportDevices);
                 }
             }
             // Raised after the lock is released, so ActionFinished handlers never run while
@@ -172,11 +161,8 @@ namespace FeaturesHandler.Export.Diagnostics
                 return;
             }
 
-            var sourceListWithExportDevices = _devicesToProcess;
-            var mustLock = false;
-            try
+            lock (_devicesToProcess)
             {
-                Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                 MoveDevicesWithExportableState(filteredList, _devicesToProcess);
                 // This is called while the lock is held. The helpers lock the same list again,
                 // which works because Monitor is re-entrant on the same thread. The states are
@@ -188,11 +174,6 @@ namespace FeaturesHandler.Export.Diagnostics
                     device.DeviceFailed = false;
                     device.ExportState = ExportProcessState.NotStarted;
                 }
-            }
-            finally
-            {
-                if (mustLock)
-                    Monitor.Exit(sourceListWithExportDevices);
             }
         }
                 
@@ -226,17 +207,9 @@ namespace FeaturesHandler.Export.Diagnostics
             if (_updateDeviceLabel != null)
             {
                 int deviceCount;
-                var sourceListWithExportDevices = _devicesToProcess;
-                var mustLock = false;
-                try
+                lock (_devicesToProcess)
                 {
-                    Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                     deviceCount = _devicesToProcess.Count;
-                }
-                finally
-                {
-                    if (mustLock)
-                        Monitor.Exit(sourceListWithExportDevices);
                 }
                 // The device count is the number of devices still queued, including the current
                 // one.
@@ -254,19 +227,11 @@ namespace FeaturesHandler.Export.Diagnostics
         /// </summary>
         private IExportDevice GetFirstDeviceWithExportableState()
         {
-            var sourceListWithExportDevices = _devicesToProcess;
-            var mustLock = false;
-            try
+            lock (_devicesToProcess)
             {
-                Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                 return _devicesToProcess.Any() ?
                        _devicesToProcess.First()
                        : null;
-            }
-            finally
-            {
-                if (mustLock)
-                    Monitor.Exit(sourceListWithExportDevices);
             }
         }
 
@@ -304,19 +269,11 @@ namespace FeaturesHandler.Export.Diagnostics
             // once.
             _currentDiagnosticsInfo.Value.ReadDone -= OnDiagnosticsReadDone;
             var device = _currentDiagnosticsInfo.Key;
-            var backupDevicesToProcess = _devicesToProcess;
-            var mustLockBackup = false;
-            try
+            lock (_devicesToProcess)
             {
-                Monitor.Enter(backupDevicesToProcess, ref mustLockBackup);
                 // The device is removed before the remaining count is checked below. That check
                 // alone decides whether another device is started.
                 _devicesToProcess.Remove(device);
-            }
-            finally
-            {
-                if (mustLockBackup)
-                    Monitor.Exit(backupDevicesToProcess);
             }
             var dataHandler = (IDiagnosticsDataHandler)sender;
             bool result = false;
@@ -370,17 +327,9 @@ namespace FeaturesHandler.Export.Diagnostics
             // A failed device still receives its list, which then holds no items.
             device.ExportData = _serializedFeatureList;
 
-            var sourceListWithExportDevices = _devicesToProcess;
-            var mustLock = false;
-            try
+            lock (_devicesToProcess)
             {
-                Monitor.Enter(sourceListWithExportDevices, ref mustLock);
                 result = _devicesToProcess.Any();
-            }
-            finally
-            {
-                if (mustLock)
-                    Monitor.Exit(sourceListWithExportDevices);
             }
 
             if (result)
