@@ -57,19 +57,19 @@ namespace FeaturesHandler.Export.Feature
         #region Methods
         public void AddDevice(IDevice device)
         {
-            IExportDevice comObj = new ExportDevice(device);
+            IExportDevice exportDevice = new ExportDevice(device);
 
             // A device in update mode cannot be exported, so it is left unselected.
-            if (comObj.IsInUpdateMode)
-                comObj.SupportedState = ExportSupportedState.NotSupported;
+            if (exportDevice.IsInUpdateMode)
+                exportDevice.SupportedState = ExportSupportedState.NotSupported;
             else
             {
-                comObj.SupportedState = ExportSupportedState.Supported;
+                exportDevice.SupportedState = ExportSupportedState.Supported;
 
-                comObj.Selected = true;
+                exportDevice.Selected = true;
             }
 
-            this._viewModel.AddSelectedDevice(comObj);
+            this._viewModel.AddSelectedDevice(exportDevice);
         }
 
         public void ClearDevices()
@@ -151,7 +151,7 @@ namespace FeaturesHandler.Export.Feature
             List<IExportDevice> selectedDevices = _viewModel.Devices.Where(x => x.Selected).ToList();
             // Every selected device is reset to Idle first, so a state left by an earlier run does
             // not carry into this one.
-            Export(selectedDevices, ExportProcessState.Idle);
+            ReportProgress(selectedDevices, ExportProcessState.Idle);
 
             // A cancel requested before the first device is started ends the export here.
             if (selectedDevices.Any(x => x.ExportState != ExportProcessState.Successful) &&
@@ -241,11 +241,11 @@ namespace FeaturesHandler.Export.Feature
             init.InitViewModelsAndDataHandlers(this._deviceUnderProcess.Device,
                 this._featuresToRead.SelectMany(f => f.FeatureInfos).ToList(), this._cloudDbHandler);
 
-            foreach (IMasterFeatureHandler feature in this._featuresToRead)
+            foreach (IMasterFeatureHandler masterFeatureHandler in this._featuresToRead)
             {
-                foreach (IFeatureInfo featureInfo in feature.FeatureInfos)
+                foreach (IFeatureInfo featureInfo in masterFeatureHandler.FeatureInfos)
                 {
-                    SetupHandler(feature, featureInfo); 
+                    SetupHandler(masterFeatureHandler, featureInfo); 
                 }
             }
 
@@ -281,14 +281,14 @@ namespace FeaturesHandler.Export.Feature
 
         private void HandleResult()
         {
-            // This is the next handler in the chain, not one that has been removed. When it is
+            // This is the next handler in the chain. When it is
             // null, the current device is finished; so it is for a device with no readable features,
             // whose list was just cleared (no current handler, or one of the cleared list).
-            LinkedListNode<IMasterFeatureHandler> removedItem = this._currentFeatureHandler?.Next;
+            LinkedListNode<IMasterFeatureHandler> nextFeatureHandler = this._currentFeatureHandler?.Next;
 
-            if (removedItem != null)
+            if (nextFeatureHandler != null)
             {
-                this.SendCommand(removedItem);
+                this.SendCommand(nextFeatureHandler);
             }
             else
             {
@@ -328,32 +328,32 @@ namespace FeaturesHandler.Export.Feature
                 this._currentFeatureHandler.Value.RemoveDataHandlerFacadeEvents(featureInfo, null, null);
             }
 
-            IMasterFeatureHandler feature = (IMasterFeatureHandler)sender;
+            IMasterFeatureHandler masterFeatureHandler = (IMasterFeatureHandler)sender;
 
             // A failed EcoFactoryLink result does not fail the device. Any other failed result
             // marks the whole device Failed.
             if (e.ResultEventArgs.Any(r => r.Success != Success.SUCCESSFUL))
-                foreach (var fi in feature.FeatureInfos)
+                foreach (var featureInfo in masterFeatureHandler.FeatureInfos)
                 {
-                    if (fi.ScriptHandler.FeatureId != Utility.FeatureSet.EcoFactoryLink.FeatureId)
+                    if (featureInfo.ScriptHandler.FeatureId != Utility.FeatureSet.EcoFactoryLink.FeatureId)
                         this._deviceUnderProcess.ExportState = ExportProcessState.Failed;
                 }
 
-            foreach (IFeatureInfo f in feature.FeatureInfos)
+            foreach (IFeatureInfo featureInfo in masterFeatureHandler.FeatureInfos)
             {
                 // Data is serialised even when the read failed, so partial values can end up in
                 // ExportData.
-                this._serializedFeatureList.AddRange(f.ScriptHandler.Model.Serialize());
+                this._serializedFeatureList.AddRange(featureInfo.ScriptHandler.Model.Serialize());
             }
 
             this.HandleResult();
         }
 
-        private void Export(IEnumerable<IExportDevice> devices, ExportProcessState state)
+        private void ReportProgress(IEnumerable<IExportDevice> devices, ExportProcessState state)
         {
-            foreach (IExportDevice insDevice in devices)
+            foreach (IExportDevice device in devices)
             {
-                insDevice.ExportState = state;
+                device.ExportState = state;
             }
         }
 
