@@ -53,7 +53,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
 
         // With exactly one feature, an extra empty element of the same name is added after it.
         if (data.Count != 1) return;
-        XmlNode emptyNode = _savefile.CreateElement(ToCapitalSplittedName(data.ToList()[0].ItemName));
+        XmlNode emptyNode = _savefile.CreateElement(ToCapitalSplittedName(data[0].ItemName));
         node.AppendChild(emptyNode);
     }
 

@@ -143,7 +143,7 @@ namespace FeaturesHandler.Export.Feature
 
             if (this._cancellationToken != null)
             {
-                this._cancellationToken.ValueChanged += new EventHandler(this.Cancel);
+                this._cancellationToken.ValueChanged += this.Cancel;
             }
 
             IsExporting = true;
