@@ -34,20 +34,20 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
         XmlElement newFeatureElement = _savefile.CreateElement("SerializedFeature");
         XmlNode node = _savefile.AppendChild(newFeatureElement);
 
-        foreach (var e in data)
+        foreach (var itemData in data)
         {
-            XmlElement nodeElement = _savefile.CreateElement(ToCapitalSplittedName(e.ItemName));
+            XmlElement nodeElement = _savefile.CreateElement(ToCapitalSplittedName(itemData.ItemName));
             node.AppendChild(nodeElement);
             // An item without children is a value of its own and keeps it as element text.
-            if (e.ItemValues.Count == 0) nodeElement.InnerText = e.ItemValue.TrimEnd('\0');
+            if (itemData.ItemValues.Count == 0) nodeElement.InnerText = itemData.ItemValue.TrimEnd('\0');
 
-            foreach (var dataType in e.ItemValues)
+            foreach (var itemValue in itemData.ItemValues)
             {
                 // Renaming runs before the element is created, so the element takes the new name;
                 // it changes the input items in place.
-                ReplaceMinDimLevel10Volt(dataType);
-                XmlElement dataBlockElement = _savefile.CreateElement(ToCapitalSplittedName(dataType.ItemName));
-                nodeElement.AppendChild(AddDataBlock(_savefile, dataBlockElement, dataType));
+                ReplaceMinDimLevel10Volt(itemValue);
+                XmlElement dataBlockElement = _savefile.CreateElement(ToCapitalSplittedName(itemValue.ItemName));
+                nodeElement.AppendChild(AddDataBlock(_savefile, dataBlockElement, itemValue));
             }
         }
 
@@ -67,10 +67,10 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
         {
             XmlNode result = document.CreateElement(ToCapitalSplittedName(data.ItemName));
             nodeToExtend.AppendChild(result);
-            foreach (var e in data.ItemValues)
+            foreach (var itemValue in data.ItemValues)
             {
-                XmlNode node = document.CreateElement(ToCapitalSplittedName(e.ItemName));
-                result.AppendChild(AddDataBlock(document, node, e));
+                XmlNode node = document.CreateElement(ToCapitalSplittedName(itemValue.ItemName));
+                result.AppendChild(AddDataBlock(document, node, itemValue));
             }
 
             return result;
@@ -157,7 +157,7 @@ internal class XmlFeatureExporter : ISerializedFeatureItemDataExporter
 
         return serializedFeatureItemData.ItemValues.Count > 0
             ? serializedFeatureItemData.ItemValues.Select(GetMinDimLevelOneToTenVoltData)
-                .FirstOrDefault(itemDataWithSchedule => itemDataWithSchedule != null)
+                .FirstOrDefault(minDimLevelData => minDimLevelData != null)
             : null;
     }
 
