@@ -257,9 +257,7 @@ static class SaveDataMigrations
 
             if (feature.FeatureId == MTP_V2_INDOOR)
             {
-                DataTable dataTable = default(DataTable);
-
-                dataTable = new DataTable();
+                DataTable dataTable = new DataTable();
                 dataTable.Columns.Add(MTP_DIM_START, typeof(int));
                 dataTable.Columns.Add(MTP_DIM_STOP, typeof(int));
                 dataTable.Columns.Add(MTP_R, typeof(int));
@@ -280,7 +278,7 @@ static class SaveDataMigrations
                     continue;
 
                 DataTable dataTable = new DataTable(DYNADIM_LED_TIME_BASED);
-                FeatureItemData dt = new FeatureItemData()
+                FeatureItemData itemData = new FeatureItemData()
                 {
                     ItemName = DYNADIM_LED_TIME_BASED,
                     FeatureData = dataTable
@@ -289,7 +287,7 @@ static class SaveDataMigrations
                 dataTable.Columns.Add(DYNADIM_LED_TIME_BASED, typeof(bool));
                 dataTable.Rows.Add(false);
 
-                feature.ItemData.Add(DYNADIM_LED_TIME_BASED, dt);
+                feature.ItemData.Add(DYNADIM_LED_TIME_BASED, itemData);
             }
             else if (feature.FeatureId == CORRIDOR_MODE)
             {
