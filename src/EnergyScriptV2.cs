@@ -36,7 +36,7 @@ internal class EnergyScriptV2 : EnergyConsumedFeature
 	protected virtual void ReadActualPowerConsumption(NetworkNode node)
 	{
 		// Reads a 2-byte field at offset 19 of memory bank 51203.
-		ReadMemoryBank(51203, 19, 2, OnPowerConsumptionReceived, node);
+		ReadMemoryBank(GENERIC_ZENTEVIK_CONTROLS_DC, ACTUAL_POWER_CONSUMPTION_OFFSET, ACTUAL_POWER_CONSUMPTION_LENGHT, OnPowerConsumptionReceived, node);
 	}
 
 	protected virtual void OnPowerConsumptionReceived(CommunicationMessage message)
