@@ -69,7 +69,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText05,
             DisplayUnit = modelData.GetActiveEnergyUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyConsumption.Value
+            DisplayValue = modelData.ActiveEnergyConsumption.Value
         };
 
         var activeEnergyResettable = new EnergyMeterValue
@@ -77,7 +77,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText06,
             DisplayUnit = modelData.GetActiveEnergyResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyResettableConsumption.Value
+            DisplayValue = modelData.ActiveEnergyResettableConsumption.Value
         };
 
         var activeEnergyLoadSide = new EnergyMeterValue
@@ -85,7 +85,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText03,
             DisplayUnit = modelData.GetActiveEnergyLoadsideUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideConsumption.Value
+            DisplayValue = modelData.ActiveEnergyLoadsideConsumption.Value
         };
 
         var activeEnergyLoadSideResettable = new EnergyMeterValue
@@ -93,7 +93,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText04,
             DisplayUnit = modelData.GetActiveEnergyLoadsideResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActiveEnergyLoadsideResettableConsumption.Value
+            DisplayValue = modelData.ActiveEnergyLoadsideResettableConsumption.Value
         };
 
         var apparentEnergy = new EnergyMeterValue
@@ -101,7 +101,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText10,
             DisplayUnit = modelData.GetApparentEnergyUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentEnergyConsumption.Value
+            DisplayValue = modelData.ApparentEnergyConsumption.Value
         };
 
         var apparentEnergyResettable = new EnergyMeterValue
@@ -109,7 +109,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText11,
             DisplayUnit = modelData.GetApparentEnergyResettableUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentEnergyResettableConsumption.Value
+            DisplayValue = modelData.ApparentEnergyResettableConsumption.Value
         };
 
         // List order is the display order: active energy pair, optional active power, apparent
@@ -126,7 +126,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
                 DisplayName = StringsViewModel.LocalizedText08,
                 DisplayUnit = modelData.GetActivePowerUnit(),
                 DisplayNumberOfDecimalDigits = 0,
-                DisplayValue = (ulong)modelData.ActivePowerConsumption.Value
+                DisplayValue = modelData.ActivePowerConsumption.Value
             };
             energyMeterValues.Add(activePower);
         }
@@ -136,7 +136,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText12,
             DisplayUnit = modelData.GetApparentPowerUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ApparentPowerConsumption.Value
+            DisplayValue = modelData.ApparentPowerConsumption.Value
         };
 
         var activePowerLoadSide = new EnergyMeterValue
@@ -144,7 +144,7 @@ internal class StandardEnergyMeterCalculator : EnergyMeterCalculator
             DisplayName = StringsViewModel.LocalizedText07,
             DisplayUnit = modelData.GetActivePowerLoadsideUnit(),
             DisplayNumberOfDecimalDigits = 0,
-            DisplayValue = (ulong)modelData.ActivePowerLoadsideConsumption.Value
+            DisplayValue = modelData.ActivePowerLoadsideConsumption.Value
         };
 
         energyMeterValues.Add(apparentEnergy);

@@ -69,8 +69,7 @@ internal class ValuesFeature :EnergyMeterFeatureBase
   {
     // Throws if the message holds fewer bytes than the requested address range, for example a
     // short reply.
-    var dataFixed = message.ToList().GetRange(adress - START_ADDR, length).ToArray();
-    return dataFixed;
+    return message.ToList().GetRange(adress - START_ADDR, length).ToArray();
   }
 
   /// <summary>

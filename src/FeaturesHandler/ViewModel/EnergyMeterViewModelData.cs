@@ -258,9 +258,7 @@ namespace FeaturesHandler.ViewModel
             // Only HasEnabled and FeatureVersion decide equality here. Meter readings, units and
             // HasActualPowerConsumption are not compared. A model of any other type, or null, is
             // never equal.
-            var isEquals = HasEnabled == model.HasEnabled && FeatureVersion == model.FeatureVersion;
-
-            return isEquals;
+            return HasEnabled == model.HasEnabled && FeatureVersion == model.FeatureVersion;
         }
 
         public override void Copy(FeatureViewModel model)
