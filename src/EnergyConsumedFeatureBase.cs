@@ -14,15 +14,15 @@ internal abstract class EnergyConsumedFeatureBase : FeatureScript
   protected EnergyConsumedFeatureBase(ICommunicationManager commManager)
     : base(commManager, null)
   {
-    var tableValues = new System.Data.DataTable(FeatureSet.EnergyMeter.EnergyConsumedTotal);
-    tableValues.Columns.Add(FeatureSet.EnergyMeter.EnergyConsumedTotal, typeof(UInt64));
+    var tableEnergyConsumedTotal = new System.Data.DataTable(FeatureSet.EnergyMeter.EnergyConsumedTotal);
+    tableEnergyConsumedTotal.Columns.Add(FeatureSet.EnergyMeter.EnergyConsumedTotal, typeof(UInt64));
 
-    FeatureData.Add(FeatureSet.EnergyMeter.EnergyConsumedTotal, tableValues);
+    FeatureData.Add(FeatureSet.EnergyMeter.EnergyConsumedTotal, tableEnergyConsumedTotal);
 
-    var tableValues2 = new System.Data.DataTable(FeatureSet.EnergyMeter.EnergyConsumed);
-    tableValues2.Columns.Add(FeatureSet.EnergyMeter.EnergyConsumed, typeof(UInt64));
+    var tableEnergyConsumed = new System.Data.DataTable(FeatureSet.EnergyMeter.EnergyConsumed);
+    tableEnergyConsumed.Columns.Add(FeatureSet.EnergyMeter.EnergyConsumed, typeof(UInt64));
 
-    FeatureData.Add(FeatureSet.EnergyMeter.EnergyConsumed, tableValues2);
+    FeatureData.Add(FeatureSet.EnergyMeter.EnergyConsumed, tableEnergyConsumed);
   }
 
   #region Public Command function

@@ -24,7 +24,7 @@ internal class EnergyMeterValueBuilder : EnergyMeterCalculator
 
         values.Add(energyValue);
 
-        var energyResetValue = new EnergyMeterValue
+        var energyTotalValue = new EnergyMeterValue
         {
             DisplayName = StringsViewModel.LocalizedText14,
             DisplayUnit = modelData.GetEnergyConsumedTotalUnit(),
@@ -32,7 +32,7 @@ internal class EnergyMeterValueBuilder : EnergyMeterCalculator
             DisplayValue = modelData.EnergyTotal.Value,
         };
 
-        values.Add(energyResetValue);
+        values.Add(energyTotalValue);
 
         // Power entry is added only for models flagged in the mapper, so version 1 lists exactly
         // two values.

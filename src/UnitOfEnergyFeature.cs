@@ -105,8 +105,8 @@ internal class UnitOfEnergyFeature : EnergyMeterFeatureVariant
 
   protected virtual void OnUnitOfEnergyConsumedTotalRead(CommunicationMessage message)
   {
-    var unitsOfEnergyConsumed = (sbyte)message.Data[0];
-    StoreUnitOfEnergyConsumedTotal(unitsOfEnergyConsumed);
+    var unitOfEnergyConsumedTotal = (sbyte)message.Data[0];
+    StoreUnitOfEnergyConsumedTotal(unitOfEnergyConsumedTotal);
   }
   /// <summary>
   /// Add data to unitOfEnergyConsumedTotal

@@ -408,15 +408,15 @@ namespace FeaturesHandler.ViewModel
                 ParameterIds.ActivePowerLoadsideConsumptionId
             };
 
-            Parameter<ulong> temp;
+            Parameter<ulong> parameter;
             foreach (var id in meterParameterIds)
             {
-                temp = (Parameter<ulong>)Parameters[id];
+                parameter = (Parameter<ulong>)Parameters[id];
                 // ushort.MinValue is 0 and widens to ulong, so each reading spans 0 to
                 // ulong.MaxValue and starts at 0.
-                temp.Min = ushort.MinValue;
-                temp.Value = ushort.MinValue;
-                temp.Max = ulong.MaxValue;
+                parameter.Min = ushort.MinValue;
+                parameter.Value = ushort.MinValue;
+                parameter.Max = ulong.MaxValue;
             }
 
             // The reset flag is limited to false..true and starts off.
