@@ -4,7 +4,6 @@ using CommLayerInterface;
 using NetworkLayout;
 using CommLayer;
 using FeatureGenerics.Scripts;
-using Utility.Types;
 
 /// <summary>
 /// Base of the luminaire feature, holds the luminaire data table
@@ -31,7 +30,7 @@ internal abstract class LuminaireFeatureBase : FeatureScript
     /// </summary>
     /// <param name="commManager">dependency injection for comm manager</param>
     protected LuminaireFeatureBase(ICommunicationManager commManager)
-        : base(commManager, (CancellationToken)null)
+        : base(commManager, null)
     {
         // The table and its single column share one name, which is also the key in FeatureData.
         var luminaireTable = new DataTable(Utility.FeatureSet.EcoFactoryLink.Luminaire);

@@ -20,7 +20,7 @@ internal abstract class ProgrammerTraceScript : FeatureScript
     /// Passes no cancellation token to the base script.
     /// </summary>
     internal ProgrammerTraceScript(ICommunicationManager commManager)
-        : base(commManager, (Utility.Types.CancellationToken)null)
+        : base(commManager, null)
     {
     }
 }

@@ -29,7 +29,7 @@ internal class TraceabilityFeature : ProgrammerTraceScript
         {
             // The byte casts lose nothing, because programmerType and interfaceType were
             // range-checked to 0..7 before queueing.
-            this.Owner.WriteSessionData(node, userId, (byte)programmerType, (byte)interfaceType, programmerVersion.Major, programmerVersion.Minor, programmerVersion.Micro, programmerVersion.Update, timeStamp);
+            Owner.WriteSessionData(node, userId, (byte)programmerType, (byte)interfaceType, programmerVersion.Major, programmerVersion.Minor, programmerVersion.Micro, programmerVersion.Update, timeStamp);
         }
     }
 
@@ -47,7 +47,7 @@ internal class TraceabilityFeature : ProgrammerTraceScript
 
         internal void RunRead()
         {
-            this.Owner.ReadTraceabilityData(node);
+            Owner.ReadTraceabilityData(node);
         }
     }
 
@@ -280,27 +280,27 @@ internal class TraceabilityFeature : ProgrammerTraceScript
     private void ReadTraceabilityData(NetworkLayout.NetworkNode node)
     {
         // The 2-byte session count is read as big-endian.
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, SESSION_COUNT_ADDRESS, (byte)2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, SESSION_COUNT_ADDRESS, 2, ProcessReceivedMessage, node);
         // The 3-byte internal time code is read as big-endian.
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, INTERNAL_TIME_CODE_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, INTERNAL_TIME_CODE_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
     }
 
     /// <summary>

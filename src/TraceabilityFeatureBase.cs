@@ -2,7 +2,6 @@ using NetworkLayout;
 using CommLayer;
 using FeatureGenerics.Scripts;
 using FeaturesHandler.Scripts.Traceability;
-using Utility.Types;
 
 /// <summary>
 /// Traceability record feature
@@ -14,7 +13,7 @@ internal abstract class TraceabilityFeatureBase : FeatureScript
     /// through a token.
     /// </summary>
     internal TraceabilityFeatureBase(ICommunicationManager commManager)
-        : base(commManager, (CancellationToken)null)
+        : base(commManager, null)
     {
     }
 
