@@ -6,7 +6,7 @@ internal static class TraceabilityCodec
     /// Unpacks the 16-bit version written by WriteSessionData. Bits 15..12 are major, 11..7 minor,
     /// 6..3 micro and 2..0 update.
     /// </summary>
-    internal static Int32[] EncodeVersion(Byte versionMsb, Byte versionLsb)
+    internal static Int32[] DecodeVersion(Byte versionMsb, Byte versionLsb)
     {
         Int32[] versionParts = new Int32[4];
         Int32 version = (versionMsb << 8) + versionLsb;
@@ -22,7 +22,7 @@ internal static class TraceabilityCodec
     /// <summary>
     /// Joins five big-endian bytes into the 40-bit user id. The result is always in 0..2^40-1.
     /// </summary>
-    internal static long EncodeUserId(Byte userIdByte0Msb, Byte userIdByte1, Byte userIdByte2, Byte userIdByte3, Byte userIdByte4Lsb)
+    internal static long DecodeUserId(Byte userIdByte0Msb, Byte userIdByte1, Byte userIdByte2, Byte userIdByte3, Byte userIdByte4Lsb)
     {
         return ((long)userIdByte0Msb << 32) + ((long)userIdByte1 << 24) + ((long)userIdByte2 << 16) + ((long)userIdByte3 << 8) + userIdByte4Lsb;
     }

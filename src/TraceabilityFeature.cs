@@ -331,13 +331,13 @@ internal class TraceabilityFeature : ProgrammerTraceScript
 
             case RECORD0_USER_ID_ADDRESS:
                 // The five bytes arrive MSB first, the same order used when writing.
-                _traceabilityData.TraceabilityRecords[0].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[0].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD0_PROGRAMMER_VERSION_ADDRESS:
                 {
                     // The returned array holds major, minor, micro and update, in that order.
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMicro = tempVersionArray[2];
@@ -358,12 +358,12 @@ internal class TraceabilityFeature : ProgrammerTraceScript
                 break;
 
             case RECORD1_USER_ID_ADDRESS:
-                _traceabilityData.TraceabilityRecords[1].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[1].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD1_PROGRAMMER_VERSION_ADDRESS:
                 {
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMicro = tempVersionArray[2];
@@ -384,12 +384,12 @@ internal class TraceabilityFeature : ProgrammerTraceScript
                 break;
 
             case RECORD2_USER_ID_ADDRESS:
-                _traceabilityData.TraceabilityRecords[2].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[2].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD2_PROGRAMMER_VERSION_ADDRESS:
                 {
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMicro = tempVersionArray[2];

@@ -87,8 +87,8 @@ namespace FeaturesHandler.Tests
             Assert.Equal(new[] { true }, results);
             byte[] r = _comm.GetBytes(Address, LogBank, 0x09, 12);
             Assert.Equal(new[] { 5, 3 }, new int[] { r[0], r[1] });
-            Assert.Equal(0x123456789AL, TraceabilityCodec.EncodeUserId(r[2], r[3], r[4], r[5], r[6]));
-            Assert.Equal(new[] { 9, 20, 11, 6 }, TraceabilityCodec.EncodeVersion(r[7], r[8]));
+            Assert.Equal(0x123456789AL, TraceabilityCodec.DecodeUserId(r[2], r[3], r[4], r[5], r[6]));
+            Assert.Equal(new[] { 9, 20, 11, 6 }, TraceabilityCodec.DecodeVersion(r[7], r[8]));
             var record = new TraceabilityRecord();
             TraceabilityCodec.SetSessionTimeStamp(r[9], r[10], r[11], record);
             Assert.Equal(0xABCDEF, record.SessionTimeStamp);

@@ -157,14 +157,14 @@ internal class TraceabilityReader : TraceabilityFeatureBase
     {
         // Uses the first five bytes of the reply, so USER_ID_LENGTH is expected to be at least
         // five.
-        _dataReadBuffer.UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2],
+        _dataReadBuffer.UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2],
             message.Data[3], message.Data[4]);
     }
 
     private void ReadProgrammerVersion(CommunicationMessage message)
     {
         // Two raw bytes yield four version parts, stored in the order major, minor, micro, update.
-        var versions = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+        var versions = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
         _dataReadBuffer.ProgrammerVersionMajor = versions[0];
         _dataReadBuffer.ProgrammerVersionMinor = versions[1];
         _dataReadBuffer.ProgrammerVersionMicro = versions[2];
