@@ -80,9 +80,9 @@ namespace FeaturesHandler
             _node = node;
             // Verification is two chained reads: the record search first, then the read of the
             // record it found.
-            _traceabilityVerification.FeatureReceived += TimeCodeToTimeStamp;
+            _traceabilityVerification.FeatureReceived += RecordSearchFinished;
             try { _traceabilityVerification.BeginRecordSearch(timeStamp, reversedSearch, _node); }
-            catch (ArgumentException) { _traceabilityVerification.FeatureReceived -= TimeCodeToTimeStamp; throw; }
+            catch (ArgumentException) { _traceabilityVerification.FeatureReceived -= RecordSearchFinished; throw; }
         }
 
         /// <summary>
@@ -120,13 +120,13 @@ namespace FeaturesHandler
         /// <summary>
         /// Called when the traceability records have been read from the programmer
         /// </summary>
-        private void TimeCodeToTimeStamp(object sender, FeatureEventArgs featureEventArgs)
+        private void RecordSearchFinished(object sender, FeatureEventArgs featureEventArgs)
         {
-            _traceabilityVerification.FeatureReceived -= TimeCodeToTimeStamp;
+            _traceabilityVerification.FeatureReceived -= RecordSearchFinished;
             // A null index means no record matched the timestamp, so verification ends as failed
             // without a second read.
-            var timeCode = _traceabilityVerification.DeterminedRecordIndex;
-            if (timeCode == null)
+            var recordIndex = _traceabilityVerification.DeterminedRecordIndex;
+            if (recordIndex == null)
             {
                 OnSessionDataVerified(false);
                 return;
@@ -135,7 +135,7 @@ namespace FeaturesHandler
             // Subscribed only after the search handler has been removed, so the record read's
             // FeatureReceived reaches VerifySession and not this method.
             _traceabilityVerification.FeatureReceived += VerifySession;
-            _traceabilityVerification.ReadRecord(timeCode.Value, _node);
+            _traceabilityVerification.ReadRecord(recordIndex.Value, _node);
         }
 
         /// <summary>

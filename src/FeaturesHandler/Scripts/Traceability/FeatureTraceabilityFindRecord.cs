@@ -91,16 +91,16 @@ internal class TraceabilityReader : TraceabilityFeatureBase
         if (timeStamp > TraceabilityConstants.MAX_TIMESTAMP || timeStamp < 0)
             throw new ArgumentException(string.Format(Strings.ScriptSetupMessage, timeStamp, TraceabilityConstants.MAX_TIMESTAMP), "number");
 
-        Byte msbUint;
-        Byte middelByte;
-        Byte lsbInByte;
-        TraceabilityCodec.SplitTimeStamp(timeStamp, out msbUint, out middelByte, out lsbInByte);
-        // Stored least significant byte first, so index 0 matches the byte at TimeStampAddress and
+        Byte timeStampByte2Lsb;
+        Byte timeStampByte1;
+        Byte timeStampByte0Msb;
+        TraceabilityCodec.SplitTimeStamp(timeStamp, out timeStampByte2Lsb, out timeStampByte1, out timeStampByte0Msb);
+        // Stored most significant byte first, so index 0 matches the byte at TimeStampAddress and
         // later indexes match the following addresses.
-        _expectedTimeStamp = new List<byte> { lsbInByte, middelByte, msbUint };
+        _expectedTimeStamp = new List<byte> { timeStampByte0Msb, timeStampByte1, timeStampByte2Lsb };
         // Must run after _reversedSearch is set, since the starting record depends on the search
         // direction.
-        GetCurrentIndex();
+        SetFirstRecordIndex();
         // Resets the byte position and the found index so a previous search cannot leave the
         // comparison partway into a timestamp or its index behind.
         _currentAddress = 0;
@@ -222,7 +222,7 @@ internal class TraceabilityReader : TraceabilityFeatureBase
     /// <summary>
     /// Set the first index to search
     /// </summary>
-    private void GetCurrentIndex()
+    private void SetFirstRecordIndex()
     {
         // A reversed search starts with the last record, e.g. index 2 of three; otherwise with
         // index 0.
