@@ -51,18 +51,18 @@ internal static class FactoryLinkSynchronizer
 
             // The list is refilled from the cloud on every call, so repeated calls add no duplicates.
             model.Luminaires.Clear();
-            foreach (var r in results)
+            foreach (var luminaireType in results)
             {
-                model.Luminaires.Add(Tuple.Create(r.IdLuminaire12Nc, r.LuminaireVersion));
+                model.Luminaires.Add(Tuple.Create(luminaireType.IdLuminaire12Nc, luminaireType.LuminaireVersion));
             }
 
             // Sorted by type, then by version, so First below picks the lowest pair.
-            model.Luminaires.Sort((x, y) => { var init = string.Compare(x.Item1, y.Item1, (StringComparison)ResourceAccess.IntAt(3)); if (init != 0) { return init; } else { return string.Compare(x.Item2, y.Item2, (StringComparison)ResourceAccess.IntAt(3)); } });
+            model.Luminaires.Sort((x, y) => { var comparison = string.Compare(x.Item1, y.Item1, (StringComparison)ResourceAccess.IntAt(3)); if (comparison != 0) { return comparison; } else { return string.Compare(x.Item2, y.Item2, (StringComparison)ResourceAccess.IntAt(3)); } });
         }
 
         // Failure unless results exist, are non-empty and the newest CreateDate is under 7 days
         // old; no database handler always means failure.
-        model.DataFailure = !(results != null && results.Any() && results.Any() && (DateTime.Now - results.Max(l => l.CreateDate)).TotalDays < OUTDATED_DAYS);
+        model.DataFailure = !(results != null && results.Any() && (DateTime.Now - results.Max(l => l.CreateDate)).TotalDays < OUTDATED_DAYS);
 
         // Selection resets to the first sorted entry on every sync, replacing any earlier choice.
         if (model.Luminaires.Any())

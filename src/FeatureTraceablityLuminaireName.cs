@@ -125,10 +125,10 @@ internal class LuminaireFeature : LuminaireFeatureBase
             luminaire = luminaire.Remove(LUMINAIRE_MAXSIZE);
         // ASCII encoding gives one byte per character, so exactly 32 bytes are written; characters
         // outside ASCII become '?'.
-        var testResultAsBytes = System.Text.Encoding.ASCII.GetBytes(luminaire);
+        var luminaireAsBytes = System.Text.Encoding.ASCII.GetBytes(luminaire);
         // The bank is unlocked just around the write and locked again straight after it.
         UnlockMemoryBank(FEATURE_MB, node);
-        WriteMemoryBank(FEATURE_MB, LUMINAIRE_ADDR, testResultAsBytes, node);
+        WriteMemoryBank(FEATURE_MB, LUMINAIRE_ADDR, luminaireAsBytes, node);
         LockMemoryBank(FEATURE_MB, node);
     }
 

@@ -117,9 +117,9 @@ namespace FeaturesHandler.ViewModel
         /// A match needs both type and version equal; same type with another version is not
         /// selected.
         /// </summary>
-        private bool IsSelectedLuminaire(Tuple<string, string> x)
+        private bool IsSelectedLuminaire(Tuple<string, string> luminaire)
         {
-            return x.Item1 == this.Luminaire.Value && x.Item2 == this.LuminaireVersion.Value;
+            return luminaire.Item1 == this.Luminaire.Value && luminaire.Item2 == this.LuminaireVersion.Value;
         }
 
         #endregion
