@@ -97,8 +97,8 @@ internal static class DaylightTuningRules
             var aarViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureOccupancyDaylight.OccupancyDaylightViewModel) as FeatureOccupancyDaylight.OccupancyDaylightViewModel;
             if (aarViewModel != null)
             {
-                var fttOsDhViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureFieldTaskTuning.FieldTaskTuningViewModel) as FeatureFieldTaskTuning.FieldTaskTuningViewModel;
-                if (fttOsDhViewModel != null)
+                var fieldTaskTuningViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureFieldTaskTuning.FieldTaskTuningViewModel) as FeatureFieldTaskTuning.FieldTaskTuningViewModel;
+                if (fieldTaskTuningViewModel != null)
                 {
                     // The order background <= eco <= field task tuning is checked only while
                     // occupancy daylight is enabled.
@@ -114,19 +114,19 @@ internal static class DaylightTuningRules
 
                         // Runs after the background check so that an eco level already flagged
                         // there gets the combined message naming both limits.
-                        if (aarViewModel.EcoLevel.Value > fttOsDhViewModel.FieldTaskTuningValue.Value)
+                        if (aarViewModel.EcoLevel.Value > fieldTaskTuningViewModel.FieldTaskTuningValue.Value)
                         {
                             if (aarViewModel.EcoLevel.Status == ParameterStatus.Information)
                             {
-                                aarViewModel.EcoLevel.StatusMessage = string.Format(StringsValidator.EcoLevelExceedsTuning, fttOsDhViewModel.FieldTaskTuningValue.Value, aarViewModel.BackgroundLightLevel.Value);
+                                aarViewModel.EcoLevel.StatusMessage = string.Format(StringsValidator.EcoLevelExceedsTuning, fieldTaskTuningViewModel.FieldTaskTuningValue.Value, aarViewModel.BackgroundLightLevel.Value);
                             }
                             else
                             {
                                 aarViewModel.EcoLevel.Status = ParameterStatus.Information;
-                                aarViewModel.EcoLevel.StatusMessage = string.Format(StringsValidator.FieldTaskTuningTooLow, fttOsDhViewModel.FieldTaskTuningValue.Value);
+                                aarViewModel.EcoLevel.StatusMessage = string.Format(StringsValidator.FieldTaskTuningTooLow, fieldTaskTuningViewModel.FieldTaskTuningValue.Value);
                             }
-                            fttOsDhViewModel.FieldTaskTuningValue.Status = ParameterStatus.Information;
-                            fttOsDhViewModel.FieldTaskTuningValue.StatusMessage = string.Format(StringsValidator.TuningValueOutOfRange, aarViewModel.EcoLevel.Value);
+                            fieldTaskTuningViewModel.FieldTaskTuningValue.Status = ParameterStatus.Information;
+                            fieldTaskTuningViewModel.FieldTaskTuningValue.StatusMessage = string.Format(StringsValidator.TuningValueOutOfRange, aarViewModel.EcoLevel.Value);
                         }
                     }
                 }
@@ -158,15 +158,15 @@ internal static class DaylightTuningRules
             var aarViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureOccupancyDaylight.OccupancyDaylightViewModel) as FeatureOccupancyDaylight.OccupancyDaylightViewModel;
             if (aarViewModel != null)
             {
-                var fttOsDhViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureFieldTaskTuning.FieldTaskTuningViewModel) as FeatureFieldTaskTuning.FieldTaskTuningViewModel;
-                if (fttOsDhViewModel != null)
+                var fieldTaskTuningViewModel = master.ViewModels.FirstOrDefault(f => f is FeatureFieldTaskTuning.FieldTaskTuningViewModel) as FeatureFieldTaskTuning.FieldTaskTuningViewModel;
+                if (fieldTaskTuningViewModel != null)
                 {
                     // Any break of background <= eco <= tuning resets all three values, not just
                     // the conflicting one.
                     if (aarViewModel.BackgroundLightLevel.Value > aarViewModel.EcoLevel.Value
-                        || aarViewModel.EcoLevel.Value > fttOsDhViewModel.FieldTaskTuningValue.Value)
+                        || aarViewModel.EcoLevel.Value > fieldTaskTuningViewModel.FieldTaskTuningValue.Value)
                     {
-                        fttOsDhViewModel.FieldTaskTuningValue.Value = fttOsDhViewModel.FieldTaskTuningValue.Max;
+                        fieldTaskTuningViewModel.FieldTaskTuningValue.Value = fieldTaskTuningViewModel.FieldTaskTuningValue.Max;
                         aarViewModel.BackgroundLightLevel.Value = aarViewModel.BackgroundLightLevel.Min;
                         // Eco becomes one third of the way up its range, using integer division;
                         // e.g. Min 0 and Max 100 gives 0 + 100 / 3 = 33.
