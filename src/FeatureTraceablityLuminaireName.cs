@@ -4,7 +4,6 @@ using CommLayerInterface;
 using NetworkLayout;
 using CommLayer;
 using FeatureGenerics.Scripts;
-using Utility.Types;
 
 /// <summary>
 /// Base of the luminaire feature, holds the luminaire data table
@@ -31,7 +30,7 @@ internal abstract class LuminaireFeatureBase : FeatureScript
     /// </summary>
     /// <param name="commManager">dependency injection for comm manager</param>
     protected LuminaireFeatureBase(ICommunicationManager commManager)
-        : base(commManager, (CancellationToken)null)
+        : base(commManager, null)
     {
         // The table and its single column share one name, which is also the key in FeatureData.
         var luminaireTable = new DataTable(Utility.FeatureSet.EcoFactoryLink.Luminaire);
@@ -126,10 +125,10 @@ internal class LuminaireFeature : LuminaireFeatureBase
             luminaire = luminaire.Remove(LUMINAIRE_MAXSIZE);
         // ASCII encoding gives one byte per character, so exactly 32 bytes are written; characters
         // outside ASCII become '?'.
-        var testResultAsBytes = System.Text.Encoding.ASCII.GetBytes(luminaire);
+        var luminaireAsBytes = System.Text.Encoding.ASCII.GetBytes(luminaire);
         // The bank is unlocked just around the write and locked again straight after it.
         UnlockMemoryBank(FEATURE_MB, node);
-        WriteMemoryBank(FEATURE_MB, LUMINAIRE_ADDR, testResultAsBytes, node);
+        WriteMemoryBank(FEATURE_MB, LUMINAIRE_ADDR, luminaireAsBytes, node);
         LockMemoryBank(FEATURE_MB, node);
     }
 

@@ -29,7 +29,7 @@ internal class TraceabilityFeature : ProgrammerTraceScript
         {
             // The byte casts lose nothing, because programmerType and interfaceType were
             // range-checked to 0..7 before queueing.
-            this.Owner.WriteSessionData(node, userId, (byte)programmerType, (byte)interfaceType, programmerVersion.Major, programmerVersion.Minor, programmerVersion.Micro, programmerVersion.Update, timeStamp);
+            Owner.WriteSessionData(node, userId, (byte)programmerType, (byte)interfaceType, programmerVersion.Major, programmerVersion.Minor, programmerVersion.Micro, programmerVersion.Update, timeStamp);
         }
     }
 
@@ -47,7 +47,7 @@ internal class TraceabilityFeature : ProgrammerTraceScript
 
         internal void RunRead()
         {
-            this.Owner.ReadTraceabilityData(node);
+            Owner.ReadTraceabilityData(node);
         }
     }
 
@@ -280,27 +280,27 @@ internal class TraceabilityFeature : ProgrammerTraceScript
     private void ReadTraceabilityData(NetworkLayout.NetworkNode node)
     {
         // The 2-byte session count is read as big-endian.
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, SESSION_COUNT_ADDRESS, (byte)2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, SESSION_COUNT_ADDRESS, 2, ProcessReceivedMessage, node);
         // The 3-byte internal time code is read as big-endian.
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, INTERNAL_TIME_CODE_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, INTERNAL_TIME_CODE_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD0_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD1_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
 
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_INTERFACE_ID_ADDRESS, (byte)1, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_USER_ID_ADDRESS, (byte)5, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_VERSION_ADDRESS, (byte)2, ProcessReceivedMessage, node);
-        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_SESSION_TIMESTAMP_ADDRESS, (byte)3, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_INTERFACE_ID_ADDRESS, 1, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_USER_ID_ADDRESS, 5, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_PROGRAMMER_VERSION_ADDRESS, 2, ProcessReceivedMessage, node);
+        base.ReadMemoryBank(ZENTEVIK_TRACEABILITY_MB, RECORD2_SESSION_TIMESTAMP_ADDRESS, 3, ProcessReceivedMessage, node);
     }
 
     /// <summary>
@@ -331,13 +331,13 @@ internal class TraceabilityFeature : ProgrammerTraceScript
 
             case RECORD0_USER_ID_ADDRESS:
                 // The five bytes arrive MSB first, the same order used when writing.
-                _traceabilityData.TraceabilityRecords[0].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[0].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD0_PROGRAMMER_VERSION_ADDRESS:
                 {
                     // The returned array holds major, minor, micro and update, in that order.
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[0].ProgrammerVersionMicro = tempVersionArray[2];
@@ -358,12 +358,12 @@ internal class TraceabilityFeature : ProgrammerTraceScript
                 break;
 
             case RECORD1_USER_ID_ADDRESS:
-                _traceabilityData.TraceabilityRecords[1].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[1].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD1_PROGRAMMER_VERSION_ADDRESS:
                 {
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[1].ProgrammerVersionMicro = tempVersionArray[2];
@@ -384,12 +384,12 @@ internal class TraceabilityFeature : ProgrammerTraceScript
                 break;
 
             case RECORD2_USER_ID_ADDRESS:
-                _traceabilityData.TraceabilityRecords[2].UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
+                _traceabilityData.TraceabilityRecords[2].UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2], message.Data[3], message.Data[4]);
                 break;
 
             case RECORD2_PROGRAMMER_VERSION_ADDRESS:
                 {
-                    Int32[] tempVersionArray = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+                    Int32[] tempVersionArray = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMajor = tempVersionArray[0];
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMinor = tempVersionArray[1];
                     _traceabilityData.TraceabilityRecords[2].ProgrammerVersionMicro = tempVersionArray[2];

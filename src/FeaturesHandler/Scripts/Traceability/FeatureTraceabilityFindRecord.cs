@@ -91,16 +91,16 @@ internal class TraceabilityReader : TraceabilityFeatureBase
         if (timeStamp > TraceabilityConstants.MAX_TIMESTAMP || timeStamp < 0)
             throw new ArgumentException(string.Format(Strings.ScriptSetupMessage, timeStamp, TraceabilityConstants.MAX_TIMESTAMP), "number");
 
-        Byte msbUint;
-        Byte middelByte;
-        Byte lsbInByte;
-        TraceabilityCodec.SplitTimeStamp(timeStamp, out msbUint, out middelByte, out lsbInByte);
-        // Stored least significant byte first, so index 0 matches the byte at TimeStampAddress and
+        Byte timeStampByte2Lsb;
+        Byte timeStampByte1;
+        Byte timeStampByte0Msb;
+        TraceabilityCodec.SplitTimeStamp(timeStamp, out timeStampByte2Lsb, out timeStampByte1, out timeStampByte0Msb);
+        // Stored most significant byte first, so index 0 matches the byte at TimeStampAddress and
         // later indexes match the following addresses.
-        _expectedTimeStamp = new List<byte> { lsbInByte, middelByte, msbUint };
+        _expectedTimeStamp = new List<byte> { timeStampByte0Msb, timeStampByte1, timeStampByte2Lsb };
         // Must run after _reversedSearch is set, since the starting record depends on the search
         // direction.
-        GetCurrentIndex();
+        SetFirstRecordIndex();
         // Resets the byte position and the found index so a previous search cannot leave the
         // comparison partway into a timestamp or its index behind.
         _currentAddress = 0;
@@ -157,14 +157,14 @@ internal class TraceabilityReader : TraceabilityFeatureBase
     {
         // Uses the first five bytes of the reply, so USER_ID_LENGTH is expected to be at least
         // five.
-        _dataReadBuffer.UserId = TraceabilityCodec.EncodeUserId(message.Data[0], message.Data[1], message.Data[2],
+        _dataReadBuffer.UserId = TraceabilityCodec.DecodeUserId(message.Data[0], message.Data[1], message.Data[2],
             message.Data[3], message.Data[4]);
     }
 
     private void ReadProgrammerVersion(CommunicationMessage message)
     {
         // Two raw bytes yield four version parts, stored in the order major, minor, micro, update.
-        var versions = TraceabilityCodec.EncodeVersion(message.Data[0], message.Data[1]);
+        var versions = TraceabilityCodec.DecodeVersion(message.Data[0], message.Data[1]);
         _dataReadBuffer.ProgrammerVersionMajor = versions[0];
         _dataReadBuffer.ProgrammerVersionMinor = versions[1];
         _dataReadBuffer.ProgrammerVersionMicro = versions[2];
@@ -222,7 +222,7 @@ internal class TraceabilityReader : TraceabilityFeatureBase
     /// <summary>
     /// Set the first index to search
     /// </summary>
-    private void GetCurrentIndex()
+    private void SetFirstRecordIndex()
     {
         // A reversed search starts with the last record, e.g. index 2 of three; otherwise with
         // index 0.
