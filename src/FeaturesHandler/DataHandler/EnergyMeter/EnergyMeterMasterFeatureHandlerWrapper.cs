@@ -217,7 +217,7 @@ namespace FeaturesHandler.DataHandler.EnergyMeter
             }
 
             // Set access level
-            device.SetAccessLevel(accessLevel);
+            device.SetAccessLevel(AFTERSALE_ACCESS_LEVEL);
         }
     }
 
